@@ -1,0 +1,11 @@
+namespace PellaRa
+{
+	/// <summary>
+	/// Int-backed; zero means completed.
+	/// </summary>
+	public enum PurchaseResult : int
+	{
+		PurchaseCompleted = 0,
+		PurchaseNotCompleted = 1
+	}
+}
