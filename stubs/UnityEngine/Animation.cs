@@ -1,0 +1,125 @@
+// Stand-in for the engine's legacy animation: nothing moves, but a clip plays for its length on the game
+// clock and its events are sent as messages when their time passes.
+using System.Collections;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public enum WrapMode { Default = 0, Once = 1, Clamp = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
+	public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
+
+	public sealed class AnimationEvent
+	{
+		public string functionName, stringParameter;
+		public float time, floatParameter;
+		public int intParameter;
+		public Object objectReferenceParameter;
+	}
+
+	public class AnimationClip : Object
+	{
+		public float length;
+		public WrapMode wrapMode;
+		public AnimationEvent[] events = new AnimationEvent[0];
+	}
+
+	public class AnimationState
+	{
+		public AnimationClip clip;
+		public string name;
+		public float time, speed = 1f, weight;
+		public bool enabled;
+		public WrapMode wrapMode;
+		public float length { get { return clip.length; } }
+		public float normalizedTime { get { return length > 0f ? time / length : 1f; } set { time = value * length; } }
+	}
+
+	public class Animation : Behaviour, IEnumerable
+	{
+		public AnimationClip clip;
+		public bool playAutomatically = true;
+		public WrapMode wrapMode;
+		public List<AnimationClip> m_clips = new List<AnimationClip>( );
+		[System.NonSerialized] List<AnimationState> m_states;
+
+		List<AnimationState> States
+		{
+			get
+			{
+				if ( m_states == null )
+				{
+					m_states = new List<AnimationState>( );
+					if ( clip != null && !m_clips.Contains( clip ) )
+						m_clips.Insert( 0, clip );
+					foreach ( AnimationClip c in m_clips )
+						m_states.Add( new AnimationState { clip = c, name = c.name, wrapMode = c.wrapMode != WrapMode.Default ? c.wrapMode : wrapMode } );
+				}
+				return m_states;
+			}
+		}
+
+		public AnimationState this[string name] { get { return States.Find( s => s.name == name ); } }
+		public IEnumerator GetEnumerator( ) { return States.GetEnumerator( ); }
+		public bool isPlaying { get { return States.Exists( s => s.enabled ); } }
+		public bool IsPlaying( string name ) { AnimationState s = this[name]; return s != null && s.enabled; }
+		public int GetClipCount( ) { return States.Count; }
+		public AnimationClip GetClip( string name ) { AnimationState s = this[name]; return s != null ? s.clip : null; }
+
+		public void AddClip( AnimationClip c, string name )
+		{
+			States.RemoveAll( s => s.name == name );
+			States.Add( new AnimationState { clip = c, name = name, wrapMode = c.wrapMode } );
+		}
+
+		public bool Play( ) { return clip != null && Play( clip.name ); }
+		public bool Play( PlayMode mode ) { return Play( ); }
+		public bool Play( string name, PlayMode mode ) { return Play( name ); }
+		public void CrossFade( string name ) { Play( name ); }
+		public void CrossFade( string name, float fadeLength ) { Play( name ); }
+
+		public bool Play( string name )
+		{
+			AnimationState st = this[name];
+			if ( st == null )
+				return false;
+			foreach ( AnimationState s in States )
+				s.enabled = false;
+			st.enabled = true;
+			st.time = 0f;
+			st.weight = 1f;
+			return true;
+		}
+
+		public void Stop( ) { foreach ( AnimationState s in States ) s.enabled = false; }
+		public void Stop( string name ) { AnimationState s = this[name]; if ( s != null ) s.enabled = false; }
+		public void Rewind( ) { foreach ( AnimationState s in States ) s.time = 0f; }
+		public void Sample( ) { }
+
+		void Advance( )
+		{
+			foreach ( AnimationState s in States.ToArray( ) )
+			{
+				if ( !s.enabled )
+					continue;
+				float from = s.time;
+				s.time += Time.deltaTime * s.speed;
+				foreach ( AnimationEvent e in s.clip.events )
+					if ( e.time >= from && e.time < s.time || ( e.time == from && from == 0f && s.time > 0f ) )
+						gameObject.SendMessage( e.functionName, e, SendMessageOptions.DontRequireReceiver );
+				if ( s.time >= s.length && ( s.wrapMode == WrapMode.Default || s.wrapMode == WrapMode.Once ) )
+				{
+					s.enabled = false;
+					s.time = 0f;
+				}
+				else if ( s.wrapMode == WrapMode.Loop && s.length > 0f )
+					s.time = Mathf.Repeat( s.time, s.length );
+			}
+		}
+
+		internal static void AdvanceAll( )
+		{
+			foreach ( Object o in Engine.FindLive( typeof( Animation ), false ) )
+				( (Animation)o ).Advance( );
+		}
+	}
+}

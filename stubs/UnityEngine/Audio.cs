@@ -1,0 +1,47 @@
+// Stand-in for the engine's audio: no sound is played; a source plays for its clip's length.
+namespace UnityEngine
+{
+	public class AudioClip : Object
+	{
+		public float length;
+
+		public AudioClip( string name, float length )
+		{
+			this.name = name;
+			this.length = length;
+		}
+	}
+
+	public class AudioSource : Behaviour
+	{
+		public AudioClip clip;
+		public float volume = 1f, pitch = 1f;
+		public bool loop, mute, playOnAwake = true, ignoreListenerPause;
+		float m_startedAt = -1f;
+
+		public bool isPlaying
+		{
+			get
+			{
+				if ( m_startedAt < 0f || clip == null )
+					return false;
+				return loop || ( Time.realtimeSinceStartup - m_startedAt ) * Mathf.Abs( pitch ) < clip.length;
+			}
+		}
+
+		public float time { get { return isPlaying ? Time.realtimeSinceStartup - m_startedAt : 0f; } }
+
+		public void Play( ) { m_startedAt = Time.realtimeSinceStartup; }
+		public void Play( ulong delay ) { Play( ); }
+		public void Stop( ) { m_startedAt = -1f; }
+		public void Pause( ) { m_startedAt = -1f; }
+		public void PlayOneShot( AudioClip clip ) { }
+		public void PlayOneShot( AudioClip clip, float volumeScale ) { }
+	}
+
+	public class AudioListener : Behaviour
+	{
+		public static float volume = 1f;
+		public static bool pause;
+	}
+}

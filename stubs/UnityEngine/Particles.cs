@@ -1,0 +1,59 @@
+// Stand-in for the engine's particles: nothing is drawn; an emitter counts the particles it would have
+// alive, from its emission rate and their lifetime, on the game clock.
+namespace UnityEngine
+{
+	public class ParticleEmitter : Component
+	{
+		public bool emit = true, enabled = true;
+		public float minEmission = 50f, maxEmission = 50f, minEnergy = 1f, maxEnergy = 1f;
+		float m_lastEmitTime = -1f, m_burstEnd = -1f;
+		int m_burst;
+
+		public int particleCount
+		{
+			get
+			{
+				int count = Time.time < m_burstEnd ? m_burst : 0;
+				if ( emit && enabled )
+					m_lastEmitTime = Time.time;
+				if ( m_lastEmitTime >= 0f && Time.time - m_lastEmitTime < maxEnergy )
+					count += Mathf.Max( 1, Mathf.RoundToInt( ( minEmission + maxEmission ) * 0.5f * maxEnergy ) );
+				return count;
+			}
+		}
+
+		public void Emit( ) { Emit( Mathf.RoundToInt( Random.Range( minEmission, maxEmission ) ) ); }
+
+		public void Emit( int count )
+		{
+			m_burst = Time.time < m_burstEnd ? m_burst + count : count;
+			m_burstEnd = Time.time + maxEnergy;
+		}
+
+		public void ClearParticles( )
+		{
+			m_burstEnd = m_lastEmitTime = -1f;
+		}
+	}
+
+	public class ParticleAnimator : Component
+	{
+		public bool autodestruct;
+	}
+
+	public class ParticleRenderer : Renderer { }
+
+	public class ParticleSystem : Component
+	{
+		public float duration = 5f, startLifetime = 5f, emissionRate = 10f;
+		public bool loop = true, playOnAwake = true, enableEmission = true;
+		float m_playedAt = -1f;
+
+		public bool isPlaying { get { return m_playedAt >= 0f && ( loop || Time.time - m_playedAt < duration ); } }
+		public int particleCount { get { return IsAlive( ) ? Mathf.Max( 1, Mathf.RoundToInt( emissionRate * startLifetime ) ) : 0; } }
+		public bool IsAlive( ) { return m_playedAt >= 0f && ( loop || Time.time - m_playedAt < duration + startLifetime ); }
+		public void Play( ) { m_playedAt = Time.time; }
+		public void Stop( ) { m_playedAt = -1f; }
+		public void Clear( ) { }
+	}
+}
