@@ -58,7 +58,7 @@ public class JALVANEXAchievements
 			int val = PlayerPrefs.GetInt(data.DataString, 0);
 			if ( val > 0 ) {
 				// Move to player object
-				JALVANEXPlayerExt pext = JALVANEXPlayer.Instance.PlayerExtra[data.DataString];
+				KapiNode pext = JALVANEXPlayer.Instance.PlayerExtra[data.DataString];
 				pext.SetValue(val);
 			}
 		}

@@ -86,7 +86,7 @@ public class PellaRaManager : AutoCreatedSingleton<PellaRaManager>
 		UIManager.BlockAllBut( null, false );
 
 		// Let PellaRa verify the receipt.
-		if ( info.purchaseResult == PurchaseResult.Successful )
+		if ( info.purchaseResult == PurchaseResult.PurchaseCompleted )
 		{
 			// The transaction flag stays set on this path until OnVerifyResult runs.
 			PellaRaPlugin.Instance.VerifyReceipt( info.purchaseReceipt.receiptData, m_pubKey );

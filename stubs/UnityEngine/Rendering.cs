@@ -43,7 +43,11 @@ namespace UnityEngine
 			}
 		}
 
-		public Rect pixelRect { get { return new Rect( rect.x * Screen.width, rect.y * Screen.height, rect.width * Screen.width, rect.height * Screen.height ); } }
+		public Rect pixelRect
+		{
+			get { return new Rect( rect.x * Screen.width, rect.y * Screen.height, rect.width * Screen.width, rect.height * Screen.height ); }
+			set { rect = new Rect( value.x / Screen.width, value.y / Screen.height, value.width / Screen.width, value.height / Screen.height ); }
+		}
 		public float pixelWidth { get { return pixelRect.width; } }
 		public float pixelHeight { get { return pixelRect.height; } }
 		public float aspect { get { return pixelWidth / pixelHeight; } }

@@ -1,0 +1,94 @@
+// Stand-in for the Amazon in-app purchasing plugin's event manager: the plugin's events, raised one frame after a call.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+
+// The game adds this component; the answers run as coroutines on it (or on a hidden one made when there is none).
+// The Raise methods are for tests: only a test's own call raises a success.
+public class AmazonIAPManager : MonoBehaviour
+{
+	public static event Action itemDataRequestFailedEvent;
+	public static event Action<List<string>, List<AmazonItem>> itemDataRequestFinishedEvent;	// unavailable skus, items
+	public static event Action<string> purchaseFailedEvent;
+	public static event Action<AmazonReceipt> purchaseSuccessfulEvent;
+	public static event Action purchaseUpdatesRequestFailedEvent;
+	public static event Action<List<string>, List<AmazonReceipt>> purchaseUpdatesRequestSuccessfulEvent;	// revoked skus, receipts
+	public static event Action<bool> onSdkAvailableEvent;	// isTestMode
+	public static event Action<string> onGetUserIdResponseEvent;
+
+	static AmazonIAPManager ms_instance;
+
+	void Awake( )
+	{
+		if( ms_instance == null )
+			ms_instance = this;
+	}
+
+	// Runs the answer on the next frame.
+	internal static void Later( Action answer )
+	{
+		if( ms_instance == null )
+		{
+			GameObject go = new GameObject( "AmazonIAPManager" );
+			go.hideFlags = HideFlags.HideAndDontSave;
+			DontDestroyOnLoad( go );
+			ms_instance = go.AddComponent<AmazonIAPManager>( );
+		}
+		ms_instance.StartCoroutine( NextFrame( answer ) );
+	}
+
+	static IEnumerator NextFrame( Action answer )
+	{
+		yield return null;
+		answer( );
+	}
+
+	public static void RaiseItemDataRequestFailed( )
+	{
+		if( itemDataRequestFailedEvent != null )
+			itemDataRequestFailedEvent( );
+	}
+
+	public static void RaiseItemDataRequestFinished( List<string> unavailableSkus, List<AmazonItem> availableItems )
+	{
+		if( itemDataRequestFinishedEvent != null )
+			itemDataRequestFinishedEvent( unavailableSkus, availableItems );
+	}
+
+	public static void RaisePurchaseFailed( string reason )
+	{
+		if( purchaseFailedEvent != null )
+			purchaseFailedEvent( reason );
+	}
+
+	public static void RaisePurchaseSuccessful( AmazonReceipt receipt )
+	{
+		if( purchaseSuccessfulEvent != null )
+			purchaseSuccessfulEvent( receipt );
+	}
+
+	public static void RaisePurchaseUpdatesRequestFailed( )
+	{
+		if( purchaseUpdatesRequestFailedEvent != null )
+			purchaseUpdatesRequestFailedEvent( );
+	}
+
+	public static void RaisePurchaseUpdatesRequestSuccessful( List<string> revokedSkus, List<AmazonReceipt> receipts )
+	{
+		if( purchaseUpdatesRequestSuccessfulEvent != null )
+			purchaseUpdatesRequestSuccessfulEvent( revokedSkus, receipts );
+	}
+
+	public static void RaiseSdkAvailable( bool isTestMode )
+	{
+		if( onSdkAvailableEvent != null )
+			onSdkAvailableEvent( isTestMode );
+	}
+
+	public static void RaiseGetUserIdResponse( string userId )
+	{
+		if( onGetUserIdResponseEvent != null )
+			onGetUserIdResponseEvent( userId );
+	}
+}

@@ -1,0 +1,95 @@
+// Stand-in for the Google Play billing plugin's event manager: the plugin's events, raised one frame after a call.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+
+// A hidden object that lives across scene loads carries the answers to the next frame.
+// The Raise methods are for tests: only a test's own call raises a success.
+public class GoogleIABManager : MonoBehaviour
+{
+	public static event Action billingSupportedEvent;
+	public static event Action<string> billingNotSupportedEvent;
+	public static event Action<List<GooglePurchase>, List<GoogleSkuInfo>> queryInventorySucceededEvent;
+	public static event Action<string> queryInventoryFailedEvent;
+	public static event Action<string, string> purchaseCompleteAwaitingVerificationEvent;	// signedData, signature
+	public static event Action<GooglePurchase> purchaseSucceededEvent;
+	public static event Action<string> purchaseFailedEvent;
+	public static event Action<GooglePurchase> consumePurchaseSucceededEvent;
+	public static event Action<string> consumePurchaseFailedEvent;
+
+	static GoogleIABManager ms_instance;
+
+	// Runs the answer on the next frame.
+	internal static void Later( Action answer )
+	{
+		if( ms_instance == null )
+		{
+			GameObject go = new GameObject( "GoogleIABManager" );
+			go.hideFlags = HideFlags.HideAndDontSave;
+			DontDestroyOnLoad( go );
+			ms_instance = go.AddComponent<GoogleIABManager>( );
+		}
+		ms_instance.StartCoroutine( NextFrame( answer ) );
+	}
+
+	static IEnumerator NextFrame( Action answer )
+	{
+		yield return null;
+		answer( );
+	}
+
+	public static void RaiseBillingSupported( )
+	{
+		if( billingSupportedEvent != null )
+			billingSupportedEvent( );
+	}
+
+	public static void RaiseBillingNotSupported( string error )
+	{
+		if( billingNotSupportedEvent != null )
+			billingNotSupportedEvent( error );
+	}
+
+	public static void RaiseQueryInventorySucceeded( List<GooglePurchase> purchases, List<GoogleSkuInfo> skus )
+	{
+		if( queryInventorySucceededEvent != null )
+			queryInventorySucceededEvent( purchases, skus );
+	}
+
+	public static void RaiseQueryInventoryFailed( string error )
+	{
+		if( queryInventoryFailedEvent != null )
+			queryInventoryFailedEvent( error );
+	}
+
+	public static void RaisePurchaseCompleteAwaitingVerification( string signedData, string signature )
+	{
+		if( purchaseCompleteAwaitingVerificationEvent != null )
+			purchaseCompleteAwaitingVerificationEvent( signedData, signature );
+	}
+
+	public static void RaisePurchaseSucceeded( GooglePurchase purchase )
+	{
+		if( purchaseSucceededEvent != null )
+			purchaseSucceededEvent( purchase );
+	}
+
+	public static void RaisePurchaseFailed( string error )
+	{
+		if( purchaseFailedEvent != null )
+			purchaseFailedEvent( error );
+	}
+
+	public static void RaiseConsumePurchaseSucceeded( GooglePurchase purchase )
+	{
+		if( consumePurchaseSucceededEvent != null )
+			consumePurchaseSucceededEvent( purchase );
+	}
+
+	public static void RaiseConsumePurchaseFailed( string error )
+	{
+		if( consumePurchaseFailedEvent != null )
+			consumePurchaseFailedEvent( error );
+	}
+}

@@ -1,0 +1,86 @@
+// Stand-in for the PlayHaven SDK's manager component: requests are logged and none starts; events fire only through a test's Raise call.
+using UnityEngine;
+using PlayHaven;
+
+public class PlayHavenManager : MonoBehaviour
+{
+	static PlayHavenManager ms_instance;
+
+	// The component on the instantiated prefab; null before it wakes and after it is destroyed.
+	public static PlayHavenManager instance
+	{
+		get { return ms_instance; }
+	}
+
+	public event DismissHandler OnDismissContent;
+	public event ErrorHandler OnErrorContentRequest;
+	public event RewardTriggerHandler OnRewardGiven;
+
+	// The notification badge text of the more-games placement; there is never any.
+	public string Badge
+	{
+		get { return string.Empty; }
+	}
+
+	void Awake()
+	{
+		ms_instance = this;
+	}
+
+	void OnDestroy()
+	{
+		if ( ReferenceEquals( ms_instance, this ) )
+			ms_instance = null;
+	}
+
+	// Returns the request id; 0 means no request was started, so the game's fall-backs run.
+	public int ContentRequest( string placement )
+	{
+		return ContentRequest( placement, false );
+	}
+
+	public int ContentRequest( string placement, bool showsOverlayImmediately )
+	{
+		UnityEngine.Debug.Log( "PlayHaven: ContentRequest " + placement );
+		return 0;
+	}
+
+	public void ProductPurchaseResolutionRequest( PurchaseResolution resolution )
+	{
+		UnityEngine.Debug.Log( "PlayHaven: ProductPurchaseResolutionRequest " + resolution );
+	}
+
+	public void ProductPurchaseTrackingRequest( Purchase purchase, PurchaseResolution resolution )
+	{
+		UnityEngine.Debug.Log( "PlayHaven: ProductPurchaseTrackingRequest " + purchase.productIdentifier + " " + resolution );
+	}
+
+	public void DetectNetworkReachable()
+	{
+		UnityEngine.Debug.Log( "PlayHaven: DetectNetworkReachable" );
+	}
+
+	public void ShowCrossPromotionWidget()
+	{
+		UnityEngine.Debug.Log( "PlayHaven: ShowCrossPromotionWidget" );
+	}
+
+	// Test hooks: fire an event on the current instance, as the SDK would when content ends, fails or rewards.
+	public static void RaiseDismissContent( int requestId, DismissType dismissType )
+	{
+		if ( ms_instance != null && ms_instance.OnDismissContent != null )
+			ms_instance.OnDismissContent( requestId, dismissType );
+	}
+
+	public static void RaiseErrorContentRequest( int requestId, Error error )
+	{
+		if ( ms_instance != null && ms_instance.OnErrorContentRequest != null )
+			ms_instance.OnErrorContentRequest( requestId, error );
+	}
+
+	public static void RaiseRewardGiven( int requestId, Reward reward )
+	{
+		if ( ms_instance != null && ms_instance.OnRewardGiven != null )
+			ms_instance.OnRewardGiven( requestId, reward );
+	}
+}
