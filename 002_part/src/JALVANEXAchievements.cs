@@ -6,7 +6,7 @@ using UnityEngine;
 #region JALVANEXAchievements
 /// <summary>
 /// A library that defines ALL the achievements in this game.
-/// 	-   Achievement ID is currently defined by its name.GetHashCode()
+/// 	-   Achievement ID is currently defined by a stable hash of its name
 /// 	-	Achievement values are kept on a per-player basis in the player's extra data
 /// </summary>
 public class JALVANEXAchievements
@@ -78,7 +78,7 @@ public class JALVANEXAchievements
 	//! A single achievement definition
 	public class AchievementDef
 	{
-		int m_id;			//!< unique id of the achievement (usually name.GetHashCode())
+		int m_id;			//!< unique id of the achievement (usually a stable hash of the name)
 		int m_triggeredVal;	//!< amount to trigger the unlock
 		int m_currentVal;	//!< current value of this achievement (from data)
 
@@ -95,7 +95,7 @@ public class JALVANEXAchievements
 		public AchievementDef(string achName, string desc, int reward, int iconID, int triggeredAt)
 		{
 			m_bNotOnlineGCOF = true;
-			m_id = achName.GetHashCode();
+			m_id = JALVANEXCrypt.StableHash(achName);
 			m_triggeredVal = triggeredAt;
 			JALVANEXAchievements.ms_achievementData.Add(this);
 

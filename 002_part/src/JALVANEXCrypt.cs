@@ -27,6 +27,14 @@ public class JALVANEXCrypt
 		return Hex( MD5.HashData( Encoding.UTF8.GetBytes( input ) ) );
 	}
 
+	/// <summary>
+	/// A hash of the text that is the same in every run, for keys that are saved.
+	/// </summary>
+	public static int StableHash( string input )
+	{
+		return System.BitConverter.ToInt32( MD5.HashData( Encoding.UTF8.GetBytes( input ) ), 0 );
+	}
+
 	private static string FileHash( string data, bool bUseAppHash )
 	{
 		return SHASum( ( bUseAppHash ? ms_applicationHash : string.Empty ) + data );

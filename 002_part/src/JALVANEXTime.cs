@@ -50,14 +50,12 @@ public static class JALVANEXTime
     }
 
     /// <summary>
-    /// Wall-clock time from class load, unaffected by timeScale, so waits still advance while
-    /// paused.
+    /// Real time, unaffected by timeScale, so waits still advance while paused.
     /// </summary>
-    static DateTime dateTimeNowStart = DateTime.Now;
     public static float realtimeSinceStartup
     {
         get {
-            return (float)(DateTime.Now - dateTimeNowStart).TotalSeconds;
+            return Time.realtimeSinceStartup;
         }
     }
 

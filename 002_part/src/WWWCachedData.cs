@@ -8,7 +8,7 @@ public class WWWCachedData
 	public static string CheckForCached ( string url )
 	{
 		//Get the hash for this url
-		int hash = url.GetHashCode();
+		int hash = JALVANEXCrypt.StableHash(url);
 		
 		//Generate the cache 
 		string path = Application.persistentDataPath;
@@ -45,7 +45,7 @@ public class WWWCachedData
 	public static void CacheData ( string url, string results )
 	{
 		//Get the hash for this url
-		int hash = url.GetHashCode();
+		int hash = JALVANEXCrypt.StableHash(url);
 		
 		//Generate the cache 
 		string path = Application.persistentDataPath;
@@ -65,7 +65,7 @@ public class WWWCachedData
 	public static void DestroyData ( string url )
 	{
 		//Get the hash for this url
-		int hash = url.GetHashCode();
+		int hash = JALVANEXCrypt.StableHash(url);
 		
 		//Call the other destroy with the hash
 		DestroyData(hash);		

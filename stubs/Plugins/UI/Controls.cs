@@ -64,19 +64,20 @@ public class AutoSpriteControlBase : AutoSpriteBase
 		CallMethod( scriptWithMethodToInvoke, methodToInvoke, this );
 	}
 
-	// Calls target's method by name at once, as the engine's messages do: no argument, or the control when the method takes one.
+	// Calls target's method by name at once: the one without parameters, else one taking a single argument (the control when it fits).
 	internal static void CallMethod( MonoBehaviour target, string method, object control )
 	{
 		if ( target == null || string.IsNullOrEmpty( method ) )
 			return;
 		MethodInfo m = null;
-		for ( System.Type t = target.GetType( ); t != null && m == null; t = t.BaseType )
-			foreach ( MethodInfo mi in t.GetMethods( BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly ) )
-				if ( mi.Name == method && mi.GetParameters( ).Length <= 1 && !mi.IsGenericMethodDefinition )
-				{
-					m = mi;
-					break;
-				}
+		for ( int count = 0; count <= 1 && m == null; count++ )
+			for ( System.Type t = target.GetType( ); t != null && m == null; t = t.BaseType )
+				foreach ( MethodInfo mi in t.GetMethods( BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly ) )
+					if ( mi.Name == method && mi.GetParameters( ).Length == count && !mi.IsGenericMethodDefinition )
+					{
+						m = mi;
+						break;
+					}
 		if ( m == null )
 		{
 			UnityEngine.Debug.LogError( "Trying to Invoke method: " + target.GetType( ).Name + "." + method + " couldn't be called." );
