@@ -61,7 +61,14 @@ namespace UnityEngine
 			return all.Length > 0 ? all[0] : null;
 		}
 
-		public static Object[] FindObjectsOfType( Type type ) { return Engine.FindLive( type, false ).ToArray( ); }
+		// An array of the type asked for, as the engine's is, so that callers may cast it.
+		public static Object[] FindObjectsOfType( Type type )
+		{
+			List<Object> found = Engine.FindLive( type, false );
+			Object[] all = (Object[])Array.CreateInstance( type, found.Count );
+			found.CopyTo( all );
+			return all;
+		}
 		public static T FindObjectOfType<T>( ) where T : Object { return (T)FindObjectOfType( typeof( T ) ); }
 		public static T[] FindObjectsOfType<T>( ) where T : Object { return Engine.FindLive( typeof( T ), false ).ConvertAll( o => (T)o ).ToArray( ); }
 	}

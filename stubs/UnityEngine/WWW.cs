@@ -1,6 +1,7 @@
 // Stand-in for the engine's web requests: real requests through HttpClient, and file:// URLs read from disk.
 // The frame loop waits for a pending request, once, before a frame (Engine.NetworkWait), so answers from a
-// server on this machine arrive on the next frame and runs repeat.
+// server on this machine arrive on the next frame and runs repeat. Hosts is this machine's hosts table: a
+// host name the game's code names can be pointed at a server of the player's or a test's choosing.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -36,6 +37,9 @@ namespace UnityEngine
 		static readonly HttpClient ms_client = new HttpClient( );
 		static readonly List<WWW> ms_pending = new List<WWW>( );
 
+		/// <summary>Host name to "host:port" that requests for it go to instead.</summary>
+		public static readonly Dictionary<string, string> Hosts = new Dictionary<string, string>( );
+
 		readonly Task m_task;
 		bool m_waited;
 		byte[] m_bytes = new byte[0];
@@ -62,7 +66,11 @@ namespace UnityEngine
 				m_task = Task.CompletedTask;
 				return;
 			}
-			HttpRequestMessage request = new HttpRequestMessage( postData == null ? HttpMethod.Get : HttpMethod.Post, url );
+			Uri uri = new Uri( url );
+			string host;
+			if ( Hosts.TryGetValue( uri.Host, out host ) )
+				uri = new Uri( uri.Scheme + "://" + host + uri.PathAndQuery );
+			HttpRequestMessage request = new HttpRequestMessage( postData == null ? HttpMethod.Get : HttpMethod.Post, uri );
 			if ( postData != null )
 			{
 				request.Content = new ByteArrayContent( postData );

@@ -19,10 +19,14 @@ public class AmazonIAPManager : MonoBehaviour
 
 	static AmazonIAPManager ms_instance;
 
+	// As on a device, the service reports itself available (not in test mode) once its manager is up.
 	void Awake( )
 	{
 		if( ms_instance == null )
+		{
 			ms_instance = this;
+			Later( () => RaiseSdkAvailable( false ) );
+		}
 	}
 
 	// Runs the answer on the next frame.
