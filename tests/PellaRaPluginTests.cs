@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.Reflection;
 using PellaRa;
 using UnityEngine;
@@ -116,5 +117,38 @@ public class PellaRaPluginTests : IDisposable
 		Step( );
 		Assert.NotNull( goods );
 		Assert.Equal( 0, oldAnswers );
+	}
+}
+
+// The storefront as the game's PellaRaManager drives it: nothing can be bought.
+public class PellaRaManagerTests : GameTest
+{
+	[Fact]
+	public void ProductsPurchaseAndRestoreAnswerUnpaid( )
+	{
+		List<StoreKitProduct> products = null;
+		string failed = null, completed = null;
+		PellaRaManager.productListReceivedDelegate = p => products = p;
+		PellaRaManager.purchaseFailedDelegate = e => failed = e;
+		PellaRaManager.purchaseCompleteDelegate = sku => completed = sku;
+		PellaRaManager store = PellaRaManager.Instance;
+		store.Initialize( "key" );
+		store.GetProducts( );
+		Engine.Step( );
+		Assert.Empty( products );
+
+		store.MakePurchase( "coins_1000" );
+		Application.Quit( );
+		Assert.False( Application.HasQuit );
+		Engine.Step( );
+		Assert.Equal( "Failure", failed );
+
+		store.RestorePurchases( );
+		Engine.Step( );
+		Engine.Step( );
+		Assert.Null( completed );
+		Application.Quit( );
+		Assert.True( Application.HasQuit );
+		Assert.Empty( Engine.Exceptions );
 	}
 }

@@ -149,11 +149,12 @@ public class PellaRaManager : AutoCreatedSingleton<PellaRaManager>
 		if ( info.igpStatus == IgpStatus.Success )
 		{
 			List<StoreKitProduct> pl = new List<StoreKitProduct>( );
-			foreach ( var v in info.virtualGoods )
+			foreach ( var v in info.virtualGoods ?? new List<Product>( ) )
 			{
 				Debug.Log( v.sku + " , " + v.shortDescription + ", " + v.formattedPrice, "BFG" );
 				OnscreenLog.Log( v.sku + " , " + v.shortDescription + ", " + v.formattedPrice );
-				StoreKitProduct skp = new StoreKitProduct( );
+				StoreKitProduct skp = new StoreKitProduct { productIdentifier = v.sku, title = v.title, description = v.shortDescription,
+					price = v.price.ToString( ), formattedPrice = v.formattedPrice, currencyCode = v.currencyCode };
 				pl.Add( skp );
 			}
 			if ( productListReceivedDelegate != null )

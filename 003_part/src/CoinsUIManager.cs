@@ -254,7 +254,7 @@ public class CoinsUIManager : MonoBehaviour, IUIButtonResponder
             yield return 1;
         }
         Debug.Log("DONE");
-        purchaseSuccessful(iap, true);
+        purchaseSuccessful(iap, null, true);
     }
     
     public void PopulateStore()
@@ -368,7 +368,7 @@ public class CoinsUIManager : MonoBehaviour, IUIButtonResponder
     }
 
 
-    private void purchaseSuccessful( string productIdentifier, bool bSuspicious )
+    private void purchaseSuccessful( string productIdentifier, JALVANEXStoreKit.ReceiptBase receipt, bool bSuspicious )
     {
         Debug.Log("CoinsUIManager purchased product: " + productIdentifier + " suspicious " + bSuspicious, "IAP");
         if (JALVANEXCurrencyIAPManager.Instance.m_idToInfo.ContainsKey(productIdentifier))

@@ -59,6 +59,10 @@ public class GameConfig : SingletonResource<GameConfig>
 	{
 		get { return( JALVANEXCrossPlatformCfg.GetValue("disttag") == "pellara" ); }
 	}
+	public static bool IsLORVOZA
+	{
+		get { return( JALVANEXCrossPlatformCfg.GetValue("disttag") == "lorvoza" ); }
+	}
 
 
 	// Use this for initialization

@@ -159,6 +159,13 @@ public class GameManager : MonoBehaviour
 		DISPLAY_RESULTS,
 		GOING_MM,
 	}
+
+	// Fish.m_fishCollection values
+	public enum 			Collection
+	{
+		Standard,
+		Tropical,
+	}
 	#endregion
 
 	#region public reference variables

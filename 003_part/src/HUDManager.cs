@@ -383,7 +383,7 @@ public class HUDManager : MonoSingleton<HUDManager>
 				m_scoreLabel.Text = score.ToString();
 				
 				// The high-score effect plays at most once per game; Start resets the flag.
-				if(score > JALVANEXLeaderboards.Instance.GetMyHighscore() && !m_alreadyDisplayedHighScore)
+				if(score > JALVANEXLeaderboards.Instance.GetMyHighscore(GameManager.Instance.m_ruleMgr.GetLeaderboardID()) && !m_alreadyDisplayedHighScore)
 				{
 					StartCoroutine(ShowNewHighScoreEffect());
 					
@@ -983,7 +983,7 @@ public class HUDManager : MonoSingleton<HUDManager>
 	{
 		Debug.Log( "Starting OF" , "OF");
 
-		if( GameConfig.IsMelderio )
+		if( GameConfig.IsThe9 )
 		{
 			// Set up the event handlers
 			JALVANEXOpenFeint.OnUserLoggedIn += OFUserLogInEventHandler;
@@ -1055,7 +1055,7 @@ public class HUDManager : MonoSingleton<HUDManager>
 
 	public void LoadRecentScores()
 	{
-		int [] recentHighScores = JALVANEXLeaderboards.Instance.GetHighScoresHistory();
+		int [] recentHighScores = JALVANEXLeaderboards.Instance.GetHighScoresHistory(GameManager.Instance.m_ruleMgr.GetLeaderboardID().ToString());
 		
 		// A first entry of 0 is taken as "no history", and all labels are blanked. Otherwise each
 		// label needs a matching history entry.
@@ -1111,7 +1111,7 @@ public class HUDManager : MonoSingleton<HUDManager>
 	{
 		PirateCheck.CheckIsPirate();
 		
-		if(!GameConfig.IsVelremex)
+		if(!GameConfig.IsEntaz)
 		{
 			if(GameConfig.IsAmazon)
 			{

@@ -124,7 +124,7 @@ public class IAPLockedObject : MonoBehaviour, IUIButtonResponder
 			{
 				// fire off this panel now
 				m_popupPanelMgr.BringIn(0);
-				int curCoin = Singleton<JALVANEXCurrency>.Instance.GetCurrencyAmount(JALVANEXGameConst.CurrencyType.USER_COIN);
+				int curCoin = Singleton<JALVANEXCurrency>.Instance.GetCurrencyAmount(0);
 				int storeCost = m_storeItem.GetNextLevelCost();
 				
 				JALVANEXAnalytics.LogEvent("BuySushiKids_HaveEnoughPopup");
@@ -138,7 +138,7 @@ public class IAPLockedObject : MonoBehaviour, IUIButtonResponder
 					title.Text = JALVANEXMiscTools.StringFormat(m_lockedString);
 				}
 			}
-			else if (AutoCreatedSingleton<JALVANEXStoreKit>.Instance.GetStatus() != JALVANEXStoreKit.Status.IAPLOCKED)
+			else if (AutoCreatedSingleton<JALVANEXStoreKit>.Instance.GetStatus() != JALVANEXStoreKit.Status.Available)
 			{
 				// fire off this panel now
 				if (m_iapPanelMgr != null)
@@ -153,12 +153,12 @@ public class IAPLockedObject : MonoBehaviour, IUIButtonResponder
 			{
 				// fire off this panel now
 				m_popupPanelMgr.BringIn(0);
-				int curCoin = Singleton<JALVANEXCurrency>.Instance.GetCurrencyAmount(JALVANEXGameConst.CurrencyType.USER_COIN);
+				int curCoin = Singleton<JALVANEXCurrency>.Instance.GetCurrencyAmount(0);
 				int cost = m_storeItem.GetNextLevelCost();
 				// Shortfall example: cost 500 with 320 coins gives 180, used to pick the pack.
 				int neededCoin = cost-curCoin;
 				m_itemToBuy = AutoCreatedSingleton<JALVANEXCurrencyIAPManager>.Instance.
-					GetClosest((int)JALVANEXConstants.CurrencyType.COIN_CURRENCY, neededCoin);
+					GetClosest(0, neededCoin);
 				
 				JALVANEXAnalytics.LogEvent("BuySushiKids_NotEnoughPopup");
 				

@@ -149,7 +149,7 @@ public class IAPManager : MonoBehaviour
 	IEnumerator FakeRestore()
 	{
 		yield return StartCoroutine( FakeTransaction(ToHDVersion("sushichopknifepack1")) );
-		restoreTransactionsFinished();
+		restoreTransactionsFinished(null);
 	}
 
 	IEnumerator FakeTransaction(string iap)
@@ -161,7 +161,7 @@ public class IAPManager : MonoBehaviour
 			yield return 1;
 		}
 		Debug.Log("DONE");
-		purchaseSuccessful(ToHDVersion(iap),true);
+		purchaseSuccessful(ToHDVersion(iap), null, true);
 	}
 
 	void receiptValidationSuccessful() 
@@ -211,7 +211,7 @@ public class IAPManager : MonoBehaviour
 		}
 	}
 	
-	void purchaseSuccessful(string productIdentifier,bool bSuspicious)
+	void purchaseSuccessful(string productIdentifier, JALVANEXStoreKit.ReceiptBase receipt, bool bSuspicious)
 	{
 		Debug.Log("purchased product: " + productIdentifier);
 		
@@ -242,7 +242,7 @@ public class IAPManager : MonoBehaviour
 		}
 	}
 	
-	void restoreTransactionsFinished()
+	void restoreTransactionsFinished(JALVANEXStoreKit.ReceiptBase restoreReceipt)
 	{
 		Debug.Log("restoreTransactionsFinished");
 		if( JALVANEXStoreKit.m_bUseAmazon )

@@ -47,7 +47,7 @@ public class LeaderBoardPlayerTitles : MonoBehaviour {
 	
 	public void UpdateScore()
 	{	
-		int highScore = Singleton<JALVANEXLeaderboards>.Instance.GetMyHighscore();
+		int highScore = Singleton<JALVANEXLeaderboards>.Instance.GetMyHighscore(LeaderboardID());
 		int i = 0;
 		// Finds the last title whose threshold is at or below the high score. For example, with
 		// thresholds 0, 100 and 500 and a score of 250, it picks index 1. A score below every
@@ -76,9 +76,15 @@ public class LeaderBoardPlayerTitles : MonoBehaviour {
 		}
 	}
 	
+	// The board of the mode being played; the main menu's is the default board.
+	int LeaderboardID()
+	{
+		return GameManager.Instance != null ? GameManager.Instance.m_ruleMgr.GetLeaderboardID() : SushiChop_GameInfo.Leaderboard_SushiChop;
+	}
+
 	public bool CheckHigherRank()
 	{
-		int highScore = Singleton<JALVANEXLeaderboards>.Instance.GetMyHighscore();
+		int highScore = Singleton<JALVANEXLeaderboards>.Instance.GetMyHighscore(LeaderboardID());
 		bool higherRank;
 		int i = 0;
 		for(; i < m_titles.Count - 1; i++)

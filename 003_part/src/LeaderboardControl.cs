@@ -202,12 +202,12 @@ public class LeaderboardControl : MonoBehaviour
 		Singleton<JALVANEXLeaderboards>.Instance.m_UpdatesDone += FillLeaderboard;
 		
 		// Turn off/on new unlockable indicator
-		int coins = Singleton<JALVANEXCurrency>.Instance.GetCurrencyAmount(JALVANEXCurrency.CURRENCY.COINS);
+		int coins = Singleton<JALVANEXCurrency>.Instance.GetCurrencyAmount(0);
 	        int numAvailable = 0;
 		
 		
 		// If there are more items to buy than... BUY STUFF
-		for( int i = 0; i < SingletonResource<JALVANEXStoreRegistry>.Instance.m_storeItems.Count; i++ )
+		for( int i = 0; i < SingletonResource<JALVANEXStoreRegistry>.Instance.m_storeItems.Length; i++ )
 		{
 			JALVANEXStoreItem item = SingletonResource<JALVANEXStoreRegistry>.Instance.m_storeItems[i];
 		

@@ -157,7 +157,7 @@ public class MainMenuControl : MonoSingleton<MainMenuControl>
 	{
 		if ( m_newItemsBadge != null )
 		{
-			int currency = Singleton<JALVANEXCurrency>.Instance.GetCurrencyAmount( (int)JALVANEXCurrency.CurrencyType.Soft );
+			int currency = Singleton<JALVANEXCurrency>.Instance.GetCurrencyAmount( 0 );
 			int count = 0;
 			foreach ( JALVANEXStoreItem item in SingletonResource<JALVANEXStoreRegistry>.Instance.m_storeItems )
 			{
@@ -677,7 +677,7 @@ public class MainMenuControl : MonoSingleton<MainMenuControl>
 	{
 		// When purchases are not enabled, a due config download is tried first, and the IAP check
 		// runs only if no download was started; the no-purchase panel shows either way.
-		if ( AutoCreatedSingleton<JALVANEXStoreKit>.Instance.GetStatus() != JALVANEXStoreKit.Status.Enabled )
+		if ( AutoCreatedSingleton<JALVANEXStoreKit>.Instance.GetStatus() != JALVANEXStoreKit.Status.Available )
 		{
 			if (!((JALVANEXConfig)SingletonResource<SushiChopCfg>.Instance.m_xmlCfg).DownloadCfgIfTime())
 			{
@@ -707,7 +707,7 @@ public class MainMenuControl : MonoSingleton<MainMenuControl>
 	{
 		if ( m_storePanelMgr != null )
 		{
-			if ( AutoCreatedSingleton<JALVANEXStoreKit>.Instance.GetStatus() != JALVANEXStoreKit.Status.Enabled || Application.internetReachability == NetworkReachability.NotReachable )
+			if ( AutoCreatedSingleton<JALVANEXStoreKit>.Instance.GetStatus() != JALVANEXStoreKit.Status.Available || Application.internetReachability == NetworkReachability.NotReachable )
 			{
 				if (!((JALVANEXConfig)SingletonResource<SushiChopCfg>.Instance.m_xmlCfg).DownloadCfgIfTime())
 				{

@@ -124,7 +124,7 @@ public class MenuLastChance : MonoSingleton<MenuLastChance>
         {
             // Without in-app purchase support, the coin purchase panel opens on its panel 1 and
             // the coin pack offer is skipped.
-            if ( JALVANEXStoreKit.Instance.GetStatus() != JALVANEXStoreKit.Status.AllowsIAP )
+            if ( JALVANEXStoreKit.Instance.GetStatus() != JALVANEXStoreKit.Status.Available )
             {
                 if ( !SushiChopCfg.Instance.m_xmlCfg.DownloadCfgIfTime() )
                     JALVANEXCurrencyIAPManager.Instance.CheckValidIAP();

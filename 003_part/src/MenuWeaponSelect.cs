@@ -344,7 +344,7 @@ public class MenuWeaponSelect : MonoBehaviour, IUIButtonResponder
         }
         else
         {
-            if ( JALVANEXStoreKit.Instance.GetStatus() != JALVANEXStoreKit.Status.AllowsIAP )
+            if ( JALVANEXStoreKit.Instance.GetStatus() != JALVANEXStoreKit.Status.Available )
             {
                 if ( !SushiChopCfg.Instance.m_xmlCfg.DownloadCfgIfTime() )
                     JALVANEXCurrencyIAPManager.Instance.CheckValidIAP();

@@ -35,9 +35,9 @@ public class MetroSnapScreen : SingletonResource<MetroSnapScreen>
         int h = Mathf.RoundToInt(snapSettings.y);
 
         // Child 0 is the snapped popup; it is visible only in snapped mode.
-        transform.GetChild(0).gameObject.SetActive(mode == JALVANEXMetroBridge.eSnapMode.snapped);
+        transform.GetChild(0).gameObject.SetActive(mode == JALVANEXMetroBridge.eSnapMode.Snapped);
         // in/out of snapmode
-        if (mode == JALVANEXMetroBridge.eSnapMode.snapped)
+        if (mode == JALVANEXMetroBridge.eSnapMode.Snapped)
         {
             // Pauses only on entering snapped mode and unpauses only on leaving it, so repeated
             // snapped notifications never stack pauses.
@@ -52,14 +52,14 @@ public class MetroSnapScreen : SingletonResource<MetroSnapScreen>
 
         switch (mode)
         {
-            case JALVANEXMetroBridge.eSnapMode.normal:   // full screen
-            case JALVANEXMetroBridge.eSnapMode.onlyFill:   // fillscreen
+            case JALVANEXMetroBridge.eSnapMode.Full:   // full screen
+            case JALVANEXMetroBridge.eSnapMode.Portrait:   // fillscreen
                 Application.runInBackground = false;
                 break;
-            case JALVANEXMetroBridge.eSnapMode.snapped:  // snapped
+            case JALVANEXMetroBridge.eSnapMode.Snapped:  // snapped
                 Application.runInBackground = true;
                 break;
-            case JALVANEXMetroBridge.eSnapMode.filled:   // filled (16:9 to fit screen) letterboxed
+            case JALVANEXMetroBridge.eSnapMode.Filled:   // filled (16:9 to fit screen) letterboxed
                 Application.runInBackground = false;
                 int screenWidth = (int)w; 
                 int screenHeight = (int)h;

@@ -29,7 +29,7 @@ public class PowerupsManager : MonoSingleton<PowerupsManager>
 		
 		// The countdown runs only during gameplay, not between waves and not during a special
 		// mode. A null tag means no powerup is active.
-		if( m_activePowerup != null && gameMgr.GameState == GameManager.GAME_STATE.GAMEPLAY && !gameMgr.IsWaitingNewWave && SpecialModeBase.m_activeMode == null )
+		if( m_activePowerup != null && gameMgr.GameState == GameManager.eGameState.PLAYING && !gameMgr.IsWaitingNewWave && SpecialModeBase.m_activeMode == null )
 		{
 			m_timeLeft -= Time.deltaTime;
 		

@@ -17,7 +17,7 @@ public class SushiChopCfg : SingletonResource<SushiChopCfg>
 		{
 			m_xmlCfg.DownloadCfg(m_serviceURL + "/cfg.3.0az.xml");
 		}
-		else if (GameConfig.IsVelremex)
+		else if (GameConfig.IsEntaz)
 		{
 			m_xmlCfg.DownloadCfg("http://alt.game-config.example/cfg.3.0entaz.xml");
 		}

@@ -66,7 +66,7 @@ public class YoureFired : MonoSingleton<YoureFired>
         if (m_numFuckups >= m_numFuckupsGiven)
         {
             MenuLastChance lastchance = MonoSingleton<MenuLastChance>.Instance;
-            int highscore = Singleton<JALVANEXLeaderboards>.Instance.GetMyHighscore();
+            int highscore = Singleton<JALVANEXLeaderboards>.Instance.GetMyHighscore(GameManager.Instance.m_ruleMgr.GetLeaderboardID());
             // Last chance is offered at most once per game, only when the score reaches
             // m_lastChanceMin (negative disables it) and is below the high score plus m_rangeToHS.
             if (GameManager.Instance.m_ruleMgr.IsPowerupsAllowed && !m_bOfferedOnce

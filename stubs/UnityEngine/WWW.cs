@@ -139,6 +139,9 @@ namespace UnityEngine
 			}
 		}
 
+		// Bundles of engine assets cannot be read here, so a download never yields one.
+		public AssetBundle assetBundle { get { return null; } }
+
 		public void Dispose( ) { }
 
 		public static string EscapeURL( string s ) { return WebUtility.UrlEncode( s ); }
