@@ -241,7 +241,7 @@ public class MenuWeaponSelect : MonoBehaviour, IUIButtonResponder
             {
                 m_confirmButton.gameObject.SetActiveRecursively( true );
                 m_buyButton.gameObject.SetActiveRecursively( false );
-                RefreshDimmedImages();
+                StartCoroutine( RefreshDimmedImages() );
             }
             else
             {
@@ -249,7 +249,7 @@ public class MenuWeaponSelect : MonoBehaviour, IUIButtonResponder
                 m_buyButton.gameObject.SetActiveRecursively( true );
                 m_itemCost.Text = weap.m_lockedByItem.GetNextLevelCost().ToString();
                 m_itemLabel.Text = weap.m_lockedByItem.m_displayName;
-                RefreshDimmedImages();
+                StartCoroutine( RefreshDimmedImages() );
             }
             if ( weap.m_lockedByItem != null )
             {

@@ -607,6 +607,8 @@ namespace UnityEngine
 
 		internal static Object Clone( Object original, Vector3? position, Quaternion? rotation )
 		{
+			if ( original == null )
+				throw new ArgumentException( "The Object you want to instantiate is null." );
 			GameObject src = original as GameObject ?? ( original is Component ? ( (Component)original ).m_gameObject : null );
 			if ( src == null )
 			{

@@ -150,36 +150,41 @@ namespace UnityEngine
 		}
 
 		// Sweeps a capsule (segment p1-p2 inflated by radius) along dir; the first contact within maxDistance.
+		// The distance between two convex shapes moving apart along a line is convex in the distance
+		// moved, so its least value is found by ternary search and the first contact by bisection.
 		internal static bool Cast( Collider c, Vector3 p1, Vector3 p2, float radius, Vector3 dir, float maxDistance, out RaycastHit hit )
 		{
 			hit = new RaycastHit( );
 			dir = dir.normalized;
 			Vector3 point;
-			float step = Mathf.Max( radius, 0.02f ), prev = 0f;
-			for ( float t = 0f; t <= maxDistance + step; t += step )
+			float lo = 0f, hi = maxDistance;
+			for ( int i = 0; i < 40; i++ )
 			{
-				float at = Mathf.Min( t, maxDistance );
-				if ( Distance( c, p1 + dir * at, p2 + dir * at, out point ) > radius + 1e-4f )
-				{
-					prev = at;
-					if ( at >= maxDistance )
-						return false;
-					continue;
-				}
-				float lo = prev, hi = at;
-				for ( int i = 0; i < 12 && at > 0f; i++ )
+				float a = lo + ( hi - lo ) / 3f, b = hi - ( hi - lo ) / 3f;
+				if ( Distance( c, p1 + dir * a, p2 + dir * a, out point ) <= Distance( c, p1 + dir * b, p2 + dir * b, out point ) )
+					hi = b;
+				else
+					lo = a;
+			}
+			float closest = ( lo + hi ) * 0.5f;
+			if ( Distance( c, p1 + dir * closest, p2 + dir * closest, out point ) > radius + 1e-4f )
+				return false;
+			lo = 0f;
+			hi = closest;
+			if ( Distance( c, p1, p2, out point ) > radius + 1e-4f )
+				for ( int i = 0; i < 24; i++ )
 				{
 					float mid = ( lo + hi ) * 0.5f;
 					if ( Distance( c, p1 + dir * mid, p2 + dir * mid, out point ) > radius + 1e-4f ) lo = mid; else hi = mid;
 				}
-				Distance( c, p1 + dir * hi, p2 + dir * hi, out point );
-				hit.point = point;
-				hit.distance = hi;
-				hit.normal = ( ClosestOnSegment( p1 + dir * hi, p2 + dir * hi, point ) - point ).normalized;
-				hit.collider = c;
-				return true;
-			}
-			return false;
+			else
+				hi = 0f;
+			Distance( c, p1 + dir * hi, p2 + dir * hi, out point );
+			hit.point = point;
+			hit.distance = hi;
+			hit.normal = ( ClosestOnSegment( p1 + dir * hi, p2 + dir * hi, point ) - point ).normalized;
+			hit.collider = c;
+			return true;
 		}
 
 		static bool CastAll( Vector3 p1, Vector3 p2, float radius, Vector3 dir, out RaycastHit hit, float maxDistance, int layerMask )

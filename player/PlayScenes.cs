@@ -1,0 +1,340 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// The play scenes: each mode's scene holds its rules object, which loads "Play" (the game
+/// manager, input, the fish, trays and weapons), and the game loads "HUD" and "BG" beside it.
+/// </summary>
+public static class PlayScenes
+{
+	const int kFishLayer = 8;
+	const float kFishY = -6f;
+
+	public static readonly string[] ms_weapons = { "Standard", "KnifeJade", "KnifeShurikens", "KnifeThrowing", "KnifeTwin", "BambooBlade" };
+
+	public static void Register()
+	{
+		Engine.RegisterScene( "PlayChop", ( ) => Rules<Mode_SushiChop>( ) );
+		Engine.RegisterScene( "PlayMaster", ( ) => OrderCards( Rules<Mode_SushiMaster>( ) ) );
+		Engine.RegisterScene( "PlayZen", ( ) => Rules<Mode_SushiZen>( ) );
+		Engine.RegisterScene( "PlayKids", ( ) => Rules<Mode_SushiKids>( ) );
+		Engine.RegisterScene( "PlaySkillz", ( ) => Rules<Mode_SushiSkillz>( ) );
+		Engine.RegisterScene( "PlaySkillzMaster", ( ) => OrderCards( Rules<Mode_MasterSkillz>( ) ) );
+		Engine.RegisterScene( "Play", BuildPlay );
+		Engine.RegisterScene( "HUD", BuildHUD );
+		Engine.RegisterScene( "BG", BuildBG );
+	}
+
+	static T Rules<T>( ) where T : RulesBase
+	{
+		GameObject go = Build.Obj( "Rules" );
+		go.tag = "RULES";
+		return go.AddComponent<T>( );
+	}
+
+	static void OrderCards( RulesBase rules )
+	{
+		for ( int i = 0; i < 6; i++ )
+			Build.Fill( Build.Add<OrderCard>( "OrderCard" + i, rules.transform ) ).gameObject.AddComponent<MeshRenderer>( );
+	}
+
+	// ---- Play ----
+
+	static void BuildPlay()
+	{
+		Camera cam = Build.Add<Camera>( "Main Camera" );
+		cam.tag = "MainCamera";
+		cam.transform.position = new Vector3( 0f, 0f, -10f );
+		cam.orthographic = true;
+		cam.orthographicSize = 6f;
+		cam.gameObject.AddComponent<AudioListener>( );
+
+		PlayerInput input = Build.Add<PlayerInput>( "PlayerInput" );
+		input.m_gameCamera = cam;
+
+		GameObject root = Build.Obj( "GameManager" );
+		root.AddComponent<AudioSource>( );
+		GameManager gm = root.AddComponent<GameManager>( );
+		gm.m_fishY = kFishY;
+		gm.m_leftMostPoint = gm.m_leftMostPoint_iPad = Build.Place( "LeftMost", root.transform, -7f, kFishY );
+		gm.m_rightMostPoint = gm.m_rightMostPoint_iPad = Build.Place( "RightMost", root.transform, 7f, kFishY );
+		gm.m_trayStartPlacement = Build.Place( "TrayStart", root.transform, -14f, -3.5f );
+		gm.m_trayPlacement = Build.Place( "Tray", root.transform, 0f, -3.5f );
+		gm.m_trayEndPlacement = Build.Place( "TrayEnd", root.transform, 14f, -3.5f );
+		gm.m_trayDiscardPlacement = Build.Place( "TrayDiscard", root.transform, 0f, -12f );
+		gm.m_orderCardCenterPlacement = Build.Place( "OrderCards", root.transform, 0f, 4f );
+
+		GameObject slice = SlicePrefab<Slice>( "Slice" );
+		List<GameManager.FishDefinition> fish = new List<GameManager.FishDefinition>( );
+		foreach ( string name in BootScenes.ms_fish )
+			fish.Add( new GameManager.FishDefinition { m_fishPrefab = FishPrefab<Fish>( name, slice ), m_likelihood = 10 } );
+		gm.m_fish = fish.ToArray( );
+		gm.m_badFishPrefab = FishPrefab<FishRotten>( "Rotten_Fish", SlicePrefab<RottenSlice>( "RottenSlice" ) );
+		gm.m_specials = Specials( gm );
+		gm.m_trayPrefabs = new GameObject[] { TrayPrefab( 4 ), TrayPrefab( 5 ), TrayPrefab( 6 ) };
+		gm.m_eogKnifeAnimObj = Build.Obj( "EOGKnife", root.transform );
+		gm.m_eogKnifeAnimObj.AddComponent<Animation>( );
+		gm.m_eogKnifeAnimObj.SetActive( false );
+
+		gm.m_sliceSFXPrefab = Engine.Asset( ( ) =>
+		{
+			GameObject sfx = Build.Obj( "ChopSFX" );
+			sfx.AddComponent<AudioSource>( ).clip = new AudioClip( "chop", 0.3f );
+			sfx.AddComponent<FXKeepAliveWithSound>( ).m_bOnlyDisable = true;
+			return sfx;
+		} );
+		Build.Fill( gm );
+
+		PowerupsManager powerups = Build.Add<PowerupsManager>( "Powerups" );
+		powerups.m_powerupsSprite = Engine.Asset( ( ) => Build.Add<PackedSprite>( "PowerupSprite" ).gameObject );
+		YoureFired fired = Build.Add<YoureFired>( "YoureFired" );
+		fired.m_extraLivesItem = JALVANEXStoreRegistry.Instance.GetItem( "ExtraLife" );
+		Build.Fill( Build.Add<SpecialMode_MasterBaiter>( "MasterBaiter" ) );
+	}
+
+	static GameObject SlicePrefab<T>( string name ) where T : Slice
+	{
+		return Engine.Asset( ( ) =>
+		{
+			T slice = Build.Add<T>( name );
+			slice.m_slice = Build.Obj( "Piece", slice.transform );
+			return slice.gameObject;
+		} );
+	}
+
+	// A fish that splits into two halves, each into two quarters: chopping it to the end is the
+	// perfect chop.
+	static GameObject FishPrefab<T>( string name, GameObject slice ) where T : Fish
+	{
+		return Engine.Asset( ( ) =>
+		{
+			T fish = FishPart<T>( name, null );
+			fish.m_locSushiName = new LocalizedString( name.Replace( "_Fish", "" ) );
+			fish.m_slicePrefab = slice;
+			fish.m_orderCardTex = new Texture2D( 64, 64 ) { name = name };
+			if ( fish is FishRotten )
+				fish.tag = "Rotten";
+			Transform[] halves = new Transform[2];
+			for ( int h = 0; h < 2; h++ )
+			{
+				T half = FishPart<T>( name + "_half" + h, fish.transform );
+				half.transform.localPosition = new Vector3( h == 0 ? -0.3f : 0.3f, 0f, 0f );
+				half.m_halves = new Transform[] {
+					FishPart<T>( name + "_quarter" + h + "0", half.transform ).transform,
+					FishPart<T>( name + "_quarter" + h + "1", half.transform ).transform };
+				halves[h] = half.transform;
+			}
+			fish.m_halves = halves;
+			return fish.gameObject;
+		} );
+	}
+
+	static T FishPart<T>( string name, Transform parent ) where T : Fish
+	{
+		GameObject go = Build.Obj( name, parent );
+		go.layer = kFishLayer;
+		go.AddComponent<Rigidbody>( );
+		go.AddComponent<SphereCollider>( ).radius = parent == null ? 0.6f : 0.35f;
+		go.AddComponent<MeshRenderer>( );
+		T fish = go.AddComponent<T>( );
+		fish.m_halves = new Transform[0];
+		if ( fish is FishRotten )
+			Build.Fill( fish );
+		return fish;
+	}
+
+	// The condiments and the powerups, each powerup valued by its store item's level.
+	static GameManager.FishDefinition[] Specials( GameManager gm )
+	{
+		List<GameManager.FishDefinition> specials = new List<GameManager.FishDefinition>( );
+		foreach ( SpecialSlice.eTypes type in Enum.GetValues( typeof( SpecialSlice.eTypes ) ) )
+		{
+			GameObject slice = Engine.Asset( ( ) =>
+			{
+				GameObject go = SlicePrefab<SpecialSlice>( type + "Slice" );
+				go.GetComponent<SpecialSlice>( ).m_specialType = type;
+				return go;
+			} );
+			specials.Add( new GameManager.FishDefinition { m_fishPrefab = FishPrefab<Fish>( type.ToString( ), slice ), m_likelihood = 10 } );
+		}
+		specials.Add( Powerup<Fish_PowerupFreeze>( "Freeze", "freeze", 5f, 7f, 9f ) );
+		specials.Add( Powerup<Fish_PowerupTray>( "TrayClear", "trayClear", 1f, 1f ) );
+		specials.Add( Powerup<Fish_PowerupRoundAdv>( "RoundAdv", "roundAdv", 1f, 2f ) );
+		GameManager.FishDefinition mult = Powerup<Fish_PowerupUpgTime>( "ScoreMultiplier", "scoreMult", 2f, 3f, 4f );
+		gm.m_scoreMultiplierPowerup = mult.m_fishPrefab.GetComponent<Fish_Powerup>( );
+		specials.Add( mult );
+		specials.Add( Powerup<Fish_PowerupFixedTime>( "CoinTrail", "coinTrail", 1f, 1f ) );
+		specials.Add( Powerup<Fish_PowerupUpgTime>( "ExpandTray", "expandTray", 1f, 2f ) );
+		return specials.ToArray( );
+	}
+
+	static GameManager.FishDefinition Powerup<T>( string item, string tag, params float[] values ) where T : Fish_Powerup
+	{
+		GameObject prefab = Engine.Asset( ( ) =>
+		{
+			T p = FishPart<T>( item + "_Powerup", null );
+			p.m_locSushiName = new LocalizedString( item );
+			p.m_powerupTag = tag;
+			p.m_upgradeValues = values;
+			p.m_storeItem = JALVANEXStoreRegistry.Instance.GetItem( item );
+			p.m_halves = new Transform[] { Build.Obj( "Pieces", p.transform ).transform };
+			if ( p is Fish_PowerupFixedTime )
+				( p as Fish_PowerupFixedTime ).m_duration = 10f;
+			return p.gameObject;
+		} );
+		return new GameManager.FishDefinition { m_fishPrefab = prefab, m_likelihood = 5 };
+	}
+
+	static GameObject TrayPrefab( int slots )
+	{
+		return Engine.Asset( ( ) =>
+		{
+			Tray tray = Build.Add<Tray>( "Tray" + slots );
+			tray.m_targets = new SliceTarget[slots];
+			for ( int i = 0; i < slots; i++ )
+				tray.m_targets[i] = Build.Place( "Slot" + i, tray.transform, ( i - ( slots - 1 ) * 0.5f ) * 0.8f, 0f ).gameObject.AddComponent<SliceTarget>( );
+			tray.m_specialTargets = new SliceTarget[] {
+				Build.Place( "Ginger", tray.transform, -2.5f, 0.5f ).gameObject.AddComponent<SliceTarget>( ),
+				Build.Place( "Wasabi", tray.transform, 2.5f, 0.5f ).gameObject.AddComponent<SliceTarget>( ) };
+			return tray.gameObject;
+		} );
+	}
+
+	// ---- weapons ----
+
+	static GameObject WeaponPrefab( string name )
+	{
+		return Engine.Asset( ( ) =>
+		{
+			GameObject go = Build.Obj( name );
+			go.AddComponent<AudioSource>( );
+			WeaponBase weapon;
+			if ( name == "KnifeShurikens" )
+			{
+				Weapon_Shuriken shuriken = go.AddComponent<Weapon_Shuriken>( );
+				shuriken.m_shurikenPrefab = Engine.Asset( ( ) =>
+				{
+					GameObject s = Build.Obj( "Shuriken" );
+					s.AddComponent<Rigidbody>( ).useGravity = false;
+					s.AddComponent<SphereCollider>( ).isTrigger = true;
+					s.AddComponent<AudioSource>( );
+					Build.Fill( s.AddComponent<Weapon_ShurikenObject>( ) );
+					return s;
+				} );
+				shuriken.m_startingOffsetFromCamera = new Vector3( 0f, -3f, 2f );
+				weapon = shuriken;
+			}
+			else
+			{
+				Weapon_Standard blade = name == "BambooBlade" ? go.AddComponent<Weapon_StinkSwatter>( ) : go.AddComponent<Weapon_Standard>( );
+				blade.m_sliceFXPrefab = Engine.Asset( ( ) => Build.Add<TrailRenderer>( "SliceTrail" ).gameObject );
+				blade.m_SliceSfxSelection = new AudioClip[] { new AudioClip( "slice", 0.3f ) };
+				if ( blade is Weapon_StinkSwatter )
+					( blade as Weapon_StinkSwatter ).m_successChances = new float[] { 0.5f, 0.75f, 1f };
+				weapon = blade;
+			}
+			if ( name != "Standard" )
+				weapon.m_lockedByItem = JALVANEXStoreRegistry.Instance.GetItem( name );
+			return go;
+		} );
+	}
+
+	// ---- HUD ----
+
+	static void BuildHUD()
+	{
+		GameObject root = Build.Obj( "HUD" );
+		root.AddComponent<UIManager>( );
+		Camera hudCam = Build.Add<Camera>( "HUDCamera", root.transform );
+		hudCam.orthographic = true;
+		hudCam.orthographicSize = 100f;
+		hudCam.transform.localPosition = new Vector3( 0f, 0f, -10f );
+
+		HUDManager hud = root.AddComponent<HUDManager>( );
+		hud.m_hudCamera = hudCam;
+		hud.m_panelMgr = BootScenes.Panels( "Panels", root.transform, "KnifeSelectPanel", "PlayingHUD" );
+		hud.m_pausePanelMgr = BootScenes.Panels( "PausePanels", root.transform, "PausePanel" );
+		hud.m_noticePanelMgr = BootScenes.Panels( "NoticePanels", root.transform, "PerfectFishPanel", "PerfectStreakPanel" );
+		hud.m_endOfGameMgr = BootScenes.Panels( "EOGPanels", root.transform, "Score", "Achievements", "Leaderboard" );
+		hud.m_storePopupMgr = BootScenes.Panels( "StorePopup", root.transform, "PopupPanel" );
+		hud.m_RankUpPopupMgr = BootScenes.Panels( "RankUpPopup", root.transform, "RankUp" );
+		hud.m_playingHUD = BootScenes.Panel( hud.m_panelMgr, "PlayingHUD" ).gameObject;
+		hud.m_scoreLabel = Build.Add<SpriteText>( "Score", Build.Obj( "ScoreSection", hud.m_playingHUD.transform ).transform );
+		hud.m_coinsMgr = Build.Add<HUDCoins>( "Coins", hud.m_playingHUD.transform );
+		hud.m_coinsMgr.m_prefab = Engine.Asset( ( ) => Build.Add<PackedSprite>( "Coin" ).gameObject );
+		hud.m_trayTimer = Build.Add<UIProgressBar>( "TrayTimer", hud.m_playingHUD.transform );
+		hud.m_waveNumberLabel = Build.Add<SpriteText>( "WaveLabel", hud.m_playingHUD.transform );
+		Build.Add<SpriteText>( "moveLabel", hud.m_waveNumberLabel.transform );
+		hud.m_BadFishIcons = new GameObject[] { Build.Obj( "Life0", hud.m_playingHUD.transform ), Build.Obj( "Life1", hud.m_playingHUD.transform ),
+			Build.Obj( "Life2", hud.m_playingHUD.transform ), Build.Obj( "Life3", hud.m_playingHUD.transform ) };
+		WeaponSelect( BootScenes.Panel( hud.m_panelMgr, "KnifeSelectPanel" ).transform );
+		Build.Fill( hud );
+		hud.m_playerTitles.m_titlesParsed.m_data = hud.m_rankUpLeaderboardTitles.m_titlesParsed.m_data = Build.Text( "PlayerTitles" );
+
+		HUDMasterBaiter baiter = Build.Add<HUDMasterBaiter>( "HUDMasterBaiter", root.transform );
+		baiter.m_panelMgr = BootScenes.Panels( "BaiterPanels", baiter.transform, "Start", "Success", "Fail" );
+		baiter.m_noticePanelMgr = hud.m_noticePanelMgr;
+		Build.Fill( baiter );
+
+		MenuLastChance lastChance = Build.Add<MenuLastChance>( "LastChance", root.transform );
+		lastChance.m_panelMgr = BootScenes.Panels( "LastChancePanels", lastChance.transform, "Offer" );
+		lastChance.m_buyCoinPanelMgr = BootScenes.Panels( "BuyCoinPanels", lastChance.transform, "Store", "NoIAP", "Buying", "Failed", "Done", "Offer" );
+		lastChance.m_lastChanceItem = JALVANEXStoreRegistry.Instance.GetItem( "LastChance" );
+		Build.Fill( lastChance );
+	}
+
+	// The weapon list: one button a weapon, in a list item with its dimmed image and name.
+	static void WeaponSelect( Transform panel )
+	{
+		MenuWeaponSelect select = Build.Add<MenuWeaponSelect>( "WeaponSelect", panel );
+		select.m_scrollList = Build.Add<UIScrollList>( "WeaponList", select.transform );
+		select.m_scrollList.slider = Build.Add<UISlider>( "Slider", select.m_scrollList.transform );
+		Build.Add<UIScrollKnob>( "Knob", select.m_scrollList.slider.transform );
+		select.m_weaponPrefabs = Array.ConvertAll( ms_weapons, WeaponPrefab );
+		select.m_weaponButtons = new UIButton[ms_weapons.Length];
+		for ( int i = 0; i < ms_weapons.Length; i++ )
+		{
+			GameObject item = Build.Obj( ms_weapons[i] + "Item", select.m_scrollList.transform );
+			item.AddComponent<UIListItemContainer>( );
+			Build.Add<PackedSprite>( "ImageDim", item.transform );
+			UIButton button = Build.Add<UIButton>( ms_weapons[i] + "Button", item.transform );
+			Build.Add<SpriteText>( "IAPName", button.transform );
+			button.m_clickResponder = select;
+			button.m_buttonId = i;
+			select.m_weaponButtons[i] = button;
+			select.m_scrollList.AddItem( item );
+		}
+		select.m_confirmButton = Build.Add<UIButton>( "Confirm", select.transform );
+		select.m_confirmButton.scriptWithMethodToInvoke = select;
+		select.m_confirmButton.methodToInvoke = "OnConfirm";
+		select.m_buyButton = Build.Add<UIButton>( "Buy", select.transform );
+		select.m_buyButton.scriptWithMethodToInvoke = select;
+		select.m_buyButton.methodToInvoke = "OnBuy";
+		Build.Fill( select );
+	}
+
+	// ---- BG ----
+
+	static void BuildBG()
+	{
+		BGManager bg = Build.Add<BGManager>( "BG" );
+		bg.m_BG1Left = BGHalf( "BG1Left", bg.transform );
+		bg.m_BG1Right = BGHalf( "BG1Right", bg.transform );
+		bg.m_BG2Left = BGHalf( "BG2Left", bg.transform );
+		bg.m_BG2Right = BGHalf( "BG2Right", bg.transform );
+		bg.m_moveByX = 10f;
+		bg.m_moveByTime = 1f;
+		bg.m_bgTextures = new BGManager.BGDef[] {
+			new BGManager.BGDef { m_time = 0f, m_texture = new Texture2D( 1024, 768 ) { name = "Day" } },
+			new BGManager.BGDef { m_time = 60f, m_texture = new Texture2D( 1024, 768 ) { name = "Dusk" } },
+			new BGManager.BGDef { m_time = 120f, m_texture = new Texture2D( 1024, 768 ) { name = "Night" } } };
+	}
+
+	static GameObject BGHalf( string name, Transform parent )
+	{
+		SimpleSprite half = Build.Add<SimpleSprite>( name, parent );
+		half.renderer.sharedMaterial = new Material( (Shader)null ) { name = name };
+		return half.gameObject;
+	}
+}

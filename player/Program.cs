@@ -1,0 +1,11 @@
+using System;
+using UnityEngine;
+
+public static class Program
+{
+	public static int Main( string[] args )
+	{
+		Scenes.Register( );
+		return 0;
+	}
+}
