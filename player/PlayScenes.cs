@@ -72,6 +72,9 @@ public static class PlayScenes
 		gm.m_fish = fish.ToArray( );
 		gm.m_badFishPrefab = FishPrefab<FishRotten>( "Rotten_Fish", SlicePrefab<RottenSlice>( "RottenSlice" ) );
 		gm.m_specials = Specials( gm );
+		Fish_Powerup freeze = Array.Find( gm.m_specials, d => d.m_fishPrefab.GetComponent<Fish_PowerupFreeze>( ) != null ).m_fishPrefab.GetComponent<Fish_Powerup>( );
+		foreach ( FishRotten part in gm.m_badFishPrefab.GetComponentsInChildren<FishRotten>( true ) )
+			part.m_freezeRottenFishPowerup = freeze;
 		gm.m_trayPrefabs = new GameObject[] { TrayPrefab( 4 ), TrayPrefab( 5 ), TrayPrefab( 6 ) };
 		gm.m_eogKnifeAnimObj = Build.Obj( "EOGKnife", root.transform );
 		gm.m_eogKnifeAnimObj.AddComponent<Animation>( );
@@ -140,8 +143,18 @@ public static class PlayScenes
 		T fish = go.AddComponent<T>( );
 		fish.m_halves = new Transform[0];
 		if ( fish is FishRotten )
-			Build.Fill( fish );
+			Rotten( fish as FishRotten );
 		return fish;
+	}
+
+	// A rotten fish smokes, and turns to ice under the freeze powerup.
+	static void Rotten( FishRotten fish )
+	{
+		Build.Obj( "rotten_fish", fish.transform ).AddComponent<MeshRenderer>( );
+		fish.m_rottenFX = Engine.Asset( ( ) => Build.Add<ParticleEmitter>( "RottenFX" ).gameObject );
+		fish.m_frozenFX = Engine.Asset( ( ) => Build.Add<ParticleEmitter>( "FrozenFX" ).gameObject );
+		fish.m_frozenSmashFX = Engine.Asset( ( ) => Build.Add<ParticleEmitter>( "FrozenSmashFX" ).gameObject );
+		fish.m_frozenTex = new Texture2D( 64, 64 ) { name = "frozen" };
 	}
 
 	// The condiments and the powerups, each powerup valued by its store item's level.
@@ -265,9 +278,12 @@ public static class PlayScenes
 		hud.m_coinsMgr.m_prefab = Engine.Asset( ( ) => Build.Add<PackedSprite>( "Coin" ).gameObject );
 		hud.m_trayTimer = Build.Add<UIProgressBar>( "TrayTimer", hud.m_playingHUD.transform );
 		hud.m_waveNumberLabel = Build.Add<SpriteText>( "WaveLabel", hud.m_playingHUD.transform );
+		hud.m_newHighScoreLabel = Build.Add<SpriteText>( "NewHighScore", hud.m_playingHUD.transform ).gameObject;
 		Build.Add<SpriteText>( "moveLabel", hud.m_waveNumberLabel.transform );
 		hud.m_BadFishIcons = new GameObject[] { Build.Obj( "Life0", hud.m_playingHUD.transform ), Build.Obj( "Life1", hud.m_playingHUD.transform ),
 			Build.Obj( "Life2", hud.m_playingHUD.transform ), Build.Obj( "Life3", hud.m_playingHUD.transform ) };
+		hud.m_timerScrollBarAnimator = Scroll( "TimerScroll", hud.m_playingHUD.transform, true );
+		hud.m_powerupScrollAnimator = Scroll( "PowerupScroll", hud.m_playingHUD.transform, true );
 		WeaponSelect( BootScenes.Panel( hud.m_panelMgr, "KnifeSelectPanel" ).transform );
 		Build.Fill( hud );
 		hud.m_playerTitles.m_titlesParsed.m_data = hud.m_rankUpLeaderboardTitles.m_titlesParsed.m_data = Build.Text( "PlayerTitles" );
@@ -275,6 +291,8 @@ public static class PlayScenes
 		HUDMasterBaiter baiter = Build.Add<HUDMasterBaiter>( "HUDMasterBaiter", root.transform );
 		baiter.m_panelMgr = BootScenes.Panels( "BaiterPanels", baiter.transform, "Start", "Success", "Fail" );
 		baiter.m_noticePanelMgr = hud.m_noticePanelMgr;
+		baiter.m_scrollBarAnimator = Scroll( "BaiterScroll", baiter.transform, false );
+		baiter.m_timerScrollAnimator = Scroll( "BaiterTimerScroll", baiter.transform, true );
 		Build.Fill( baiter );
 
 		MenuLastChance lastChance = Build.Add<MenuLastChance>( "LastChance", root.transform );
@@ -282,6 +300,17 @@ public static class PlayScenes
 		lastChance.m_buyCoinPanelMgr = BootScenes.Panels( "BuyCoinPanels", lastChance.transform, "Store", "NoIAP", "Buying", "Failed", "Done", "Offer" );
 		lastChance.m_lastChanceItem = JALVANEXStoreRegistry.Instance.GetItem( "LastChance" );
 		Build.Fill( lastChance );
+	}
+
+	// A scroll that opens to show a timer: its two end caps, and the clipped area two levels below.
+	static AnimatingClippedArea Scroll( string name, Transform parent, bool timer )
+	{
+		Transform root = Build.Obj( name, parent ).transform;
+		Build.Place( "scroll_left", root, -0.4f, 0f );
+		Build.Place( "scroll_right", root, 0.4f, 0f );
+		AnimatingClippedArea area = Build.Add<AnimatingClippedArea>( "Clip", Build.Obj( "Area", root ).transform );
+		area.m_isTimerScroll = timer;
+		return Build.Fill( area );
 	}
 
 	// The weapon list: one button a weapon, in a list item with its dimmed image and name.
