@@ -13,13 +13,13 @@ namespace UnityEngine
 		public Transform transform { get { return m_gameObject.transform; } }
 		public string tag { get { return m_gameObject.tag; } set { m_gameObject.tag = value; } }
 
-		public Renderer renderer { get { return GetComponent<Renderer>( ); } }
-		public AudioSource audio { get { return GetComponent<AudioSource>( ); } }
-		public Rigidbody rigidbody { get { return GetComponent<Rigidbody>( ); } }
-		public Collider collider { get { return GetComponent<Collider>( ); } }
-		public Animation animation { get { return GetComponent<Animation>( ); } }
-		public Camera camera { get { return GetComponent<Camera>( ); } }
-		public ParticleEmitter particleEmitter { get { return GetComponent<ParticleEmitter>( ); } }
+		public Renderer renderer { get { return m_gameObject.renderer; } }
+		public AudioSource audio { get { return m_gameObject.audio; } }
+		public Rigidbody rigidbody { get { return m_gameObject.rigidbody; } }
+		public Collider collider { get { return m_gameObject.collider; } }
+		public Animation animation { get { return m_gameObject.animation; } }
+		public Camera camera { get { return m_gameObject.camera; } }
+		public ParticleEmitter particleEmitter { get { return m_gameObject.particleEmitter; } }
 		public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>( ); } }
 
 		public bool CompareTag( string t ) { return m_gameObject.tag == t; }
