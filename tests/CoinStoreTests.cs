@@ -60,7 +60,7 @@ public class CoinStoreTests : GameTest
 	}
 
 	// The billing managers' events are static and the store kit never unsubscribes: a fresh process has none.
-	static void ClearStoreEvents( )
+	internal static void ClearStoreEvents( )
 	{
 		foreach ( Type t in new Type[] { typeof( GoogleIABManager ), typeof( AmazonIAPManager ), typeof( JALVANEXStoreKitManager ) } )
 			foreach ( FieldInfo f in t.GetFields( BindingFlags.Static | BindingFlags.NonPublic ) )

@@ -3,7 +3,8 @@ using System.Collections.Generic;
 
 /// <summary>
 /// Analytics facade: every event, timed event, purchase and user property goes to the log. With
-/// a config registered, each new config's A/B tests go to the A/B test manager.
+/// a config registered, each new config's A/B tests go to the A/B test manager, and so do the A/B
+/// resources of the Swrve session that SetSwrveInfo starts.
 /// </summary>
 public class JALVANEXAnalytics : AutoCreatedSingleton<JALVANEXAnalytics>
 {
@@ -12,9 +13,10 @@ public class JALVANEXAnalytics : AutoCreatedSingleton<JALVANEXAnalytics>
 
 	private int m_swrveAppId;
 	private string m_swrveKey;
+	private SwrveComponent m_swrve;
 
-	// Swrve's SDK is not part of this program, so no Swrve session is ever on.
-	public bool IsSwrveOn { get { return false; } }
+	// On once SetSwrveInfo has started a Swrve session; A/B data then comes from Swrve.
+	public bool IsSwrveOn { get { return m_swrve != null && m_swrve.IsSessionStarted; } }
 
 	public static void StartSession( string apiKey )
 	{
@@ -106,6 +108,18 @@ public class JALVANEXAnalytics : AutoCreatedSingleton<JALVANEXAnalytics>
 	{
 		m_swrveAppId = appId;
 		m_swrveKey = apiKey;
+		if ( m_swrve == null )
+		{
+			m_swrve = gameObject.AddComponent<SwrveComponent>( );
+			m_swrve.UserResourcesReceived += OnSwrveResources;
+		}
+		m_swrve.Init( m_swrveAppId, m_swrveKey );
+	}
+
+	// Swrve's user resources are the A/B test data.
+	private void OnSwrveResources( List<object> resources )
+	{
+		AutoCreatedSingleton<RRGABTestManager>.Instance.ReceiveABTestData( resources );
 	}
 
 	public void RegisterWithCfg( JALVANEXConfig cfg )

@@ -339,7 +339,7 @@ public class GameManager : MonoBehaviour
 				}
 			}
 		}
-		else if ( SkillzDelegate.ms_gameParams != null )
+		else if ( SkillzDelegate.IsSkillzGame && SkillzDelegate.ms_gameParams != null )
 		{	// Skillz has sent us a "starting wave"
 			string skipTo = null;
 			SkillzDelegate.ms_gameParams.TryGetValue( "starting_wave", out skipTo );

@@ -38,6 +38,10 @@ public class MenuNewsTicker : MonoBehaviour
         {
             SushiChopCfg.Instance.m_xmlCfg.UnregisterForUpdates( UseXMLData );
         }
+        if ( RRGABTestManager.Exists() )
+        {
+            RRGABTestManager.Instance.UnregisterForCategoryAB( ApplyABTestData );
+        }
     }
 
     private void ApplyABTestData( Dictionary<string, List<object>> in_data )

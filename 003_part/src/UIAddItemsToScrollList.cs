@@ -30,6 +30,18 @@ public class UIAddItemsToScrollList : MonoBehaviour
 		
 	}
 
+	void OnDestroy()
+	{
+		if ( SingletonResource<SushiChopCfg>.Exists() )
+		{
+			SingletonResource<SushiChopCfg>.Instance.m_xmlCfg.UnregisterForUpdates( UseXMLData );
+		}
+		if ( AutoCreatedSingleton<RRGABTestManager>.Exists() )
+		{
+			AutoCreatedSingleton<RRGABTestManager>.Instance.UnregisterForCategoryAB( ApplyABTestData );
+		}
+	}
+
 	void OnPanelEnable()
 	{
 		if ( m_bChanged && !m_bDisable )

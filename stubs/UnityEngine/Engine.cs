@@ -142,6 +142,10 @@ namespace UnityEngine
 			foreach ( GameObject go in ms_objects.ToArray( ) )
 				if ( (object)go.transform.parent == null )
 					DestroyNow( go );
+			// An OnDestroy above may have made an object (a singleton it asked for): destroy those too.
+			foreach ( GameObject go in ms_objects.ToArray( ) )
+				if ( (object)go.transform.parent == null )
+					DestroyNow( go );
 			ms_objects.Clear( );
 			ms_behaviours.Clear( );
 			ms_assets.Clear( );

@@ -16,10 +16,12 @@ public class PlayHavenManager : MonoBehaviour
 	public event ErrorHandler OnErrorContentRequest;
 	public event RewardTriggerHandler OnRewardGiven;
 
-	// The notification badge text of the more-games placement; there is never any.
+	string m_badge = string.Empty;
+
+	// The notification badge text of the more-games placement; empty unless a test's RaiseBadge call sets it.
 	public string Badge
 	{
-		get { return string.Empty; }
+		get { return m_badge; }
 	}
 
 	void Awake()
@@ -65,7 +67,7 @@ public class PlayHavenManager : MonoBehaviour
 		UnityEngine.Debug.Log( "PlayHaven: ShowCrossPromotionWidget" );
 	}
 
-	// Test hooks: fire an event on the current instance, as the SDK would when content ends, fails or rewards.
+	// Test hooks: fire an event on the current instance, as the SDK would when content ends, fails or rewards, or set its badge.
 	public static void RaiseDismissContent( int requestId, DismissType dismissType )
 	{
 		if ( ms_instance != null && ms_instance.OnDismissContent != null )
@@ -76,6 +78,12 @@ public class PlayHavenManager : MonoBehaviour
 	{
 		if ( ms_instance != null && ms_instance.OnErrorContentRequest != null )
 			ms_instance.OnErrorContentRequest( requestId, error );
+	}
+
+	public static void RaiseBadge( string badge )
+	{
+		if ( ms_instance != null )
+			ms_instance.m_badge = badge;
 	}
 
 	public static void RaiseRewardGiven( int requestId, Reward reward )

@@ -1,8 +1,7 @@
-// Stand-in for the W3i plugin's cross-platform event manager: the events exist for the game to unsubscribe from; nothing fires them.
+// Stand-in for the W3i plugin's cross-platform event manager: the events exist; only a test's Raise call fires them.
 using System;
 using System.Collections.Generic;
 
-#pragma warning disable 0067	// the game only ever removes handlers from these, so nothing raises them
 public static class W3iManager
 {
 	public static event Action offerWallDidInitializeEvent;
@@ -11,5 +10,41 @@ public static class W3iManager
 	public static event Action interstitialDidFailEvent;
 	public static event Action<List<object>> offerWallDidRedeemGameBalancesEvent;
 	public static event Action<string> offerWallDidFailToRedeemGameBalancesEvent;
+
+	public static void RaiseOfferWallDidInitialize()
+	{
+		if ( offerWallDidInitializeEvent != null )
+			offerWallDidInitializeEvent();
+	}
+
+	public static void RaiseOfferWallDidFailToInitialize()
+	{
+		if ( offerWallDidFailToInitializeEvent != null )
+			offerWallDidFailToInitializeEvent();
+	}
+
+	public static void RaiseInterstitialDidDismiss()
+	{
+		if ( interstitialDidDismissEvent != null )
+			interstitialDidDismissEvent();
+	}
+
+	public static void RaiseInterstitialDidFail()
+	{
+		if ( interstitialDidFailEvent != null )
+			interstitialDidFailEvent();
+	}
+
+	// Each balance is a Dictionary<string, object> with its "Amount" as a double, as the SDK's JSON gives it.
+	public static void RaiseOfferWallDidRedeemGameBalances( List<object> balances )
+	{
+		if ( offerWallDidRedeemGameBalancesEvent != null )
+			offerWallDidRedeemGameBalancesEvent( balances );
+	}
+
+	public static void RaiseOfferWallDidFailToRedeemGameBalances( string error )
+	{
+		if ( offerWallDidFailToRedeemGameBalancesEvent != null )
+			offerWallDidFailToRedeemGameBalancesEvent( error );
+	}
 }
-#pragma warning restore 0067
