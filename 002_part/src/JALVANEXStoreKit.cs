@@ -328,12 +328,16 @@ public class JALVANEXStoreKit : AutoCreatedSingleton<JALVANEXStoreKit>
         if(IsRestoring)
             return;
 
+        // The stores answer through the events below: Amazon with its purchase updates, Google
+        // Play with the inventory query, whose owned purchases that query's handler delivers.
+        m_bIsRestoring = true;
         if(m_bUseAmazon)
 		{
+			AmazonIAP.initiatePurchaseUpdatesRequest();
 			return;
 		}
 
-        Debug.LogError("RESTORE DOES NOT WORK THIS WAY ANY MORE ON GOOGLE PLAY");
+        GoogleIAB.queryInventory(m_cachedIAPList);
     }
 
 	private void InitializeDelegates()
@@ -421,12 +425,19 @@ public class JALVANEXStoreKit : AutoCreatedSingleton<JALVANEXStoreKit>
                     break;
             }
         }
+        if(m_bIsRestoring)
+        {
+            m_bIsRestoring = false;
+            JALVANEXStoreKitManager.Instance.purchaseRestored(null);
+        }
     }
 
     void GoogleIABManager_queryInventoryFailedEvent(string err)
     {
         m_status = Status.NotAvailable;
         JALVANEXStoreKitManager.Instance.receiveProductListFailed(err);
+        if(m_bIsRestoring)
+            transactionRestoreFailedEvent(err);
     }
 
 

@@ -22,6 +22,7 @@ public class MenuJALVANEXGames : MonoBehaviour
 
 	void Start ()
 	{
+		StartCoroutine( GetGamesList() );
 	}
 
     IEnumerator GetGamesList()

@@ -48,6 +48,15 @@ public class OptionsHandler : MonoSingleton<OptionsHandler>
     
     public static void ReassertGfxSettings()
     {
+        // The window mode and resolution saved by OnToggleFS and OnApplyRes, when there are any.
+        if (PlayerPrefs.HasKey("FS"))
+        {
+            Screen.fullScreen = PlayerPrefs.GetInt("FS") > 0;
+        }
+        if (PlayerPrefs.HasKey("ResX"))
+        {
+            Screen.SetResolution(PlayerPrefs.GetInt("ResX"), PlayerPrefs.GetInt("ResY"), Screen.fullScreen);
+        }
     }
 
     // Use this for initialization

@@ -161,6 +161,7 @@ public class ScreenDoorControl : MonoSingleton<ScreenDoorControl>
         // transition finishes.
         m_tutorialPanelMgr.BringIn("tutorial");
         m_tutorialPanelMgr.CurrentPanel.AddTempTransitionDelegate(TransitionCompleteDelegate);
+        m_tutorialStartTime = JALVANEXTime.realtimeSinceStartup;
         
         // The splash scene never notifies the ad manager of a loading screen.
         if (Application.loadedLevelName != "Splash")
@@ -172,15 +173,17 @@ public class ScreenDoorControl : MonoSingleton<ScreenDoorControl>
     void ShowTutorialMenusDelegate()
     {
         m_tutorial.ShowMenuTutorial();
+        m_tutorialStartTime = JALVANEXTime.realtimeSinceStartup;
         m_completeDelegate -= ShowTutorialMenusDelegate;
     }
 
     // dismiss with notification
     public void CloseWithTutorialMenu(DoorCompleteDelegate MenuDoneDelegate)
     {        
-        // The callback is added with += and fires once when the close tween ends, because
-        // iTweenOnComplete clears the delegate.
-        m_completeDelegate += MenuDoneDelegate;
+        // The tutorial pages come up once the doors have closed; the callback runs when the doors
+        // open again after the player leaves the tutorial.
+        m_completeDelegate += ShowTutorialMenusDelegate;
+        m_tutorialMenuDoneDelegate = MenuDoneDelegate;
         CloseNoTutorial();
     }
 

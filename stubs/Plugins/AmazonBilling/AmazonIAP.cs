@@ -12,6 +12,13 @@ public static class AmazonIAP
 		AmazonIAPManager.Later( () => AmazonIAPManager.RaiseItemDataRequestFinished( unavailable, new List<AmazonItem>( ) ) );
 	}
 
+	// Nothing was bought here: the updates come back with no receipts and nothing revoked.
+	public static void initiatePurchaseUpdatesRequest( )
+	{
+		UnityEngine.Debug.Log( "AmazonIAP.initiatePurchaseUpdatesRequest: nothing owned" );
+		AmazonIAPManager.Later( () => AmazonIAPManager.RaisePurchaseUpdatesRequestSuccessful( new List<string>( ), new List<AmazonReceipt>( ) ) );
+	}
+
 	public static void initiatePurchaseRequest( string sku )
 	{
 		UnityEngine.Debug.Log( "AmazonIAP.initiatePurchaseRequest " + sku + ": unpaid, fails" );
