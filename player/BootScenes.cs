@@ -94,9 +94,23 @@ public static class BootScenes
 		doors.m_doorRight = Build.Place( "DoorRight", root.transform, 2.5f, 0f ).gameObject;
 		doors.m_tutorialPanelMgr = Panels( "TutorialPanels", root.transform, "tutorial" );
 		Tutorials tutorials = Build.Add<Tutorials>( "Tutorials", root.transform );
-		tutorials.m_panel = Panels( "TutorialPages", tutorials.transform, "page" );
+		tutorials.m_panel = doors.m_tutorialPanelMgr;	// the page the doors show is the tutorial's
+		tutorials.m_tutorials = Pages( "Slice the fish", "Fill the tray", "Mind the rotten fish" );
+		tutorials.m_masterTutorials = Pages( "Follow the order cards" );
+		Transform page = Panel( doors.m_tutorialPanelMgr, "tutorial" ).transform;
+		tutorials.m_nextButton = MenuScenes.Button( "Next", page, tutorials, "OnTutorialNext" );
+		tutorials.m_prevButton = MenuScenes.Button( "Prev", page, tutorials, "OnTutorialPrev" );
+		tutorials.m_backButton = MenuScenes.Button( "Back", page, tutorials, "OnTutorialBack" );
+		tutorials.m_tutText = Build.Add<SpriteText>( "tutText", page );
+		tutorials.m_imageSprite = Build.Add<SimpleSprite>( "tutImage", page );
+		tutorials.m_imageSprite.renderer.sharedMaterial = new Material( (Shader)null ) { name = "tutImage" };
 		doors.m_tutorial = Build.Fill( tutorials );
 		Build.Fill( doors );
+	}
+
+	static Tutorials.TutorialDef[] Pages( params string[] texts )
+	{
+		return System.Array.ConvertAll( texts, t => new Tutorials.TutorialDef { text = new LocalizedString( t ), image = new Texture2D( 8, 8 ) { name = t } } );
 	}
 
 	/// <summary>A panel manager with its panels, numbered in order.</summary>

@@ -271,7 +271,7 @@ public static class PlayScenes
 		hud.m_noticePanelMgr = BootScenes.Panels( "NoticePanels", root.transform, "PerfectFishPanel", "PerfectStreakPanel" );
 		hud.m_endOfGameMgr = BootScenes.Panels( "EOGPanels", root.transform, "Score", "Achievements", "Leaderboard" );
 		hud.m_storePopupMgr = BootScenes.Panels( "StorePopup", root.transform, "PopupPanel" );
-		hud.m_RankUpPopupMgr = BootScenes.Panels( "RankUpPopup", root.transform, "RankUp" );
+		hud.m_RankUpPopupMgr = BootScenes.Panels( "RankUpPopup", root.transform, "PopupPanel" );
 		hud.m_playingHUD = BootScenes.Panel( hud.m_panelMgr, "PlayingHUD" ).gameObject;
 		hud.m_scoreLabel = Build.Add<SpriteText>( "Score", Build.Obj( "ScoreSection", hud.m_playingHUD.transform ).transform );
 		hud.m_coinsMgr = Build.Add<HUDCoins>( "Coins", hud.m_playingHUD.transform );
@@ -285,6 +285,8 @@ public static class PlayScenes
 		hud.m_timerScrollBarAnimator = Scroll( "TimerScroll", hud.m_playingHUD.transform, true );
 		hud.m_powerupScrollAnimator = Scroll( "PowerupScroll", hud.m_playingHUD.transform, true );
 		WeaponSelect( BootScenes.Panel( hud.m_panelMgr, "KnifeSelectPanel" ).transform );
+		PauseAndResults( hud );
+		WeaponPopups( hud.GetComponentInChildren<MenuWeaponSelect>( ) );
 		Build.Fill( hud );
 		hud.m_playerTitles.m_titlesParsed.m_data = hud.m_rankUpLeaderboardTitles.m_titlesParsed.m_data = Build.Text( "PlayerTitles" );
 
@@ -300,6 +302,7 @@ public static class PlayScenes
 		lastChance.m_buyCoinPanelMgr = BootScenes.Panels( "BuyCoinPanels", lastChance.transform, "Store", "NoIAP", "Buying", "Failed", "Done", "Offer" );
 		lastChance.m_lastChanceItem = JALVANEXStoreRegistry.Instance.GetItem( "LastChance" );
 		Build.Fill( lastChance );
+		LastChanceButtons( lastChance );
 	}
 
 	// A scroll that opens to show a timer: its two end caps, and the clipped area two levels below.
@@ -341,6 +344,60 @@ public static class PlayScenes
 		select.m_buyButton.scriptWithMethodToInvoke = select;
 		select.m_buyButton.methodToInvoke = "OnBuy";
 		Build.Fill( select );
+	}
+
+	// The pause panel with its options, and the end of game: the score lines, the recent
+	// achievements and the rank-up popup.
+	static void PauseAndResults( HUDManager hud )
+	{
+		Transform pause = BootScenes.Panel( hud.m_pausePanelMgr, "PausePanel" ).transform;
+		MenuScenes.Button( "Resume", pause, hud, "ResumeFromPanel" );
+		MenuScenes.Button( "Restart", pause, hud, "RestartLiveGame" );
+		MenuScenes.Button( "Quit", pause, hud, "QuitMidGame" );
+		hud.m_optionsHandler = Build.Fill( MenuScenes.Options( hud.transform, pause ) );
+
+		hud.gameObject.AddComponent<AudioSource>( );	// the rank-up and achievement sounds
+		Transform score = BootScenes.Panel( hud.m_endOfGameMgr, "Score" ).transform;
+		hud.m_EOGScoreObjects = new GameObject[6];
+		for ( int i = 0; i < hud.m_EOGScoreObjects.Length; i++ )
+			hud.m_EOGScoreObjects[i] = Build.Obj( "ScoreLine" + i, score );
+		MenuScenes.Button( "Restart", score, hud, "RestartGame" );
+		MenuScenes.Button( "Quit", score, hud, "QuitGame" );
+		MenuScenes.Button( "Store", score, hud, "GoToStore" );
+		hud.m_EOGRecentScoreLabels = new SpriteText[5];
+		for ( int i = 0; i < hud.m_EOGRecentScoreLabels.Length; i++ )
+			hud.m_EOGRecentScoreLabels[i] = Build.Add<SpriteText>( "Recent" + i, score );
+		Transform achievements = BootScenes.Panel( hud.m_endOfGameMgr, "Achievements" ).transform;
+		hud.m_achievementCompletedScrollList = Build.Add<UIScrollList>( "Recent", achievements );
+		hud.m_achievementCompletedScrollList.slider = Build.Add<UISlider>( "Slider", hud.m_achievementCompletedScrollList.transform );
+		hud.m_AchievementItemPrefab = Engine.Asset( ( ) => MenuScenes.AchievementRow( "AchievementItem", null ) );
+		hud.m_nextAchievementItem = MenuScenes.AchievementRow( "NextAchievement", achievements );
+		MenuScenes.Button( "Next", achievements, hud, "AchievementNextPressed" );
+		Transform popup = BootScenes.Panel( hud.m_RankUpPopupMgr, "PopupPanel" ).transform;
+		foreach ( string text in new string[] { "rankText", "nextTitleAtScore", "rankDescText" } )
+			Build.Add<SpriteText>( text, popup );
+		MenuScenes.Button( "Next", popup, hud, "RankNextPressed" );
+	}
+
+	static void LastChanceButtons( MenuLastChance lastChance )
+	{
+		Transform offer = BootScenes.Panel( lastChance.m_panelMgr, "Offer" ).transform;
+		MenuScenes.Button( "OK", offer, lastChance, "OnOK" );
+		MenuScenes.Button( "No", offer, lastChance, "OnNo" );
+		MenuScenes.Button( "Yes", BootScenes.Panel( lastChance.m_buyCoinPanelMgr, "Offer" ).transform, lastChance, "OnMoreCoinsPromptYes" );
+	}
+
+	// The weapon menu's popups: the coin pack offered (0), no store (1), and the buy confirmed.
+	static void WeaponPopups( MenuWeaponSelect select )
+	{
+		select.m_popupPanelMgr = BootScenes.Panels( "Popups", select.transform, "CoinOffer", "NoIAP" );
+		Transform offer = BootScenes.Panel( select.m_popupPanelMgr, "CoinOffer" ).transform;
+		select.m_popupPanelMainText = Build.Add<SpriteText>( "mainText", offer );
+		MenuScenes.Button( "Yes", offer, select, "OnMoreCoinsPromptYes" );
+		select.m_confirmPanel = Build.Add<UIPanel>( "ConfirmBuy", select.m_popupPanelMgr.transform );
+		select.m_confirmPanel.index = 2;
+		Build.Add<SpriteText>( "itemText", select.m_confirmPanel.transform );
+		MenuScenes.Button( "Yes", select.m_confirmPanel.transform, select, "OnConfirmBuy" );
 	}
 
 	// ---- BG ----

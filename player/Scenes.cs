@@ -7,5 +7,6 @@ public static class Scenes
 	{
 		BootScenes.Register( );
 		PlayScenes.Register( );
+		MenuScenes.Register( );
 	}
 }

@@ -1,0 +1,416 @@
+using System;
+using System.Reflection;
+using System.Text;
+using UnityEngine;
+using Xunit;
+
+// The game as the player starts it, from the splash, in the scenes the player's builders make; the
+// config and the other games list come from a server on this machine.
+public abstract class MenuTest : GameTest
+{
+	protected string m_games = "<data/>";
+	readonly LocalServer m_server;
+
+	protected MenuTest( )
+	{
+		Fresh( );
+		m_server = new LocalServer( ( req, body ) => req.Url.AbsolutePath.EndsWith( "games.xml" ) ? m_games : "<data><data/><currency>"
+			+ "<item id=\"sushichop_0_1000\" price=\"$0.99\" desc=\"1,000\"/>"
+			+ "<item id=\"sushichop_0_5000\" price=\"$3.99\" desc=\"5,000\" coinBonus=\"+25%\" iconValue=\"1\"/></currency></data>" );
+		WWW.Hosts["svc.game-config.example"] = WWW.Hosts["www.games-service.example"] = new Uri( m_server.Url ).Authority;
+		Scenes.Register( );
+	}
+
+	public override void Dispose( )
+	{
+		Engine.RegisterResource( "JALVANEXCrossPlatformCfg", ( ) => null );
+		JALVANEXStoreKit.m_bUseAmazon = false;
+		WWW.Hosts.Remove( "svc.game-config.example" );
+		WWW.Hosts.Remove( "www.games-service.example" );
+		m_server.Dispose( );
+		base.Dispose( );
+		Fresh( );
+	}
+
+	// As in a fresh process: the one-time start-up not run yet, nobody listening to the static events.
+	protected static void Fresh( )
+	{
+		typeof( SushiChop_GameInfo ).GetField( "ms_bInitialized", BindingFlags.Static | BindingFlags.NonPublic ).SetValue( null, false );
+		foreach ( Type t in new Type[] { typeof( GoogleIABManager ), typeof( AmazonIAPManager ), typeof( JALVANEXStoreKitManager ), typeof( JALVANEXEtceteraManager ) } )
+			foreach ( FieldInfo f in t.GetFields( BindingFlags.Static | BindingFlags.NonPublic ) )
+				if ( typeof( Delegate ).IsAssignableFrom( f.FieldType ) )
+					f.SetValue( null, null );
+		JALVANEXAnimDoneDelegate.m_globalOnDoneDelegate = null;
+		RRGABTestManager.StaticDestroy( );	// made again by an RRGABTestComponent's OnDestroy while an earlier test's engine was reset
+	}
+
+	protected static void BuildSettings( string cfg )
+	{
+		Engine.RegisterResource( "JALVANEXCrossPlatformCfg", ( ) => new TextAsset( "JALVANEXCrossPlatformCfg", Encoding.UTF8.GetBytes( cfg ) ) );
+	}
+
+	// Started with the intro seen: the main menu up, its doors open, its buttons taking taps.
+	protected static MainMenuControl Boot( )
+	{
+		PlayerPrefs.SetInt( "SeenIntro", 1 );
+		Engine.LoadNow( "Splash" );
+		return WaitMenu( );
+	}
+
+	// The menu holds its buttons for a second after it starts.
+	protected static MainMenuControl WaitMenu( )
+	{
+		Assert.True( Engine.RunUntil( ( ) => Loaded( "MainMenu" ) && UIManager.instance.blockInput, 5f ) );
+		Assert.True( Engine.RunUntil( MenuUsable, 3f ) );
+		return MainMenuControl.Instance;
+	}
+
+	protected static bool MenuUsable( ) => Loaded( "MainMenu" ) && !UIManager.instance.blockInput && DoorsOpen( );
+	protected static bool DoorsOpen( ) => !ScreenDoorControl.Instance.IsClosed && ScreenDoorControl.Instance.m_doorLeft.GetComponent<iTween>( ) == null;
+	protected static bool Loaded( string level ) => Application.loadedLevelName == level;
+	protected static bool Store( ) => JALVANEXStoreKit.Instance.CanMakePayments( ) && JALVANEXCurrencyIAPManager.Instance.m_idToInfo.ContainsKey( "sushichop_0_5000" );
+	protected static string Current( UIPanelManager mgr ) => mgr.CurrentPanel == null ? null : mgr.CurrentPanel.name;
+	protected static int Coins => JALVANEXCurrency.Instance.GetCurrencyAmount( 0 );
+	protected static KapiNode Extra( string key ) => JALVANEXPlayer.Instance.PlayerExtra[key];
+	protected static int Level( string item ) => JALVANEXStoreRegistry.Instance.GetItem( item ).PurchasedLevel( );
+
+	// The live object whose path ends with path.
+	protected static T Find<T>( string path ) where T : Component
+	{
+		foreach ( T c in UnityEngine.Object.FindObjectsOfType<T>( ) )
+		{
+			string p = "";
+			for ( Transform t = c.transform; t != null; t = t.parent )
+				p = "/" + t.name + p;
+			if ( p.EndsWith( "/" + path ) )
+				return c;
+		}
+		return null;
+	}
+
+	protected static void Press( string path )
+	{
+		POINTER_INFO tap = new POINTER_INFO { evt = POINTER_INFO.INPUT_EVENT.TAP };
+		Find<AutoSpriteControlBase>( path ).OnInput( ref tap );
+	}
+
+	protected static void Key( KeyCode key )
+	{
+		Input.SetKey( key, true );
+		Engine.Step( );
+		Input.SetKey( key, false );
+		Engine.Step( );
+	}
+}
+
+public class MenuTests : MenuTest
+{
+	[Fact]
+	public void TheSplashStartsTheGameShowsTheLogosThenTheIntroOnAFirstRunAndTheMenuAfter( )
+	{
+		BuildSettings( "disttag=lorvoza\n" );
+		Engine.LoadNow( "Splash" );
+		Engine.Run( 1f );
+		Assert.NotNull( GameObject.Find( "LORVOZALogo(Clone)" ) );
+		Assert.Null( GameObject.Find( "JALVANEXLogo(Clone)" ) );
+		Assert.True( JALVANEXCurrency.Exists( ) && JALVANEXAchievementTracker.Exists( ) && JALVANEXLeaderboards.Exists( ) );
+		Assert.Equal( 2000, JALVANEXStoreRegistry.Instance.GetItem( "Kids" ).GetNextLevelCost( ) );
+		Assert.Equal( "2.0.1", JALVANEXPlayer.Instance.PlayerData["ver"].AsString( ) );
+		Assert.NotNull( SushiChopCfg.Instance.m_xmlCfg.GetData<XMLNode>( ) );
+		Engine.Run( 2f );
+		Assert.Null( GameObject.Find( "LORVOZALogo(Clone)" ) );
+		Assert.NotNull( GameObject.Find( "JALVANEXLogo(Clone)" ) );
+		Assert.True( Engine.RunUntil( ( ) => Loaded( "intro_scene" ), 2.5f ) );
+		Assert.Equal( 0, PlayerPrefs.GetInt( "SeenIntro" ) );
+		Assert.True( Engine.RunUntil( ( ) => Loaded( "MainMenu" ), 8f ) );	// the intro played to its end
+		Assert.Equal( 1, PlayerPrefs.GetInt( "SeenIntro" ) );
+		WaitMenu( );
+		Assert.Empty( Engine.Exceptions );
+	}
+
+	[Fact]
+	public void TheIntroIsSkippedWithSliceOrEscapeOnlyAfterItsDelay( )
+	{
+		Engine.LoadNow( "Splash" );
+		Assert.True( Engine.RunUntil( ( ) => Loaded( "intro_scene" ), 0.5f ) );	// no logos on this build
+		Input.SetButton( "Slice", true );
+		Engine.Step( );
+		Input.SetButton( "Slice", false );
+		Engine.Run( 0.5f );
+		Assert.False( ScreenDoorControl.Instance.IsClosed );
+		Engine.Run( 0.5f );
+		Key( KeyCode.Escape );
+		Assert.True( ScreenDoorControl.Instance.IsClosed );
+		Assert.Equal( 1, PlayerPrefs.GetInt( "SeenIntro" ) );
+		Assert.Null( JALVANEXAnimDoneDelegate.m_globalOnDoneDelegate );
+		WaitMenu( );
+		Assert.Empty( Engine.Exceptions );
+	}
+
+	[Fact]
+	public void EachModeButtonLoadsItsPlaySceneThroughTheDoors( )
+	{
+		Boot( );
+		JALVANEXStoreRegistry.Instance.GetItem( "Kids" ).Give( 1 );
+		foreach ( string mode in new string[] { "Chop", "Master", "Zen", "Kids" } )
+		{
+			Engine.LoadNow( "MainMenu" );
+			WaitMenu( );
+			Press( "MainMenuPanel/PlaySushi" + mode );
+			Assert.True( ScreenDoorControl.Instance.IsClosed );
+			Assert.Null( MainMenuControl.Instance.m_menuPanelMgr.CurrentPanel );
+			Assert.True( Engine.RunUntil( ( ) => !Loaded( "MainMenu" ), 3f ) );
+			Assert.Equal( "Play" + mode, Application.loadedLevelName );
+		}
+	}
+
+	[Fact]
+	public void TheStoreOptionsAchievementsCreditsAndLeaderboardPanelsOpenAndClose( )
+	{
+		m_games = "<data><item active=\"true\" descText=\"Other Game\" clickURL=\"http://other.example\" imgURL=\"\"/>"
+			+ "<item active=\"false\" descText=\"Old Game\"/></data>";
+		UIPanelManager menus = Boot( ).m_menuPanelMgr;
+		Press( "MainMenuPanel/Store" );
+		Assert.Equal( "IAPPanel", Current( menus ) );
+		Assert.Equal( "StorePanel", Current( MainMenuControl.Instance.m_storePanelMgr ) );
+		Assert.True( Extra( "hasVisitStore" ).AsBool( ) );
+		foreach ( string panel in new string[] { "IAPPanel", "Options", "Achievements", "Credits" } )
+		{
+			if ( panel != "IAPPanel" )
+				Press( "MainMenuPanel/" + panel );
+			Assert.Equal( panel, Current( menus ) );
+			Engine.Run( 0.5f );
+			Press( panel + "/Back" );
+			Engine.Run( 0.5f );
+			Assert.Equal( "MainMenuPanel", Current( menus ) );
+			Assert.False( BootScenes.Panel( menus, panel ).gameObject.activeSelf );
+		}
+		UIScrollList games = Find<MenuJALVANEXGames>( "OtherGames" ).m_list;	// only the active game
+		Assert.Equal( 1, games.Count );
+		Assert.Equal( "Other Game", ( (UIListItem)games.GetItem( 0 ) ).Text );
+		Assert.True( MenuJALVANEXGames.ms_bHasJALVANEXGames );
+
+		Press( "MainMenuPanel/Leaderboards" );
+		Assert.True( ScreenDoorControl.Instance.IsClosed );
+		Assert.True( Engine.RunUntil( ( ) => Current( menus ) == "LeaderboardPanel" && MenuUsable( ), 3f ) );
+		Press( "LeaderboardPanel/Back" );
+		Assert.True( ScreenDoorControl.Instance.IsClosed );
+		Assert.True( Engine.RunUntil( ( ) => Current( menus ) == "MainMenuPanel" && MenuUsable( ), 3f ) );
+		Assert.Empty( Engine.Exceptions );
+	}
+}
+
+public class StoreMenuTests : MenuTest
+{
+	[Fact]
+	public void TheCoinStoreFillsFromThePacksAnUnpaidPackFailsAndALockedItemFollowsItsStoreItem( )
+	{
+		MainMenuControl menu = Boot( );
+		Assert.True( Engine.RunUntil( Store, 1f ) );
+		Press( "MainMenuPanel/Store" );
+		Press( "StorePanel/GetMoreCoins" );
+		Assert.Equal( "MoreCoinsPanel", Current( menu.m_storePanelMgr ) );
+		Assert.Equal( new string[] { "1,000", "5,000", "+25%", "Unavailable" }, Array.ConvertAll( new string[] { "Pack0/AmountLabel", "Pack1/AmountLabel",
+			"Pack1/BonusCoinLabel", "Pack1/PriceLabel" }, l => Find<SpriteText>( l ).Text ) );
+		Engine.Run( 0.5f );
+		Assert.Equal( 1, Find<PackedSprite>( "Pack1/coinGraphic" ).CurFrame );
+		string log = Logs.Of( ( ) => { Press( "Pack0" ); Engine.Run( 0.2f ); } );
+		Assert.Contains( "GoogleIAB.purchaseProduct sushichop_0_1000: unpaid, fails", log );
+		Assert.Contains( "Alert: Purchase failed / Billing Unavailable.  Please try again [OK]", log );
+		Assert.True( JALVANEXEtcetera.Instance.Answer( "OK" ) );
+		Assert.Equal( 0, Coins );
+		Press( "MoreCoinsPanel/Back" );
+		Press( "IAPPanel/Back" );
+		Engine.Run( 0.5f );
+
+		// Sushi Kids, locked: too few coins offer the pack closest to the shortfall, enough buy it.
+		UIButton kids = Find<UIButton>( "PlaySushiKids" );
+		Assert.Equal( "", kids.methodToInvoke );
+		Assert.True( Find<PackedSprite>( "PlaySushiKids/Lock" ).renderer.enabled );
+		JALVANEXCurrency.Instance.AddCurrency( 0, 500 );
+		Press( "PlaySushiKids" );
+		Assert.Equal( "Get the 5000 coin pack for Unavailable?", Find<SpriteText>( "KidsPopup/mainText" ).Text );
+		JALVANEXCurrency.Instance.AddCurrency( 0, 2000 );
+		Press( "PlaySushiKids" );
+		Assert.Equal( "Unlock Sushi Kids mode for 2000 coins? You have 2500 coins", Find<SpriteText>( "KidsPopup/mainText" ).Text );
+		Press( "KidsPopup/Yes" );
+		Assert.Equal( new int[] { 500, 1 }, new int[] { Coins, Level( "Kids" ) } );
+		Assert.Equal( "OnPlaySushiKids", kids.methodToInvoke );
+		Assert.False( Find<PackedSprite>( "PlaySushiKids/Lock" ).renderer.enabled );
+		Assert.Equal( Vector3.zero, Find<SpriteText>( "FishPackText" ).transform.localPosition );
+		JALVANEXStoreRegistry.Instance.GetItem( "FishPackA" ).Give( 1 );
+		Engine.LoadNow( "MainMenu" );
+		Assert.Equal( new Vector3( 0, 1000, 0 ), Find<SpriteText>( "FishPackText" ).transform.localPosition );
+		Assert.Empty( Engine.Exceptions );
+	}
+
+	[Fact]
+	public void RestoringPurchasesIsAnsweredWithNothingOnEitherStoreAndOnGooglePlayThePanelCloses( )
+	{
+		foreach ( bool amazon in new bool[] { false, true } )
+		{
+			Engine.Reset( );
+			Fresh( );
+			BuildSettings( amazon ? "azas=1\n" : "" );
+			MainMenuControl menu = Boot( );
+			Assert.True( Engine.RunUntil( ( ) => JALVANEXStoreKit.Instance.CanMakePayments( ), 1f ) );
+			Press( "MainMenuPanel/Store" );
+			string log = Logs.Of( ( ) =>
+			{
+				Press( "StorePanel/Restore" );
+				Assert.Equal( "IAPInProgress", Current( menu.m_storePanelMgr ) );
+				Engine.Run( 0.2f );
+			} );
+			Assert.Contains( amazon ? "AmazonIAP.initiatePurchaseUpdatesRequest" : "GoogleIAB.queryInventory", log );
+			Assert.False( JALVANEXStoreKit.Instance.IsRestoring );
+			if ( amazon )
+			{
+				// IAPManager leaves the restore's end on Amazon to the purchase events, which never come.
+				Assert.Equal( "IAPInProgress", Current( menu.m_storePanelMgr ) );
+				Assert.Null( JALVANEXEtcetera.Instance.OpenAlertButtons );
+			}
+			else
+			{
+				Assert.Equal( "StorePanel", Current( menu.m_storePanelMgr ) );
+				Assert.Contains( "Alert: Restoring your old purchases complete [OK]", log );
+				Assert.True( JALVANEXEtcetera.Instance.Answer( "OK" ) );
+			}
+			Assert.Equal( 0, Level( "KnifeJade" ) );
+			Assert.Equal( 0, Coins );
+		}
+		Assert.Empty( Engine.Exceptions );
+	}
+
+	[Fact]
+	public void OldSavesMigrateTheirPurchaseFlagsToStoreItemsAndTheirBoardKeys( )
+	{
+		// A 1.x save: its purchases in the prefs.
+		PlayerPrefs.SetInt( "SushiChopKnifePack1", 1 );
+		PlayerPrefs.SetInt( "SushiChopKids", 1 );
+		Boot( );
+		string[] items = { "KnifeJade", "KnifeShurikens", "KnifeThrowing", "KnifeTwin", "Kids", "FishPackA" };
+		Assert.Equal( new int[] { 1, 1, 1, 1, 1, 0 }, Array.ConvertAll( items, Level ) );
+		Assert.False( PlayerPrefs.HasKey( "SushiChopKnifePack1" ) || PlayerPrefs.HasKey( "SushiChopKids" ) );
+		Assert.True( AdManager.Instance.AdsDisabled );
+		Assert.Equal( "2.0.1", JALVANEXPlayer.Instance.PlayerData["ver"].AsString( ) );
+
+		// A 2.0.0 save: the flags in the profile, the board under its old key.
+		JALVANEXPlayer.Instance.PlayerData["ver"].SetValue( "2.0.0" );
+		Extra( "SushiChopFishPackA" ).SetValue( 1 );
+		Extra( "SushiChopMoreLives" ).SetValue( 1 );
+		Extra( "lb_1109577" ).SetValue( 4321 );
+		BackwardsCompat.CheckMigrate( );
+		Assert.Equal( 1, Level( "FishPackA" ) );
+		Assert.Equal( 10, JALVANEXStoreRegistry.Instance.GetItem( "ExtraLife" ).GetConsumableCount( ) );
+		Assert.False( Extra( "SushiChopFishPackA" ).AsBool( ) || Extra( "SushiChopMoreLives" ).AsBool( ) );
+		Assert.Equal( 4321, JALVANEXLeaderboards.Instance.GetMyHighscore( SushiChop_GameInfo.Leaderboard_SushiChop ) );
+		Assert.False( JALVANEXPlayer.Instance.PlayerExtra.ContainsKey( "lb_1109577" ) );
+
+		// Up to date: nothing is converted again.
+		Extra( "SushiChopKids" ).SetValue( 1 );
+		BackwardsCompat.CheckMigrate( );
+		Assert.Equal( 1, Level( "Kids" ) );
+	}
+}
+
+public class SettingsMenuTests : MenuTest
+{
+	[Fact]
+	public void TheAchievementListShowsProgressAndTheUnlockedOnes( )
+	{
+		Boot( );
+		SushiChop_GameInfo.Achievement_100Fish.SetValue( 40 );
+		SushiChop_GameInfo.Achievement_1Fish.SetValue( 1 );
+		Press( "MainMenuPanel/Achievements" );
+		Engine.Run( 0.2f );
+		UIScrollList list = Find<UIAchievementList>( "AchievementList" ).m_scrollList;
+		Assert.Equal( JALVANEXAchievements.GetAchievements( ).FindAll( a => a.Name != null ).Count, list.Count );
+		Transform chopper = Row( list, "The Chopper" ), noob = Row( list, "N00b" );
+		Assert.Equal( new string[] { "40/100", "", "(Bonus Score +100)" }, new string[] { Text( chopper, "valueText" ), Text( noob, "valueText" ), Text( noob, "pointText" ) } );
+		Assert.Equal( 0.4f, chopper.Find( "progBar" ).GetComponent<UIProgressBar>( ).Value, 3 );
+		Assert.False( noob.Find( "progBar" ).gameObject.activeSelf );
+		Assert.Equal( new Color[] { Color.grey, Color.yellow }, new Color[] { Label( chopper, "nameText" ).Color, Label( noob, "nameText" ).Color } );
+		Assert.Equal( new int[] { 0, 1 }, new int[] { chopper.Find( "iconImage" ).GetComponent<PackedSprite>( ).CurFrame, noob.Find( "iconImage" ).GetComponent<PackedSprite>( ).CurFrame } );
+		Assert.Empty( Engine.Exceptions );
+	}
+
+	static SpriteText Label( Transform row, string name ) => row.Find( name ).GetComponent<SpriteText>( );
+	static string Text( Transform row, string name ) => Label( row, name ).Text;
+
+	static Transform Row( UIScrollList list, string name )
+	{
+		for ( int i = 0; i < list.Count; i++ )
+			if ( Text( list.GetItem( i ).transform, "nameText" ) == name )
+				return list.GetItem( i ).transform;
+		return null;
+	}
+
+	[Fact]
+	public void MusicAndSoundTogglesAreKeptAndObeyedAndTheScreenSettingsAppliedAgainAtStart( )
+	{
+		Screen.SetResolution( 1280, 720, false );
+		try
+		{
+			Boot( );
+			Assert.True( Find<MusicControl>( "Music" ).audio.isPlaying && Find<SFXOnOff>( "MenuAmbience" ).audio.isPlaying );
+			Press( "MainMenuPanel/Options" );
+			Press( "Options/MusicToggle" );
+			Press( "Options/SfxToggle" );
+			Assert.False( OptionsHandler.m_bMusicOn || OptionsHandler.m_bSfxOn );
+			Assert.Equal( "Music Off", Find<SpriteText>( "MusicToggle/control_text" ).Text );
+			Assert.False( Find<MusicControl>( "Music" ).audio.isPlaying );
+			Press( "Options/Fullscreen" );
+			Engine.Step( );
+			Press( "Options/ApplyRes" );
+			Assert.Equal( new int[] { 0, 0, 1, 1280, 720 }, Array.ConvertAll( new string[] { "music", "sfx", "FS", "ResX", "ResY" }, k => PlayerPrefs.GetInt( k ) ) );
+
+			// The next start: the options as saved, the screen as it was.
+			Screen.SetResolution( 960, 640, false );
+			Engine.Reset( );
+			Fresh( );
+			Boot( );
+			Assert.Equal( new object[] { 1280, 720, true }, new object[] { Screen.width, Screen.height, Screen.fullScreen } );
+			Assert.False( OptionsHandler.m_bMusicOn || OptionsHandler.m_bSfxOn );
+			Assert.False( Find<MusicControl>( "Music" ).audio.isPlaying || Find<SFXOnOff>( "MenuAmbience" ).audio.isPlaying );
+			Press( "MainMenuPanel/Options" );
+			Assert.Equal( 1, Find<UIStateToggleBtn>( "Options/MusicToggle" ).StateNum );
+			Press( "Options/MusicToggle" );
+			Assert.True( Find<MusicControl>( "Music" ).audio.isPlaying );
+			Assert.Empty( Engine.Exceptions );
+		}
+		finally
+		{
+			Screen.SetResolution( 960, 640, false );
+		}
+	}
+
+	[Fact]
+	public void TheFirstPlayShowsTheFirstTutorialAndHowToPlayReturnsToTheMenu( )
+	{
+		MainMenuControl menu = Boot( );
+		Press( "MainMenuPanel/HowToPlay" );
+		Assert.False( menu.enabled );
+		Assert.True( Engine.RunUntil( ( ) => Find<UIButton>( "tutorial/Back" ) != null && !Find<UIButton>( "tutorial/Back" ).IsHidden( ), 2f ) );
+		SpriteText text = Find<SpriteText>( "tutorial/tutText" );
+		Assert.Equal( "Slice the fish", text.Text );
+		Assert.True( ScreenDoorControl.Instance.IsClosed );
+		float shown = Time.realtimeSinceStartup;
+		Key( KeyCode.Escape );	// the back key: the menu holds all taps while its tutorial is up
+		Assert.True( Engine.RunUntil( ( ) => ScreenDoorControl.Instance.m_tutorialPanelMgr.CurrentPanel == null, 2f ) );	// opening
+		Assert.True( Time.realtimeSinceStartup - shown >= ScreenDoorControl.Instance.m_tutorialMinTime );
+		Assert.True( Engine.RunUntil( ( ) => Current( menu.m_menuPanelMgr ) == "MainMenuPanel" && DoorsOpen( ), 3f ) );
+		Assert.True( menu.enabled );
+
+		// The first game's doors show the first page, and open no sooner than its minimum time.
+		Assert.True( Engine.RunUntil( MenuUsable, 2f ) );
+		Press( "MainMenuPanel/PlaySushiChop" );
+		Assert.True( Engine.RunUntil( ( ) => ScreenDoorControl.Instance.m_tutorialPanelMgr.CurrentPanel != null, 2f ) );
+		shown = Time.realtimeSinceStartup;
+		Assert.Equal( "Slice the fish", text.Text );
+		Assert.Equal( 1, PlayerPrefs.GetInt( "SC_LastTutorial" ) );
+		Assert.True( Engine.RunUntil( ( ) => ScreenDoorControl.Instance.m_tutorialPanelMgr.CurrentPanel == null, 4f ) );	// opening
+		Assert.InRange( Time.realtimeSinceStartup - shown, ScreenDoorControl.Instance.m_tutorialMinTime, 1.5f );
+		Assert.True( Loaded( "PlayChop" ) );
+		Assert.Empty( Engine.Exceptions );
+	}
+}
