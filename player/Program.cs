@@ -45,6 +45,8 @@ public static class Program
 			if ( !Run( words ) )
 				Console.WriteLine( "Unknown command: " + line.Trim( ) );
 		}
+		foreach ( UICurrencyToText coins in UnityEngine.Object.FindObjectsOfType<UICurrencyToText>( ) )
+			Console.WriteLine( "On screen: " + coins.m_textElement.Text + " coins" );
 		Console.WriteLine( "Player stopped." );
 		return 0;
 	}
