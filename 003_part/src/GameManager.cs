@@ -138,11 +138,11 @@ public class GameManager : MonoBehaviour
 	  // a score of 40 stores a check value of 172.
 	  private set { _score = value; m_scoreChk	= _score	+ kChkValue; } }
 
-	private int							m_scoreChk;					//running chk to make sure the score hasn't changed outside of Add/SubtractScore
+	private int							m_scoreChk			= kChkValue;	//running chk to make sure the score hasn't changed outside of Add/SubtractScore (starts paired with the 0 score)
 	[HideInInspector]
 	public int							m_wastedFish		;
 	private int							m_coins				= 0		;
-	private int							m_coinsChk;					//running chk to make sure the coins hasn't changed outside of Add/SubtractScore
+	private int							m_coinsChk			= kChkValue;	//running chk to make sure the coins hasn't changed outside of Add/SubtractScore (starts paired with the 0 coins)
 	[HideInInspector]
 	public string						m_debugForceFish;
 	#endregion
@@ -247,7 +247,6 @@ public class GameManager : MonoBehaviour
 		GameManager.Instance = this;
 
 		SingletonResource<SushiChopCfg>.Instance.LoadHUD();
-		SingletonResource<GameConfig>.Instance.GrabConfig( this );
 
 		Singleton<JALVANEXAchievementTracker>.Instance.ClearRecent();
 	}
@@ -271,6 +270,8 @@ public class GameManager : MonoBehaviour
 		GameObject go = GameObject.FindGameObjectWithTag("RULES");
 		if ( go != null )
 		{ m_ruleMgr = go.GetComponent<RulesBase>() ; }
+		// Read once the rules object is known, so a mode's own settings (the master start step) apply.
+		SingletonResource<GameConfig>.Instance.GrabConfig( this );
 		
 		if ( m_ruleMgr.IsTimed )
 		{ 

@@ -303,9 +303,9 @@ public class SpecialMode_MasterBaiter : SpecialModeBase
         else if (baseFish is FishRotten)
         {
             GameManager.Instance.QueueEndProgression();
-            m_timeLeft = 0;
 
-            int level = AutoCreatedSingleton<JALVANEXPlayer>.Instance.PlayerExtra[m_fishLevelPrefix + m_fishTypeString].AsInt();
+            // The level tried (stored + 1), the one the start counted the attempt under.
+            int level = AutoCreatedSingleton<JALVANEXPlayer>.Instance.PlayerExtra[m_fishLevelPrefix + m_fishTypeString].AsInt() + 1;
             string statName = "mb_" + m_fishType + "_" + level;
             int numTries = AutoCreatedSingleton<JALVANEXPlayer>.Instance.PlayerExtra[statName].AsInt();
             Dictionary<string, string> analyticsParams = new Dictionary<string, string>();
@@ -313,6 +313,7 @@ public class SpecialMode_MasterBaiter : SpecialModeBase
             analyticsParams["result"] = "fail_rottenFish";
             analyticsParams["timeLeft"] = ((int)m_timeLeft).ToString();
             JALVANEXAnalytics.LogEventWithParameters("MBMode_End_" + m_fishTypeString + "_" + level, analyticsParams, false, true);
+            m_timeLeft = 0;
         }
 
 
@@ -328,7 +329,7 @@ public class SpecialMode_MasterBaiter : SpecialModeBase
             // so this branch is skipped.
             if (m_timeLeft <= 0f && IsSuccessful == false)
             {
-                int level = AutoCreatedSingleton<JALVANEXPlayer>.Instance.PlayerExtra[m_fishLevelPrefix + m_fishTypeString].AsInt();
+                int level = AutoCreatedSingleton<JALVANEXPlayer>.Instance.PlayerExtra[m_fishLevelPrefix + m_fishTypeString].AsInt() + 1;
                 string statName = "mb_" + m_fishType + "_" + level;
                 int numTries = AutoCreatedSingleton<JALVANEXPlayer>.Instance.PlayerExtra[statName].AsInt();
                 Dictionary<string, string> analyticsParams = new Dictionary<string, string>();
