@@ -18,7 +18,7 @@ public static class PlayScenes
 		Engine.RegisterScene( "PlayChop", ( ) => Rules<Mode_SushiChop>( ) );
 		Engine.RegisterScene( "PlayMaster", ( ) => OrderCards( Rules<Mode_SushiMaster>( ) ) );
 		Engine.RegisterScene( "PlayZen", ( ) => Rules<Mode_SushiZen>( ) );
-		Engine.RegisterScene( "PlayKids", ( ) => Rules<Mode_SushiKids>( ) );
+		Engine.RegisterScene( "PlayKids", ( ) => Kids( Rules<Mode_SushiKids>( ) ) );
 		Engine.RegisterScene( "PlaySkillz", ( ) => Rules<Mode_SushiSkillz>( ) );
 		Engine.RegisterScene( "PlaySkillzMaster", ( ) => OrderCards( Rules<Mode_MasterSkillz>( ) ) );
 		Engine.RegisterScene( "Play", BuildPlay );
@@ -33,10 +33,17 @@ public static class PlayScenes
 		return go.AddComponent<T>( );
 	}
 
+	// Kids play slower, with bigger fish.
+	static void Kids( Mode_SushiKids rules )
+	{
+		rules.m_timeScale = 0.8f;
+		rules.m_fishScale = 1.3f;
+	}
+
 	static void OrderCards( RulesBase rules )
 	{
 		for ( int i = 0; i < 6; i++ )
-			Build.Fill( Build.Add<OrderCard>( "OrderCard" + i, rules.transform ) ).gameObject.AddComponent<MeshRenderer>( );
+			Build.Fill( Build.Add<OrderCard>( "OrderCard" + i, rules.transform ) ).gameObject.AddComponent<MeshRenderer>( ).sharedMaterial = new Material( (Shader)null ) { name = "OrderCard" };
 	}
 
 	// ---- Play ----
@@ -94,6 +101,15 @@ public static class PlayScenes
 		YoureFired fired = Build.Add<YoureFired>( "YoureFired" );
 		fired.m_extraLivesItem = JALVANEXStoreRegistry.Instance.GetItem( "ExtraLife" );
 		Build.Fill( Build.Add<SpecialMode_MasterBaiter>( "MasterBaiter" ) );
+
+		// The music: its tracks in random order with a silence between them, the end music after game over.
+		GameObject music = Build.Obj( "Music" );
+		music.AddComponent<AudioSource>( );
+		MusicControl control = music.AddComponent<MusicControl>( );
+		control.m_music = new AudioClip[] { new AudioClip( "Track1", 3f ), new AudioClip( "Track2", 3f ), new AudioClip( "Track3", 3f ) };
+		control.m_endMusic = new AudioClip( "EndMusic", 5f );
+		control.m_silentTime = 1f;
+		control.m_timeToEndMusic = 1f;
 	}
 
 	static GameObject SlicePrefab<T>( string name ) where T : Slice
@@ -150,14 +166,15 @@ public static class PlayScenes
 	// A rotten fish smokes, and turns to ice under the freeze powerup.
 	static void Rotten( FishRotten fish )
 	{
-		Build.Obj( "rotten_fish", fish.transform ).AddComponent<MeshRenderer>( );
+		Build.Obj( "rotten_fish", fish.transform ).AddComponent<MeshRenderer>( ).sharedMaterial = new Material( (Shader)null ) { name = "rotten" };
 		fish.m_rottenFX = Engine.Asset( ( ) => Build.Add<ParticleEmitter>( "RottenFX" ).gameObject );
 		fish.m_frozenFX = Engine.Asset( ( ) => Build.Add<ParticleEmitter>( "FrozenFX" ).gameObject );
 		fish.m_frozenSmashFX = Engine.Asset( ( ) => Build.Add<ParticleEmitter>( "FrozenSmashFX" ).gameObject );
 		fish.m_frozenTex = new Texture2D( 64, 64 ) { name = "frozen" };
 	}
 
-	// The condiments and the powerups, each powerup valued by its store item's level.
+	// The condiments and the powerups, each powerup valued by its store item's level. The score
+	// multiplier's value is the factor and the larger tray's the tray's index, so both last a fixed time.
 	static GameManager.FishDefinition[] Specials( GameManager gm )
 	{
 		List<GameManager.FishDefinition> specials = new List<GameManager.FishDefinition>( );
@@ -174,11 +191,11 @@ public static class PlayScenes
 		specials.Add( Powerup<Fish_PowerupFreeze>( "Freeze", "freeze", 5f, 7f, 9f ) );
 		specials.Add( Powerup<Fish_PowerupTray>( "TrayClear", "trayClear", 1f, 1f ) );
 		specials.Add( Powerup<Fish_PowerupRoundAdv>( "RoundAdv", "roundAdv", 1f, 2f ) );
-		GameManager.FishDefinition mult = Powerup<Fish_PowerupUpgTime>( "ScoreMultiplier", "scoreMult", 2f, 3f, 4f );
+		GameManager.FishDefinition mult = Powerup<Fish_PowerupFixedTime>( "ScoreMultiplier", "scoreMult", 2f, 3f, 4f );
 		gm.m_scoreMultiplierPowerup = mult.m_fishPrefab.GetComponent<Fish_Powerup>( );
 		specials.Add( mult );
 		specials.Add( Powerup<Fish_PowerupFixedTime>( "CoinTrail", "coinTrail", 1f, 1f ) );
-		specials.Add( Powerup<Fish_PowerupUpgTime>( "ExpandTray", "expandTray", 1f, 2f ) );
+		specials.Add( Powerup<Fish_PowerupFixedTime>( "ExpandTray", "expandTray", 1f, 2f ) );
 		return specials.ToArray( );
 	}
 
@@ -230,12 +247,15 @@ public static class PlayScenes
 				{
 					GameObject s = Build.Obj( "Shuriken" );
 					s.AddComponent<Rigidbody>( ).useGravity = false;
-					s.AddComponent<SphereCollider>( ).isTrigger = true;
+					SphereCollider hit = s.AddComponent<SphereCollider>( );
+					hit.isTrigger = true;
+					hit.enabled = false;	// idle until thrown, as its Start leaves it
 					s.AddComponent<AudioSource>( );
 					Build.Fill( s.AddComponent<Weapon_ShurikenObject>( ) );
 					return s;
 				} );
 				shuriken.m_startingOffsetFromCamera = new Vector3( 0f, -3f, 2f );
+				shuriken.m_SliceSfxSelection = new AudioClip[] { new AudioClip( "throw", 0.3f ) };
 				weapon = shuriken;
 			}
 			else
@@ -259,6 +279,7 @@ public static class PlayScenes
 	{
 		GameObject root = Build.Obj( "HUD" );
 		root.AddComponent<UIManager>( );
+		root.AddComponent<AudioSource>( );
 		Camera hudCam = Build.Add<Camera>( "HUDCamera", root.transform );
 		hudCam.orthographic = true;
 		hudCam.orthographicSize = 100f;
@@ -271,7 +292,9 @@ public static class PlayScenes
 		hud.m_noticePanelMgr = BootScenes.Panels( "NoticePanels", root.transform, "PerfectFishPanel", "PerfectStreakPanel" );
 		hud.m_endOfGameMgr = BootScenes.Panels( "EOGPanels", root.transform, "Score", "Achievements", "Leaderboard" );
 		hud.m_storePopupMgr = BootScenes.Panels( "StorePopup", root.transform, "PopupPanel" );
-		hud.m_RankUpPopupMgr = BootScenes.Panels( "RankUpPopup", root.transform, "RankUp" );
+		hud.m_RankUpPopupMgr = BootScenes.Panels( "RankUpPopup", root.transform, "PopupPanel" );
+		foreach ( string text in new string[] { "rankText", "nextTitleAtScore", "rankDescText" } )
+			Build.Add<SpriteText>( text, BootScenes.Panel( hud.m_RankUpPopupMgr, "PopupPanel" ).transform );
 		hud.m_playingHUD = BootScenes.Panel( hud.m_panelMgr, "PlayingHUD" ).gameObject;
 		hud.m_scoreLabel = Build.Add<SpriteText>( "Score", Build.Obj( "ScoreSection", hud.m_playingHUD.transform ).transform );
 		hud.m_coinsMgr = Build.Add<HUDCoins>( "Coins", hud.m_playingHUD.transform );
@@ -285,6 +308,12 @@ public static class PlayScenes
 		hud.m_timerScrollBarAnimator = Scroll( "TimerScroll", hud.m_playingHUD.transform, true );
 		hud.m_powerupScrollAnimator = Scroll( "PowerupScroll", hud.m_playingHUD.transform, true );
 		WeaponSelect( BootScenes.Panel( hud.m_panelMgr, "KnifeSelectPanel" ).transform );
+		Transform score = BootScenes.Panel( hud.m_endOfGameMgr, "Score" ).transform;
+		hud.m_EOGScoreObjects = new GameObject[6];
+		for ( int i = 0; i < 6; i++ )
+			hud.m_EOGScoreObjects[i] = Build.Obj( "ScoreLine" + i, score );
+		hud.m_AchievementItemPrefab = Engine.Asset( ( ) => AchievementItem( "AchievementItem", null ) );
+		hud.m_nextAchievementItem = AchievementItem( "NextAchievement", BootScenes.Panel( hud.m_endOfGameMgr, "Achievements" ).transform );
 		Build.Fill( hud );
 		hud.m_playerTitles.m_titlesParsed.m_data = hud.m_rankUpLeaderboardTitles.m_titlesParsed.m_data = Build.Text( "PlayerTitles" );
 
@@ -293,6 +322,9 @@ public static class PlayScenes
 		baiter.m_noticePanelMgr = hud.m_noticePanelMgr;
 		baiter.m_scrollBarAnimator = Scroll( "BaiterScroll", baiter.transform, false );
 		baiter.m_timerScrollAnimator = Scroll( "BaiterTimerScroll", baiter.transform, true );
+		baiter.m_introStars = Stars( "IntroStars", baiter.transform );
+		baiter.m_successStars = Stars( "SuccessStars", baiter.transform );
+		baiter.m_resultDisplayTime = 2f;
 		Build.Fill( baiter );
 
 		MenuLastChance lastChance = Build.Add<MenuLastChance>( "LastChance", root.transform );
@@ -300,6 +332,30 @@ public static class PlayScenes
 		lastChance.m_buyCoinPanelMgr = BootScenes.Panels( "BuyCoinPanels", lastChance.transform, "Store", "NoIAP", "Buying", "Failed", "Done", "Offer" );
 		lastChance.m_lastChanceItem = JALVANEXStoreRegistry.Instance.GetItem( "LastChance" );
 		Build.Fill( lastChance );
+	}
+
+	// A row of the achievements list: its texts, icon and progress bar.
+	static GameObject AchievementItem( string name, Transform parent )
+	{
+		GameObject item = Build.Obj( name, parent );
+		foreach ( string text in new string[] { "nameText", "descText", "valueText", "pointText" } )
+			Build.Add<SpriteText>( text, item.transform );
+		Build.Add<PackedSprite>( "iconImage", item.transform );
+		Build.Add<UIProgressBar>( "progBar", item.transform );
+		return item;
+	}
+
+	// The three stars of a fish's level.
+	static GameObject[] Stars( string name, Transform parent )
+	{
+		Transform root = Build.Obj( name, parent ).transform;
+		GameObject[] stars = new GameObject[3];
+		for ( int i = 0; i < 3; i++ )
+		{
+			stars[i] = Build.Add<PackedSprite>( "Star" + i, root ).gameObject;
+			stars[i].AddComponent<PulsateScale>( );
+		}
+		return stars;
 	}
 
 	// A scroll that opens to show a timer: its two end caps, and the clipped area two levels below.
@@ -348,6 +404,7 @@ public static class PlayScenes
 	static void BuildBG()
 	{
 		BGManager bg = Build.Add<BGManager>( "BG" );
+		bg.transform.position = new Vector3( 0f, 0f, 10f );	// behind the fish, where thrown shurikens stop
 		bg.m_BG1Left = BGHalf( "BG1Left", bg.transform );
 		bg.m_BG1Right = BGHalf( "BG1Right", bg.transform );
 		bg.m_BG2Left = BGHalf( "BG2Left", bg.transform );
@@ -356,8 +413,8 @@ public static class PlayScenes
 		bg.m_moveByTime = 1f;
 		bg.m_bgTextures = new BGManager.BGDef[] {
 			new BGManager.BGDef { m_time = 0f, m_texture = new Texture2D( 1024, 768 ) { name = "Day" } },
-			new BGManager.BGDef { m_time = 60f, m_texture = new Texture2D( 1024, 768 ) { name = "Dusk" } },
-			new BGManager.BGDef { m_time = 120f, m_texture = new Texture2D( 1024, 768 ) { name = "Night" } } };
+			new BGManager.BGDef { m_time = 6f, m_texture = new Texture2D( 1024, 768 ) { name = "Dusk" } },
+			new BGManager.BGDef { m_time = 12f, m_texture = new Texture2D( 1024, 768 ) { name = "Night" } } };
 	}
 
 	static GameObject BGHalf( string name, Transform parent )
