@@ -20,8 +20,6 @@ public abstract class PartnerTest : GameTest
 		JALVANEXCurrency.SetupCurrencies( new[] { "Coins" } );
 		JALVANEXCurrency.CreateInstance( );
 		Scenes.Register( );
-		CoinStoreTests.ClearStoreEvents( );
-		typeof( SushiChop_GameInfo ).GetField( "ms_bInitialized", BindingFlags.NonPublic | BindingFlags.Static ).SetValue( null, false );
 		m_server = new LocalServer( ( req, body ) => { lock ( m_files ) return m_files.ContainsKey( req.Url.AbsolutePath ) ? m_files[req.Url.AbsolutePath] : ""; } );
 		foreach ( string host in kHosts )
 			WWW.Hosts[host] = new Uri( m_server.Url ).Authority;
@@ -36,7 +34,6 @@ public abstract class PartnerTest : GameTest
 		Bundle( "com.quameren.game" );
 		BuildCfg( null );
 		base.Dispose( );
-		CoinStoreTests.ClearStoreEvents( );
 	}
 
 	protected static int Coins { get { return JALVANEXCurrency.Instance.GetCurrencyAmount( 0 ); } }

@@ -20,7 +20,6 @@ public class CoinStoreTests : GameTest
 
 	public CoinStoreTests( )
 	{
-		ClearStoreEvents( );
 		JALVANEXStoreKit.m_jalvanexKey = kKey;
 		JALVANEXPlayer.Instance.SetLocalPlayer( null );
 		JALVANEXCurrency.SetupCurrencies( new string[] { "Coins" } );
@@ -56,16 +55,6 @@ public class CoinStoreTests : GameTest
 		if ( m_server != null )
 			m_server.Dispose( );
 		base.Dispose( );
-		ClearStoreEvents( );
-	}
-
-	// The billing managers' events are static and the store kit never unsubscribes: a fresh process has none.
-	internal static void ClearStoreEvents( )
-	{
-		foreach ( Type t in new Type[] { typeof( GoogleIABManager ), typeof( AmazonIAPManager ), typeof( JALVANEXStoreKitManager ) } )
-			foreach ( FieldInfo f in t.GetFields( BindingFlags.Static | BindingFlags.NonPublic ) )
-				if ( typeof( Delegate ).IsAssignableFrom( f.FieldType ) )
-					f.SetValue( null, null );
 	}
 
 	static int Coins { get { return JALVANEXCurrency.Instance.GetCurrencyAmount( 0 ); } }

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 
 // Each test starts the engine afresh, with its save folder in a new temporary directory.
@@ -10,6 +11,7 @@ public abstract class GameTest : IDisposable
 	protected GameTest( )
 	{
 		Engine.Reset( );
+		FreshProcess( );
 		Directory.CreateDirectory( m_dataPath );
 		Application.persistentDataPath = m_dataPath;
 		Engine.NetworkWait = 10f;
@@ -18,7 +20,33 @@ public abstract class GameTest : IDisposable
 	public virtual void Dispose( )
 	{
 		Engine.Reset( );
+		FreshProcess( );
 		Directory.Delete( m_dataPath, true );
+	}
+
+	static void Static( Type type, string field, object value )
+	{
+		type.GetField( field, BindingFlags.NonPublic | BindingFlags.Static ).SetValue( null, value );
+	}
+
+	// The game's statics as a new process has them: the one-time start-up not run yet, nobody
+	// listening to the billing and alert events, no slow motion, special mode or tournament on.
+	protected static void FreshProcess( )
+	{
+		Static( typeof( SushiChop_GameInfo ), "ms_bInitialized", false );
+		foreach ( Type t in new Type[] { typeof( GoogleIABManager ), typeof( AmazonIAPManager ), typeof( JALVANEXStoreKitManager ), typeof( JALVANEXEtceteraManager ) } )
+			foreach ( FieldInfo f in t.GetFields( BindingFlags.Static | BindingFlags.NonPublic ) )
+				if ( typeof( Delegate ).IsAssignableFrom( f.FieldType ) )
+					f.SetValue( null, null );
+		JALVANEXAnimDoneDelegate.m_globalOnDoneDelegate = null;
+		JALVANEXTime.ResetTimeScale( );
+		Static( typeof( JALVANEXTime ), "m_bSlowMoInAction", false );
+		Static( typeof( Fish ), "m_numFishDroppingCoins", 0 );
+		Static( typeof( Slice ), "ms_sliceCount", 0 );
+		Fish.ms_liveFish.Clear( );
+		SpecialModeBase.m_activeMode = null;
+		SkillzDelegate.IsSkillzGame = false;
+		SkillzDelegate.ms_gameParams = null;
 	}
 
 	protected string WriteFile( string name, string text )

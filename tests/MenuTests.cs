@@ -13,7 +13,6 @@ public abstract class MenuTest : GameTest
 
 	protected MenuTest( )
 	{
-		Fresh( );
 		m_server = new LocalServer( ( req, body ) => req.Url.AbsolutePath.EndsWith( "games.xml" ) ? m_games : "<data><data/><currency>"
 			+ "<item id=\"sushichop_0_1000\" price=\"$0.99\" desc=\"1,000\"/>"
 			+ "<item id=\"sushichop_0_5000\" price=\"$3.99\" desc=\"5,000\" coinBonus=\"+25%\" iconValue=\"1\"/></currency></data>" );
@@ -29,19 +28,6 @@ public abstract class MenuTest : GameTest
 		WWW.Hosts.Remove( "www.games-service.example" );
 		m_server.Dispose( );
 		base.Dispose( );
-		Fresh( );
-	}
-
-	// As in a fresh process: the one-time start-up not run yet, nobody listening to the static events.
-	protected static void Fresh( )
-	{
-		typeof( SushiChop_GameInfo ).GetField( "ms_bInitialized", BindingFlags.Static | BindingFlags.NonPublic ).SetValue( null, false );
-		foreach ( Type t in new Type[] { typeof( GoogleIABManager ), typeof( AmazonIAPManager ), typeof( JALVANEXStoreKitManager ), typeof( JALVANEXEtceteraManager ) } )
-			foreach ( FieldInfo f in t.GetFields( BindingFlags.Static | BindingFlags.NonPublic ) )
-				if ( typeof( Delegate ).IsAssignableFrom( f.FieldType ) )
-					f.SetValue( null, null );
-		JALVANEXAnimDoneDelegate.m_globalOnDoneDelegate = null;
-		RRGABTestManager.StaticDestroy( );	// made again by an RRGABTestComponent's OnDestroy while an earlier test's engine was reset
 	}
 
 	protected static void BuildSettings( string cfg )
@@ -250,7 +236,7 @@ public class StoreMenuTests : MenuTest
 		foreach ( bool amazon in new bool[] { false, true } )
 		{
 			Engine.Reset( );
-			Fresh( );
+			FreshProcess( );
 			BuildSettings( amazon ? "azas=1\n" : "" );
 			MainMenuControl menu = Boot( );
 			Assert.True( Engine.RunUntil( ( ) => JALVANEXStoreKit.Instance.CanMakePayments( ), 1f ) );
@@ -367,7 +353,7 @@ public class SettingsMenuTests : MenuTest
 			// The next start: the options as saved, the screen as it was.
 			Screen.SetResolution( 960, 640, false );
 			Engine.Reset( );
-			Fresh( );
+			FreshProcess( );
 			Boot( );
 			Assert.Equal( new object[] { 1280, 720, true }, new object[] { Screen.width, Screen.height, Screen.fullScreen } );
 			Assert.False( OptionsHandler.m_bMusicOn || OptionsHandler.m_bSfxOn );

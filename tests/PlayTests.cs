@@ -22,16 +22,6 @@ public class PlayTests : GameTest
 	{
 		Console.SetOut( m_log );
 		UnityEngine.Random.seed = 5;
-		// What a test before this one may have left in the game's statics.
-		JALVANEXTime.ResetTimeScale( );
-		Static( typeof( JALVANEXTime ), "m_bSlowMoInAction", false );
-		Static( typeof( Fish ), "m_numFishDroppingCoins", 0 );
-		Static( typeof( Slice ), "ms_sliceCount", 0 );
-		SpecialModeBase.m_activeMode = null;
-		RRGABTestManager.StaticDestroy( );	// made during another test's reset, it outlives it with that test's A/B data
-		SkillzDelegate.IsSkillzGame = false;
-		SkillzDelegate.ms_gameParams = null;
-		Fish.ms_liveFish.Clear( );
 		// The config download fails at once, here as without a network.
 		WWW.Hosts["svc.game-config.example"] = "127.0.0.1:1";
 		JALVANEXPlayer.Instance.SetLocalPlayer( null );
@@ -42,12 +32,9 @@ public class PlayTests : GameTest
 		Info.StaticInitialize( );
 		JALVANEXCurrencyIAPManager.Instance.InitIAPList( );
 		SingletonResource<JALVANEXStoreRegistry>.CreateInstance( );
+		// The doors' scene, which the start-up asks for, is loaded, and the doors keep themselves.
 		Engine.Step( );
-		if ( !ScreenDoorControl.Exists( ) )
-		{
-			Engine.LoadNow( "sliding_screen", true );
-			Engine.Step( );
-		}
+		Engine.Step( );
 	}
 
 	public override void Dispose( )
@@ -58,7 +45,6 @@ public class PlayTests : GameTest
 		base.Dispose( );
 	}
 
-	static void Static( Type type, string field, object value ) { type.GetField( field, BindingFlags.NonPublic | BindingFlags.Static ).SetValue( null, value ); }
 	static GameManager Game { get { return GameManager.Instance; } }
 	static JALVANEXStoreItem Item( string name ) { return JALVANEXStoreRegistry.Instance.GetItem( name ); }
 	static KapiNode Extra( string key ) { return JALVANEXPlayer.Instance.PlayerExtra[key]; }

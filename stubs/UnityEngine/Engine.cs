@@ -139,13 +139,11 @@ namespace UnityEngine
 		/// <summary>Destroys every object and clears the clock, input and loaded assets: a fresh start.</summary>
 		public static void Reset( )
 		{
-			foreach ( GameObject go in ms_objects.ToArray( ) )
-				if ( (object)go.transform.parent == null )
-					DestroyNow( go );
-			// An OnDestroy above may have made an object (a singleton it asked for): destroy those too.
-			foreach ( GameObject go in ms_objects.ToArray( ) )
-				if ( (object)go.transform.parent == null )
-					DestroyNow( go );
+			// An OnDestroy may make an object (a singleton it asks for): destroy until none is left.
+			for ( int pass = 0; pass < 10 && ms_objects.Count > 0; pass++ )
+				foreach ( GameObject go in ms_objects.ToArray( ) )
+					if ( (object)go.transform.parent == null )
+						DestroyNow( go );
 			ms_objects.Clear( );
 			ms_behaviours.Clear( );
 			ms_assets.Clear( );
