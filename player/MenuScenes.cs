@@ -67,6 +67,7 @@ public static class MenuScenes
 		control.m_IAPManager = Restore( root, store );
 		control.m_coinsManager = Coins( root, BootScenes.Panel( store, "MoreCoinsPanel" ).transform );
 		Transform main = BootScenes.Panel( menus, "MainMenuPanel" ).transform;
+		Build.Add<UICurrencyToText>( "CoinCount", main ).m_textElement = Build.Add<SpriteText>( "CoinText", main );
 		foreach ( string play in new string[] { "SushiChop", "SushiMaster", "SushiZen", "SushiKids" } )
 			Button( "Play" + play, main, control, "OnPlay" + play );
 		Kids( main.Find( "PlaySushiKids" ).gameObject, menus, BootScenes.Panels( "KidsPopups", root, "KidsPopup" ), control.m_coinsManager );

@@ -44,6 +44,7 @@ public static class Program
 			Console.WriteLine( "> " + line.Trim( ) );
 			if ( !Run( words ) )
 				Console.WriteLine( "Unknown command: " + line.Trim( ) );
+			ShowScore( );
 		}
 		foreach ( UICurrencyToText coins in UnityEngine.Object.FindObjectsOfType<UICurrencyToText>( ) )
 			Console.WriteLine( "On screen: " + coins.m_textElement.Text + " coins" );
@@ -97,10 +98,25 @@ public static class Program
 		return false;
 	}
 
+	static string ms_shownScore;
+
+	// What the HUD shows of the round, when it changes.
+	static void ShowScore()
+	{
+		HUDManager hud = HUDManager.Instance;
+		string score = hud != null ? "score " + hud.m_scoreLabel.Text + ", coins " + hud.m_coinsLabel.Text : null;
+		if ( score != null && score != ms_shownScore )
+			Console.WriteLine( "On screen: " + score );
+		ms_shownScore = score;
+	}
+
+	// A finger on the screen; as on a device, it also holds the mouse button and the "Slice" button.
 	static void Touch( TouchPhase phase, float x, float y )
 	{
 		Input.mousePosition = new Vector3( x, y, 0f );
 		Input.AddTouch( new Touch( 0, new Vector2( x, y ), phase ) );
+		Input.SetMouseButton( 0, phase != TouchPhase.Ended );
+		Input.SetButton( "Slice", phase != TouchPhase.Ended );
 		Engine.Step( kFrame );
 	}
 

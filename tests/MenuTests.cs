@@ -231,7 +231,7 @@ public class StoreMenuTests : MenuTest
 	}
 
 	[Fact]
-	public void RestoringPurchasesIsAnsweredWithNothingOnEitherStoreAndOnGooglePlayThePanelCloses( )
+	public void RestoringPurchasesIsAnsweredWithNothingOnEitherStoreAndThePanelCloses( )
 	{
 		foreach ( bool amazon in new bool[] { false, true } )
 		{
@@ -249,18 +249,9 @@ public class StoreMenuTests : MenuTest
 			} );
 			Assert.Contains( amazon ? "AmazonIAP.initiatePurchaseUpdatesRequest" : "GoogleIAB.queryInventory", log );
 			Assert.False( JALVANEXStoreKit.Instance.IsRestoring );
-			if ( amazon )
-			{
-				// IAPManager leaves the restore's end on Amazon to the purchase events, which never come.
-				Assert.Equal( "IAPInProgress", Current( menu.m_storePanelMgr ) );
-				Assert.Null( JALVANEXEtcetera.Instance.OpenAlertButtons );
-			}
-			else
-			{
-				Assert.Equal( "StorePanel", Current( menu.m_storePanelMgr ) );
-				Assert.Contains( "Alert: Restoring your old purchases complete [OK]", log );
-				Assert.True( JALVANEXEtcetera.Instance.Answer( "OK" ) );
-			}
+			Assert.Equal( "StorePanel", Current( menu.m_storePanelMgr ) );
+			Assert.Contains( "Alert: Restoring your old purchases complete [OK]", log );
+			Assert.True( JALVANEXEtcetera.Instance.Answer( "OK" ) );
 			Assert.Equal( 0, Level( "KnifeJade" ) );
 			Assert.Equal( 0, Coins );
 		}

@@ -245,11 +245,6 @@ public class IAPManager : MonoBehaviour
 	void restoreTransactionsFinished(JALVANEXStoreKit.ReceiptBase restoreReceipt)
 	{
 		Debug.Log("restoreTransactionsFinished");
-		if( JALVANEXStoreKit.m_bUseAmazon )
-		{
-			// amazon IAP leaves several seconds after purchase attempt, before you get a success or fail result.
-			return;
-		}
 		JALVANEXEtcetera.Instance.ShowAlertWithTitleMessageOneButton( m_restoreFinishedString, string.Empty, m_okString );
 		m_bRestoring = false;
 		if( m_panelMgr != null )
