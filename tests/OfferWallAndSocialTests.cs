@@ -106,17 +106,20 @@ public class OfferWallAndSocialTests : GameTest
 	}
 
 	[Fact]
-	public void GameCircleReadinessIsNotHandedOnSoNoBoardIsRequested( )
+	public void OnceGameCircleIsReadyItsBoardsAreRequestedAndTheFetchWaitsForTheAnswer( )
 	{
 		JALVANEXLeaderboards.CreateInstance( );
 		JALVANEXLeaderboards boards = JALVANEXLeaderboards.Instance;
 		int updates = 0;
 		boards.m_UpdatesDone = ( ) => updates++;
-		GameCircleManager.RaiseServiceReady( );
 		Assert.False( boards.IsGameCircleOn );
+		GameCircleManager.RaiseServiceReady( );
+		Assert.True( boards.IsGameCircleOn );
 
 		string log = Logs.Of( ( ) => boards.CombineLeaderboards( "7", false ) );
-		Assert.DoesNotContain( "AGSLeaderboardsClient.RequestLeaderboards", log );
+		Assert.Contains( "AGSLeaderboardsClient.RequestLeaderboards", log );
+		Assert.Equal( 0, updates );
+		AGSLeaderboardsClient.RaiseRequestLeaderboardsFailed( "offline" );
 		Assert.Equal( 1, updates );
 	}
 }
