@@ -63,26 +63,6 @@ public abstract class EZAnimation
 	protected abstract void Apply( float amount );
 }
 
-// Fades a text's colour.
-public class FadeText : EZAnimation
-{
-	SpriteText m_text;
-	Color m_from, m_to;
-
-	public static FadeText Do( SpriteText text, ANIM_MODE mode, Color dest, bool applyToChildren, Interpolator interp, float dur, float delay = 0f, CompletionDelegate startDel = null, CompletionDelegate endDel = null )
-	{
-		FadeText a = new FadeText( );
-		a.m_text = text;
-		a.m_to = dest;
-		a.Run( interp, dur, delay, startDel, endDel );
-		return a;
-	}
-
-	protected override bool TargetAlive( ) { return m_text != null; }
-	protected override void Begin( ) { m_from = m_text.Color; }
-	protected override void Apply( float amount ) { m_text.SetColor( Color.Lerp( m_from, m_to, amount ) ); }
-}
-
 // Fades a sprite's colour.
 public class FadeSprite : EZAnimation
 {
@@ -91,7 +71,11 @@ public class FadeSprite : EZAnimation
 
 	public static FadeSprite Do( SpriteRoot sprite, ANIM_MODE mode, Color dest, Interpolator interp, float dur, float delay, CompletionDelegate startDel = null, CompletionDelegate endDel = null )
 	{
-		FadeSprite a = new FadeSprite( );
+		return Fade( new FadeSprite( ), sprite, dest, interp, dur, delay, startDel, endDel );
+	}
+
+	protected static T Fade<T>( T a, SpriteRoot sprite, Color dest, Interpolator interp, float dur, float delay, CompletionDelegate startDel, CompletionDelegate endDel ) where T : FadeSprite
+	{
 		a.m_sprite = sprite;
 		a.m_to = dest;
 		a.Run( interp, dur, delay, startDel, endDel );
@@ -101,6 +85,15 @@ public class FadeSprite : EZAnimation
 	protected override bool TargetAlive( ) { return m_sprite != null; }
 	protected override void Begin( ) { m_from = m_sprite.color; }
 	protected override void Apply( float amount ) { m_sprite.SetColor( Color.Lerp( m_from, m_to, amount ) ); }
+}
+
+// Fades a text's colour, as a sprite's.
+public class FadeText : FadeSprite
+{
+	public static FadeText Do( SpriteText text, ANIM_MODE mode, Color dest, bool applyToChildren, Interpolator interp, float dur, float delay = 0f, CompletionDelegate startDel = null, CompletionDelegate endDel = null )
+	{
+		return Fade( new FadeText( ), text, dest, interp, dur, delay, startDel, endDel );
+	}
 }
 
 // Runs the animations each frame; made on first use and kept across scene loads.
