@@ -9,19 +9,19 @@ public static class AmazonIAP
 	{
 		UnityEngine.Debug.Log( "AmazonIAP.initiateItemDataRequest " + ( skus != null ? string.Join( ", ", skus ) : "(none)" ) );
 		List<string> unavailable = new List<string>( skus ?? new string[0] );
-		AmazonIAPManager.Later( () => AmazonIAPManager.RaiseItemDataRequestFinished( unavailable, new List<AmazonItem>( ) ) );
+		PluginAnswer.Later( () => AmazonIAPManager.RaiseItemDataRequestFinished( unavailable, new List<AmazonItem>( ) ) );
 	}
 
 	// Nothing was bought here: the updates come back with no receipts and nothing revoked.
 	public static void initiatePurchaseUpdatesRequest( )
 	{
 		UnityEngine.Debug.Log( "AmazonIAP.initiatePurchaseUpdatesRequest: nothing owned" );
-		AmazonIAPManager.Later( () => AmazonIAPManager.RaisePurchaseUpdatesRequestSuccessful( new List<string>( ), new List<AmazonReceipt>( ) ) );
+		PluginAnswer.Later( () => AmazonIAPManager.RaisePurchaseUpdatesRequestSuccessful( new List<string>( ), new List<AmazonReceipt>( ) ) );
 	}
 
 	public static void initiatePurchaseRequest( string sku )
 	{
 		UnityEngine.Debug.Log( "AmazonIAP.initiatePurchaseRequest " + sku + ": unpaid, fails" );
-		AmazonIAPManager.Later( () => AmazonIAPManager.RaisePurchaseFailed( "FAILED" ) );
+		PluginAnswer.Later( () => AmazonIAPManager.RaisePurchaseFailed( "FAILED" ) );
 	}
 }

@@ -1,10 +1,9 @@
 // Stand-in for the Amazon in-app purchasing plugin's event manager: the plugin's events, raised one frame after a call.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
-// The game adds this component; the answers run as coroutines on it (or on a hidden one made when there is none).
+// The game adds this component; the plugin's answers come on the next frame through PluginAnswer.
 // The Raise methods are for tests: only a test's own call raises a success.
 public class AmazonIAPManager : MonoBehaviour
 {
@@ -25,27 +24,8 @@ public class AmazonIAPManager : MonoBehaviour
 		if( ms_instance == null )
 		{
 			ms_instance = this;
-			Later( () => RaiseSdkAvailable( false ) );
+			PluginAnswer.Later( () => RaiseSdkAvailable( false ) );
 		}
-	}
-
-	// Runs the answer on the next frame.
-	internal static void Later( Action answer )
-	{
-		if( ms_instance == null )
-		{
-			GameObject go = new GameObject( "AmazonIAPManager" );
-			go.hideFlags = HideFlags.HideAndDontSave;
-			DontDestroyOnLoad( go );
-			ms_instance = go.AddComponent<AmazonIAPManager>( );
-		}
-		ms_instance.StartCoroutine( NextFrame( answer ) );
-	}
-
-	static IEnumerator NextFrame( Action answer )
-	{
-		yield return null;
-		answer( );
 	}
 
 	public static void RaiseItemDataRequestFailed( )

@@ -7,26 +7,26 @@ public static class GoogleIAB
 	public static void init( string publicKey )
 	{
 		UnityEngine.Debug.Log( "GoogleIAB.init" );
-		GoogleIABManager.Later( () => GoogleIABManager.RaiseBillingSupported( ) );
+		PluginAnswer.Later( () => GoogleIABManager.RaiseBillingSupported( ) );
 	}
 
 	// Finds no purchases; the SKU details (titles, prices) are the store's, which is not here.
 	public static void queryInventory( string[] skus )
 	{
 		UnityEngine.Debug.Log( "GoogleIAB.queryInventory " + ( skus != null ? string.Join( ", ", skus ) : "(none)" ) );
-		GoogleIABManager.Later( () => GoogleIABManager.RaiseQueryInventorySucceeded( new List<GooglePurchase>( ), new List<GoogleSkuInfo>( ) ) );
+		PluginAnswer.Later( () => GoogleIABManager.RaiseQueryInventorySucceeded( new List<GooglePurchase>( ), new List<GoogleSkuInfo>( ) ) );
 	}
 
 	public static void purchaseProduct( string sku, string developerPayload )
 	{
 		UnityEngine.Debug.Log( "GoogleIAB.purchaseProduct " + sku + ": unpaid, fails" );
-		GoogleIABManager.Later( () => GoogleIABManager.RaisePurchaseFailed( "Billing Unavailable" ) );
+		PluginAnswer.Later( () => GoogleIABManager.RaisePurchaseFailed( "Billing Unavailable" ) );
 	}
 
 	public static void consumeProduct( string sku )
 	{
 		UnityEngine.Debug.Log( "GoogleIAB.consumeProduct " + sku + ": not owned" );
-		GoogleIABManager.Later( () => GoogleIABManager.RaiseConsumePurchaseFailed( "Item not owned: " + sku ) );
+		PluginAnswer.Later( () => GoogleIABManager.RaiseConsumePurchaseFailed( "Item not owned: " + sku ) );
 	}
 
 	public static void unbindService( )

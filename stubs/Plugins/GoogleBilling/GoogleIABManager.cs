@@ -1,10 +1,9 @@
 // Stand-in for the Google Play billing plugin's event manager: the plugin's events, raised one frame after a call.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
-// A hidden object that lives across scene loads carries the answers to the next frame.
+// The plugin's answers come on the next frame through PluginAnswer.
 // The Raise methods are for tests: only a test's own call raises a success.
 public class GoogleIABManager : MonoBehaviour
 {
@@ -17,27 +16,6 @@ public class GoogleIABManager : MonoBehaviour
 	public static event Action<string> purchaseFailedEvent;
 	public static event Action<GooglePurchase> consumePurchaseSucceededEvent;
 	public static event Action<string> consumePurchaseFailedEvent;
-
-	static GoogleIABManager ms_instance;
-
-	// Runs the answer on the next frame.
-	internal static void Later( Action answer )
-	{
-		if( ms_instance == null )
-		{
-			GameObject go = new GameObject( "GoogleIABManager" );
-			go.hideFlags = HideFlags.HideAndDontSave;
-			DontDestroyOnLoad( go );
-			ms_instance = go.AddComponent<GoogleIABManager>( );
-		}
-		ms_instance.StartCoroutine( NextFrame( answer ) );
-	}
-
-	static IEnumerator NextFrame( Action answer )
-	{
-		yield return null;
-		answer( );
-	}
 
 	public static void RaiseBillingSupported( )
 	{
