@@ -99,20 +99,13 @@ public class AdsTests : PartnerTest
 		for ( int i = 0; i < 30; i++ )
 		{
 			string log = Logs.Of( ( ) => AdManager.NotifyQuitRestart( ( ) => goneOn++ ) );
-			if ( log.Contains( "W3i: showFeaturedOffer" ) )
-			{
-				w3i++;
-				Assert.Equal( i, goneOn );		// the game waits while the offer is up
-				W3iManager.RaiseInterstitialDidDismiss( );
-			}
+			w3i += log.Contains( "W3i: showFeaturedOffer" ) ? 1 : 0;
 			appLovin += log.Contains( "AppLovin: ShowInterstitial" ) ? 1 : 0;
 			Assert.Equal( i + 1, goneOn );
 			Assert.Equal( ( i + 1 ) % 3, PlayerPrefs.GetInt( "NumPlays" ) );
 		}
 		Assert.Equal( 10, w3i + appLovin );		// every third play
 		Assert.InRange( w3i, 1, 4 );
-		W3iManager.RaiseInterstitialDidFail( );
-		Assert.Equal( 30, goneOn );
 		Assert.Empty( Engine.Exceptions );
 	}
 
@@ -228,22 +221,21 @@ public class AdsTests : PartnerTest
 		Assert.Contains( "W3i: showOfferWall", Logs.Of( ( ) => Tap( free ) ) );
 		AdManager.bW3iOfferwall = false;
 		W3iAndroidManager.RaiseRedeem( new List<W3iBalance> { new W3iBalance { amount = "25" }, new W3iBalance { amount = "x" } } );
-		W3iManager.RaiseOfferWallDidRedeemGameBalances( new List<object> { new Dictionary<string, object> { { "Amount", 10.0 } } } );
-		Assert.Equal( 75, Coins );
+		Assert.Equal( 65, Coins );
 
 		MartazManager.RaiseGotReward( 2, 15 );
-		Assert.Equal( 105, Coins );
+		Assert.Equal( 95, Coins );
 		Assert.True( JALVANEXEtcetera.Instance.Answer( "OK" ) );
 		PlayHavenManager.RaiseRewardGiven( 1, new PlayHaven.Reward { name = "coins", quantity = 5 } );
 		PlayHavenManager.RaiseRewardGiven( 2, new PlayHaven.Reward { name = "gems", quantity = 5 } );
-		Assert.Equal( 110, Coins );
+		Assert.Equal( 100, Coins );
 		Assert.Null( JALVANEXEtcetera.Instance.OpenAlertButtons );
 
 		// A refunded pack takes its coins back; a refund of an unknown product takes nothing.
 		GoogleIABManager.RaiseQueryInventorySucceeded( new List<GooglePurchase> {
 			new GooglePurchase { productId = "sushichop_0_1000", purchaseState = GooglePurchase.GooglePurchaseState.Refunded },
 			new GooglePurchase { productId = "other", purchaseState = GooglePurchase.GooglePurchaseState.Refunded } }, new List<GoogleSkuInfo>( ) );
-		Assert.Equal( -890, Coins );
+		Assert.Equal( -900, Coins );
 		Assert.Empty( Engine.Exceptions );
 	}
 

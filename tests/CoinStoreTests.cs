@@ -139,9 +139,11 @@ public class CoinStoreTests : GameTest
 		Shop( );
 		VerifyServer( );
 		m_reply = "invalid receipt";
+		JALVANEXStoreKit.Instance.RestorePurchases( );	// a restore asked for just before skips no check
 		GooglePlayPays( kPack, kJson );
 		Assert.True( Engine.RunUntil( ( ) => m_events.Count > 1, 2f ) );
 		Assert.Equal( "failed " + kPack, m_events[1] );
+		Assert.Single( m_server.Requests );
 		Assert.Equal( 0, Coins );
 
 		// An answer that is not the checksum for this uid, signature and key is no proof either way.

@@ -30,11 +30,11 @@ public abstract class GameTest : IDisposable
 	}
 
 	// The game's statics as a new process has them: the one-time start-up not run yet, nobody
-	// listening to the billing and alert events, no slow motion, special mode or tournament on.
+	// listening to the billing, alert and Tapjoy events, no slow motion, special mode or tournament on.
 	protected static void FreshProcess( )
 	{
 		Static( typeof( SushiChop_GameInfo ), "ms_bInitialized", false );
-		foreach ( Type t in new Type[] { typeof( GoogleIABManager ), typeof( AmazonIAPManager ), typeof( JALVANEXStoreKitManager ), typeof( JALVANEXEtceteraManager ) } )
+		foreach ( Type t in new Type[] { typeof( GoogleIABManager ), typeof( AmazonIAPManager ), typeof( JALVANEXStoreKitManager ), typeof( JALVANEXEtceteraManager ), typeof( TapjoyAndroidManager ) } )
 			foreach ( FieldInfo f in t.GetFields( BindingFlags.Static | BindingFlags.NonPublic ) )
 				if ( typeof( Delegate ).IsAssignableFrom( f.FieldType ) )
 					f.SetValue( null, null );

@@ -231,7 +231,7 @@ public class StoreMenuTests : MenuTest
 	}
 
 	[Fact]
-	public void RestoringPurchasesIsAnsweredWithNothingOnEitherStoreAndThePanelCloses( )
+	public void RestoringPurchasesFailsOnGooglePlayFindsNothingOnAmazonAndThePanelCloses( )
 	{
 		foreach ( bool amazon in new bool[] { false, true } )
 		{
@@ -247,10 +247,10 @@ public class StoreMenuTests : MenuTest
 				Assert.Equal( "IAPInProgress", Current( menu.m_storePanelMgr ) );
 				Engine.Run( 0.2f );
 			} );
-			Assert.Contains( amazon ? "AmazonIAP.initiatePurchaseUpdatesRequest" : "GoogleIAB.queryInventory", log );
+			Assert.Contains( amazon ? "AmazonIAP.initiatePurchaseUpdatesRequest" : "RESTORE DOES NOT WORK THIS WAY ANY MORE ON GOOGLE PLAY", log );
 			Assert.False( JALVANEXStoreKit.Instance.IsRestoring );
 			Assert.Equal( "StorePanel", Current( menu.m_storePanelMgr ) );
-			Assert.Contains( "Alert: Restoring your old purchases complete [OK]", log );
+			Assert.Contains( amazon ? "Alert: Restoring your old purchases complete [OK]" : "Alert: Restoring your previous purchases failed", log );
 			Assert.True( JALVANEXEtcetera.Instance.Answer( "OK" ) );
 			Assert.Equal( 0, Level( "KnifeJade" ) );
 			Assert.Equal( 0, Coins );

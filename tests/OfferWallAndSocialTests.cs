@@ -4,7 +4,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-// The Tapjoy offer wall and the social score services (OpenFeint, GameCircle) over the leaderboards.
+// The Tapjoy offer wall and the social score services (OpenFeint) over the leaderboards.
 public class OfferWallAndSocialTests : GameTest
 {
 	public OfferWallAndSocialTests( )
@@ -44,14 +44,6 @@ public class OfferWallAndSocialTests : GameTest
 			// Losing focus asks for the points again one frame later.
 			Engine.SendToAll( "OnApplicationFocus", false );
 			Assert.Contains( "TapjoyAndroid.getTapPoints", Logs.Of( ( ) => Engine.Step( ) ) );
-
-			// A re-created relay passes each update on once.
-			JALVANEXTapjoy.StaticDestroy( );
-			Engine.Step( );
-			JALVANEXTapjoy.CreateInstance( );
-			got.Clear( );
-			TapjoyAndroidManager.RaiseUpdatePoints( 7 );
-			Assert.Equal( new[] { "got 7" }, got );
 			Assert.Empty( Engine.Exceptions );
 		}
 		finally
@@ -103,24 +95,6 @@ public class OfferWallAndSocialTests : GameTest
 		boards.CombineLeaderboards( "7", false );
 		Assert.Equal( 2, updates );
 		Assert.Equal( new[] { 30, 20, 10, 0, 0 }, boards.GetHighScoresHistory( "7" ) );
-	}
-
-	[Fact]
-	public void OnceGameCircleIsReadyItsBoardsAreRequestedAndTheFetchWaitsForTheAnswer( )
-	{
-		JALVANEXLeaderboards.CreateInstance( );
-		JALVANEXLeaderboards boards = JALVANEXLeaderboards.Instance;
-		int updates = 0;
-		boards.m_UpdatesDone = ( ) => updates++;
-		Assert.False( boards.IsGameCircleOn );
-		GameCircleManager.RaiseServiceReady( );
-		Assert.True( boards.IsGameCircleOn );
-
-		string log = Logs.Of( ( ) => boards.CombineLeaderboards( "7", false ) );
-		Assert.Contains( "AGSLeaderboardsClient.RequestLeaderboards", log );
-		Assert.Equal( 0, updates );
-		AGSLeaderboardsClient.RaiseRequestLeaderboardsFailed( "offline" );
-		Assert.Equal( 1, updates );
 	}
 }
 

@@ -78,7 +78,7 @@ public class JALVANEXLeaderboards:Singleton<JALVANEXLeaderboards>
 	{
 		JALVANEXOpenFeint.OnSubmitHighscoreDone += SubmitDone;
 		JALVANEXOpenFeint.OnSubmitHighscoreFailed += SubmitFailed;
-		GameCircleManager.serviceReadyEvent += GameCircleReady;
+
 	}
 
 	void SetOnlineUpdateCount(string tag, int diff)

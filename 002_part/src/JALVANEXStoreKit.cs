@@ -328,16 +328,20 @@ public class JALVANEXStoreKit : AutoCreatedSingleton<JALVANEXStoreKit>
         if(IsRestoring)
             return;
 
-        // The stores answer through the events below: Amazon with its purchase updates, Google
-        // Play with the inventory query, whose owned purchases that query's handler delivers.
-        m_bIsRestoring = true;
         if(m_bUseAmazon)
 		{
+			m_bIsRestoring = true;
 			AmazonIAP.initiatePurchaseUpdatesRequest();
 			return;
 		}
 
-        GoogleIAB.queryInventory(m_cachedIAPList);
+        Debug.LogError("RESTORE DOES NOT WORK THIS WAY ANY MORE ON GOOGLE PLAY");
+        Invoke("GPRestoreFailed", 0f);	// answered as the stores answer, after the caller has set up
+    }
+
+    void GPRestoreFailed()
+    {
+        transactionRestoreFailedEvent("Restore is not supported on Google Play");
     }
 
 	private void InitializeDelegates()
@@ -425,19 +429,12 @@ public class JALVANEXStoreKit : AutoCreatedSingleton<JALVANEXStoreKit>
                     break;
             }
         }
-        if(m_bIsRestoring)
-        {
-            m_bIsRestoring = false;
-            JALVANEXStoreKitManager.Instance.purchaseRestored(null);
-        }
     }
 
     void GoogleIABManager_queryInventoryFailedEvent(string err)
     {
         m_status = Status.NotAvailable;
         JALVANEXStoreKitManager.Instance.receiveProductListFailed(err);
-        if(m_bIsRestoring)
-            transactionRestoreFailedEvent(err);
     }
 
 

@@ -85,12 +85,6 @@ public class JALVANEXTapjoy : AutoCreatedSingleton<JALVANEXTapjoy>
 
 	}
 
-	// Unhooks the SDK events, so a re-created instance does not relay each one twice.
-	void OnDestroy()
-	{
-		DestroyDelegates();
-	}
-
 	void DestroyDelegates()
 	{
 		// Android

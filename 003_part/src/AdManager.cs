@@ -75,8 +75,6 @@ public class AdManager : AutoCreatedSingleton<AdManager>
 		{
 			W3iAndroid.init(0,  JALVANEXMiscTools.GetUniqueID(),"SushiChop","com.quameren.sushichop",false);
 		}
-		W3iManager.offerWallDidFailToInitializeEvent += offerWallDidFailToInitializeEvent;
-		W3iManager.offerWallDidInitializeEvent += offerWallDidInitializeEvent;
 	}
 
 	void offerWallDidFailToInitializeEvent()
@@ -808,11 +806,6 @@ public class AdManager : AutoCreatedSingleton<AdManager>
 				m_bShowingInterstitial = true;
 				
 				W3iAndroid.showFeaturedOffer();
-
-				W3iManager.interstitialDidDismissEvent += W3iDone;
-				W3iManager.interstitialDidFailEvent += W3iDone;
-				m_storedDel = del;
-				return;
 			}
 			else if( fullscreenPercPlayhaven > 0 && rem < ( showMobclix + fullscreenPercRemoveAds + fullscreenPercW3i + fullscreenPercAppFlood + fullscreenPercPlayhaven))
 			{

@@ -79,9 +79,6 @@ public class CoinsUIManager : MonoBehaviour, IUIButtonResponder
 
         W3iAndroidManager.onRedeemEvent += W3iRedeemedAndroid;
         W3iAndroidManager.dialogShownEvent += W3iDialogShown;
-        W3iManager.offerWallDidRedeemGameBalancesEvent += W3iRedeemed;
-        W3iManager.offerWallDidFailToRedeemGameBalancesEvent += W3iRedeemFailed;
-        W3iManager.offerWallDidInitializeEvent += W3iofferWallDidInitializeEvent;
         W3iAndroid.redeemCurrency();
 
 
