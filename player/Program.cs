@@ -34,6 +34,8 @@ public static class Program
 			Engine.RegisterResource( "JALVANEXCrossPlatformCfg", ( ) => new TextAsset( "JALVANEXCrossPlatformCfg", System.Text.Encoding.UTF8.GetBytes( text ) ) );
 		}
 
+		foreach ( string host in Directory.GetDirectories( Path.Combine( AppContext.BaseDirectory, "server" ) ) )
+			WWW.Hosts[Path.GetFileName( host )] = "file://" + host;	// stubs/server/<host>/ serves that host
 		Scenes.Register( );
 		Engine.LoadNow( "Splash" );
 		TextReader input = script != null ? new StreamReader( script ) : Console.In;

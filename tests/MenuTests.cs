@@ -372,7 +372,13 @@ public class SettingsMenuTests : MenuTest
 		Assert.Equal( "Slice the fish", text.Text );
 		Assert.True( ScreenDoorControl.Instance.IsClosed );
 		float shown = Time.realtimeSinceStartup;
-		Key( KeyCode.Escape );	// the back key: the menu holds all taps while its tutorial is up
+		Press( "tutorial/Next" );	// the doors let taps through once the tutorial is up
+		Assert.True( Engine.RunUntil( ( ) => text.Text == "Fill the tray", 2f ) );
+		Engine.Run( 1f );
+		Press( "tutorial/Prev" );
+		Assert.True( Engine.RunUntil( ( ) => text.Text == "Slice the fish", 2f ) );
+		Engine.Run( 1f );
+		Press( "tutorial/Back" );
 		Assert.True( Engine.RunUntil( ( ) => ScreenDoorControl.Instance.m_tutorialPanelMgr.CurrentPanel == null, 2f ) );	// opening
 		Assert.True( Time.realtimeSinceStartup - shown >= ScreenDoorControl.Instance.m_tutorialMinTime );
 		Assert.True( Engine.RunUntil( ( ) => Current( menu.m_menuPanelMgr ) == "MainMenuPanel" && DoorsOpen( ), 3f ) );

@@ -1,4 +1,5 @@
 // Stand-in for the engine's UnityEngine.Screen: a screen of a size the player or a test sets.
+using System.Collections.Generic;
 namespace UnityEngine
 {
 	public enum ScreenOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, AutoRotation, Landscape = LandscapeLeft }
@@ -19,7 +20,19 @@ namespace UnityEngine
 		public static int sleepTimeout;
 
 		public static Resolution currentResolution { get { return new Resolution { width = width, height = height, refreshRate = 60 }; } }
-		public static Resolution[] resolutions { get { return new Resolution[] { currentResolution }; } }
+		// A few common desktop sizes, the current one among them.
+		public static Resolution[] resolutions
+		{
+			get
+			{
+				List<Resolution> list = new List<Resolution>( );
+				foreach ( int[] s in new int[][] { new int[] { 960, 640 }, new int[] { 1024, 768 }, new int[] { 1280, 720 }, new int[] { 1366, 768 }, new int[] { 1920, 1080 } } )
+					list.Add( new Resolution { width = s[0], height = s[1], refreshRate = 60 } );
+				if ( !list.Exists( r => r.width == width && r.height == height ) )
+					list.Add( currentResolution );
+				return list.ToArray( );
+			}
+		}
 
 		public static void SetResolution( int w, int h, bool full )
 		{

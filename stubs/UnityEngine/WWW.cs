@@ -1,7 +1,8 @@
 // Stand-in for the engine's web requests: real requests through HttpClient, and file:// URLs read from disk.
 // The frame loop waits for a pending request, once, before a frame (Engine.NetworkWait), so answers from a
 // server on this machine arrive on the next frame and runs repeat. Hosts is this machine's hosts table: a
-// host name the game's code names can be pointed at a server of the player's or a test's choosing.
+// host name the game's code names can be pointed at a server of the player's or a test's choosing, or at a
+// folder ("file:///path") whose files it serves.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -37,7 +38,7 @@ namespace UnityEngine
 		static readonly HttpClient ms_client = new HttpClient( );
 		static readonly List<WWW> ms_pending = new List<WWW>( );
 
-		/// <summary>Host name to "host:port" that requests for it go to instead.</summary>
+		/// <summary>Host name to "host:port" that requests for it go to instead, or to a "file://" folder that serves them.</summary>
 		public static readonly Dictionary<string, string> Hosts = new Dictionary<string, string>( );
 
 		readonly Task m_task;
@@ -56,6 +57,10 @@ namespace UnityEngine
 		{
 			this.url = url;
 			responseHeaders = new Dictionary<string, string>( );
+			string host;
+			Uri uri = url.StartsWith( "file://" ) ? null : new Uri( url );
+			if ( uri != null && Hosts.TryGetValue( uri.Host, out host ) && host.StartsWith( "file://" ) )
+				url = host.TrimEnd( '/' ) + uri.AbsolutePath;	// a host served from a folder
 			if ( url.StartsWith( "file://" ) )
 			{
 				string path = Uri.UnescapeDataString( url.Substring( "file://".Length ) );
@@ -66,8 +71,6 @@ namespace UnityEngine
 				m_task = Task.CompletedTask;
 				return;
 			}
-			Uri uri = new Uri( url );
-			string host;
 			if ( Hosts.TryGetValue( uri.Host, out host ) )
 				uri = new Uri( uri.Scheme + "://" + host + uri.PathAndQuery );
 			HttpRequestMessage request = new HttpRequestMessage( postData == null ? HttpMethod.Get : HttpMethod.Post, uri );

@@ -24,9 +24,11 @@ public class PlayHavenManager : MonoBehaviour
 		get { return m_badge; }
 	}
 
+	// As the SDK's manager, it lives across scene loads.
 	void Awake()
 	{
 		ms_instance = this;
+		DontDestroyOnLoad( gameObject );
 	}
 
 	void OnDestroy()

@@ -93,8 +93,7 @@ public class AutoSpriteControlBase : AutoSpriteBase
 		}
 		catch ( TargetInvocationException e )
 		{
-			Engine.Exceptions.Add( e.InnerException );
-			UnityEngine.Debug.LogError( e.InnerException.GetType( ).Name + ": " + e.InnerException.Message + "\n" + e.InnerException.StackTrace );
+			UnityEngine.Debug.LogException( e.InnerException );
 		}
 	}
 }
@@ -108,8 +107,15 @@ public class UIButton : AutoSpriteControlBase
 	protected override void Pressed( )
 	{
 		base.Pressed( );
-		if ( m_clickResponder != null )
-			m_clickResponder.OnUIButtonPressed( m_buttonId );
+		try
+		{
+			if ( m_clickResponder != null )
+				m_clickResponder.OnUIButtonPressed( m_buttonId );
+		}
+		catch ( System.Exception e )
+		{
+			UnityEngine.Debug.LogException( e );	// a script error: logged, and the game goes on
+		}
 	}
 }
 

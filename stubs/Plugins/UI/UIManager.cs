@@ -24,7 +24,7 @@ public class UIManager : MonoBehaviour
 		ms_instance = this;
 	}
 
-	/// <summary>block: every control but except (a control or its object; null for none) stops taking input; false lifts it.</summary>
+	/// <summary>block: every control but except (a control or its object; null for none) stops taking input; false lifts all blocking, blockInput too.</summary>
 	public static void BlockAllBut( object except, bool block )
 	{
 		UIManager m = instance;
@@ -32,6 +32,8 @@ public class UIManager : MonoBehaviour
 			return;
 		m.m_blockAllBut = block;
 		m.m_except = except;
+		if ( !block )
+			m.blockInput = false;
 	}
 
 	internal static bool IsBlocked( Component control )
