@@ -52,6 +52,8 @@ public static class MenuScenes
 		options.m_fullscreenToggle.scriptWithMethodToInvoke = options;
 		options.m_fullscreenToggle.methodToInvoke = "OnToggleFS";
 		Button( "ApplyRes", BootScenes.Panel( menus, "Options" ).transform, options, "OnApplyRes" );
+		options.m_resButton = Button( "Resolution", BootScenes.Panel( menus, "Options" ).transform, options, "OnNextRes" );
+		options.m_qualityButton = Button( "Quality", BootScenes.Panel( menus, "Options" ).transform, options, "OnNextQuality" );
 		MusicControl music = Build.Add<MusicControl>( "Music", root );
 		music.gameObject.AddComponent<AudioSource>( );
 		music.m_music = new AudioClip[] { new AudioClip( "Track1", 90f ), new AudioClip( "Track2", 90f ) };
@@ -68,9 +70,13 @@ public static class MenuScenes
 		control.m_coinsManager = Coins( root, BootScenes.Panel( store, "MoreCoinsPanel" ).transform );
 		Transform main = BootScenes.Panel( menus, "MainMenuPanel" ).transform;
 		Build.Add<UICurrencyToText>( "CoinCount", main ).m_textElement = Build.Add<SpriteText>( "CoinText", main );
+		Build.Add<SpriteText>( "News", Build.Obj( "NewsBar", main ).transform ).gameObject.AddComponent<MenuNewsTicker>( );
 		foreach ( string play in new string[] { "SushiChop", "SushiMaster", "SushiZen", "SushiKids" } )
 			Button( "Play" + play, main, control, "OnPlay" + play );
-		Kids( main.Find( "PlaySushiKids" ).gameObject, menus, BootScenes.Panels( "KidsPopups", root, "KidsPopup" ), control.m_coinsManager );
+		Transform storePanel = BootScenes.Panel( store, "StorePanel" ).transform;
+		store.initialPanel = storePanel.GetComponent<UIPanel>( );
+		UIScrollList storeList = StoreRows( storePanel );
+		Kids( main.Find( "PlaySushiKids" ).gameObject, menus, BootScenes.Panels( "KidsPopups", root, "KidsPopup" ), control.m_coinsManager, storeList );
 		Button( "Store", main, control, "OnVisitStore" );
 		Button( "GetCoins", main, control, "OnGetMoreCoinsFromMM" );
 		Button( "Leaderboards", main, control, "OnLeaderboardsScreen" );
@@ -83,14 +89,13 @@ public static class MenuScenes
 		fishPack.m_item = JALVANEXStoreRegistry.Instance.GetItem( "FishPackA" );
 		fishPack.m_text = Build.Add<SpriteText>( "FishPackText", fishPack.transform );
 
-		Transform storePanel = BootScenes.Panel( store, "StorePanel" ).transform;
 		Button( "GetMoreCoins", storePanel, control, "OnGetMoreCoins" );
 		Button( "Restore", storePanel, control.m_IAPManager, "OnRestorePurchases" );
-		Button( "Back", BootScenes.Panel( menus, "IAPPanel" ).transform, menus, "MoveBack" );
-		Button( "Back", BootScenes.Panel( store, "MoreCoinsPanel" ).transform, store, "MoveBack" );
-		Button( "Back", BootScenes.Panel( store, "NoIAPPanel" ).transform, store, "MoveBack" );
+		BackKey( Button( "Back", BootScenes.Panel( menus, "IAPPanel" ).transform, menus, "MoveBack" ) );
+		BackKey( Button( "Back", BootScenes.Panel( store, "MoreCoinsPanel" ).transform, store, "MoveBack" ) );
+		BackKey( Button( "Back", BootScenes.Panel( store, "NoIAPPanel" ).transform, store, "MoveBack" ) );
 		foreach ( string panel in new string[] { "Achievements", "Options", "Credits" } )
-			Button( "Back", BootScenes.Panel( menus, panel ).transform, menus, "MoveBack" );
+			BackKey( Button( "Back", BootScenes.Panel( menus, panel ).transform, menus, "MoveBack" ) );
 
 		UIAchievementList achievements = Build.Add<UIAchievementList>( "AchievementList", BootScenes.Panel( menus, "Achievements" ).transform );
 		achievements.m_scrollList = Build.Add<UIScrollList>( "List", achievements.transform );
@@ -101,10 +106,14 @@ public static class MenuScenes
 
 		MenuJALVANEXGames games = Build.Add<MenuJALVANEXGames>( "OtherGames", root );
 		games.m_list = Build.Add<UIScrollList>( "GamesList", BootScenes.Panel( menus, "Credits" ).transform );
+		games.m_list.scriptWithMethodToInvoke = games;
+		games.m_list.methodToInvoke = "SelectedItem";
 		games.m_listItemPrefab = Engine.Asset( ( ) =>
 		{
 			UIListItem item = Build.Add<UIListItem>( "GameItem" );
-			Build.Add<WWWTexture>( "Image", item.transform );
+			WWWTexture image = Build.Add<WWWTexture>( "Image", item.transform );
+			image.m_bDownloadAtStart = true;
+			image.gameObject.AddComponent<MeshRenderer>( ).sharedMaterial = new Material( (Shader)null ) { name = "GameImage" };
 			return item.gameObject;
 		} );
 		Build.Fill( games );
@@ -120,6 +129,47 @@ public static class MenuScenes
 		b.scriptWithMethodToInvoke = target;
 		b.methodToInvoke = method;
 		return b;
+	}
+
+	// The back key presses the panel's Back button.
+	static void BackKey( UIButton back )
+	{
+		back.transform.parent.gameObject.AddComponent<AndroidBackButtonEnabler>( ).m_buttonToPress = back;
+	}
+
+	// What the store sells: weapons, powerup upgrades and consumables.
+	static readonly string[] ms_storeItems = { "KnifeJade", "KnifeShurikens", "KnifeThrowing", "KnifeTwin", "BambooBlade", "Freeze", "TrayClear",
+		"RoundAdv", "ScoreMultiplier", "CoinTrail", "ExpandTray", "StartRound5", "StartRound10", "ExtraLife" };
+
+	// The store's list, filled with a row per item when its panel shows; the rows share a confirm panel and the not-enough popup.
+	static UIScrollList StoreRows( Transform panel )
+	{
+		UIAddItemsToScrollList rows = Build.Add<UIAddItemsToScrollList>( "StoreItems", panel );
+		rows.m_cfgItem = "StoreOrder";
+		rows.m_scrollList = Build.Add<UIScrollList>( "StoreList", panel );
+		UIPanelManager popups = BootScenes.Panels( "StorePopups", panel, "ConfirmPanel", "PopupPanel" );
+		UIPanel confirm = BootScenes.Panel( popups, "ConfirmPanel" );
+		Build.Add<SpriteText>( "itemText", confirm.transform );
+		Button( "Yes", confirm.transform, null, "OnConfirmBuy" );
+		rows.sceneItems = Array.ConvertAll( ms_storeItems, item =>
+		{
+			UIRRGStoreItem row = Build.Add<UIRRGStoreItem>( item, rows.transform );
+			row.gameObject.AddComponent<UIListItemContainer>( );
+			row.m_storeItem = JALVANEXStoreRegistry.Instance.GetItem( item );
+			row.m_title = Build.Add<SpriteText>( "title", row.transform );
+			row.m_desc = Build.Add<SpriteText>( "desc", row.transform );
+			row.m_cost = Build.Add<SpriteText>( "cost", row.transform );
+			row.m_status = Build.Add<SpriteText>( "status", row.transform );
+			row.m_quantity = Build.Add<SpriteText>( "quantity", row.transform );
+			row.m_upgradeProgress = Build.Add<UIProgressBar>( "bar", row.transform );
+			row.m_upgradeProgressLocked = Build.Obj( "barLock", row.transform );
+			row.m_currencyIcon = Build.Add<PackedSprite>( "coin", row.transform );
+			row.m_popupPanelMgr = popups;
+			row.m_confirmPanel = confirm;
+			Button( "Buy", row.transform, row, "OnBuyButton" );
+			return row.gameObject;
+		} );
+		return rows.m_scrollList;
 	}
 
 	/// <summary>The music and sound options: the handler, and its toggles on the panel.</summary>
@@ -210,6 +260,7 @@ public static class MenuScenes
 			coins.m_buttons[i] = b;
 		}
 		coins.m_IAPButtonManager.m_IAPButton = Array.ConvertAll( coins.m_buttons, b => b.gameObject );
+		Button( "FreeCoins", panel, coins, "GetFreeCurrency" );
 		return Build.Fill( coins );
 	}
 
@@ -220,7 +271,7 @@ public static class MenuScenes
 	}
 
 	// Sushi Kids is locked by its store item: bought with coins, or the coin pack offered.
-	static void Kids( GameObject button, UIPanelManager menus, UIPanelManager popups, CoinsUIManager coins )
+	static void Kids( GameObject button, UIPanelManager menus, UIPanelManager popups, CoinsUIManager coins, UIScrollList storeList )
 	{
 		IAPLockedObject kids = button.AddComponent<IAPLockedObject>( );
 		kids.m_storeItem = JALVANEXStoreRegistry.Instance.GetItem( "Kids" );
@@ -233,6 +284,6 @@ public static class MenuScenes
 		Button( "Yes", popup, kids, "OnMoreCoinsPromptYes" );
 		kids.m_coinsManager = coins;
 		kids.m_lockIcon = Build.Add<PackedSprite>( "Lock", button.transform ).gameObject;
-		kids.m_scrollList = Build.Add<UIScrollList>( "StoreList", BootScenes.Panel( menus, "IAPPanel" ).transform );
+		kids.m_scrollList = storeList;
 	}
 }

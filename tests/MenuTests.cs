@@ -15,7 +15,8 @@ public abstract class MenuTest : GameTest
 	{
 		m_server = new LocalServer( ( req, body ) => req.Url.AbsolutePath.EndsWith( "games.xml" ) ? m_games : "<data><data/><currency>"
 			+ "<item id=\"sushichop_0_1000\" price=\"$0.99\" desc=\"1,000\"/>"
-			+ "<item id=\"sushichop_0_5000\" price=\"$3.99\" desc=\"5,000\" coinBonus=\"+25%\" iconValue=\"1\"/></currency></data>" );
+			+ "<item id=\"sushichop_0_5000\" price=\"$3.99\" desc=\"5,000\" coinBonus=\"+25%\" iconValue=\"1\"/></currency>"
+			+ "<news><item msg=\"Hello\" active=\"true\"/></news></data>" );
 		WWW.Hosts["svc.game-config.example"] = WWW.Hosts["www.games-service.example"] = new Uri( m_server.Url ).Authority;
 		Scenes.Register( );
 	}
@@ -153,7 +154,7 @@ public class MenuTests : MenuTest
 	[Fact]
 	public void TheStoreOptionsAchievementsCreditsAndLeaderboardPanelsOpenAndClose( )
 	{
-		m_games = "<data><item active=\"true\" descText=\"Other Game\" clickURL=\"http://other.example\" imgURL=\"\"/>"
+		m_games = "<data><item active=\"true\" descText=\"Other Game\" clickURL=\"http://other.example\" imgURL=\"http://www.games-service.example/other.png\"/>"
 			+ "<item active=\"false\" descText=\"Old Game\"/></data>";
 		UIPanelManager menus = Boot( ).m_menuPanelMgr;
 		Press( "MainMenuPanel/Store" );
@@ -166,7 +167,7 @@ public class MenuTests : MenuTest
 				Press( "MainMenuPanel/" + panel );
 			Assert.Equal( panel, Current( menus ) );
 			Engine.Run( 0.5f );
-			Press( panel + "/Back" );
+			Key( KeyCode.Escape );		// the back key presses the panel's Back
 			Engine.Run( 0.5f );
 			Assert.Equal( "MainMenuPanel", Current( menus ) );
 			Assert.False( BootScenes.Panel( menus, panel ).gameObject.activeSelf );
@@ -175,6 +176,14 @@ public class MenuTests : MenuTest
 		Assert.Equal( 1, games.Count );
 		Assert.Equal( "Other Game", ( (UIListItem)games.GetItem( 0 ) ).Text );
 		Assert.True( MenuJALVANEXGames.ms_bHasJALVANEXGames );
+		Press( "MainMenuPanel/Credits" );
+		Engine.Run( 0.2f );
+		WWWTexture image = games.GetItem( 0 ).transform.GetComponentInChildren<WWWTexture>( );	// downloaded once shown
+		Assert.True( image.RemoteTexture != null && image.renderer.material.mainTexture == image.RemoteTexture );
+		Assert.Contains( "Application.OpenURL: http://other.example", Logs.Of( ( ) => Press( "GamesList/GameItem(Clone)" ) ) );
+		Key( KeyCode.Escape );
+		Engine.Run( 0.5f );
+		Assert.Equal( "Hello", Find<SpriteText>( "NewsBar/News" ).Text );	// the config's news
 
 		Press( "MainMenuPanel/Leaderboards" );
 		Assert.True( ScreenDoorControl.Instance.IsClosed );
@@ -227,6 +236,41 @@ public class StoreMenuTests : MenuTest
 		JALVANEXStoreRegistry.Instance.GetItem( "FishPackA" ).Give( 1 );
 		Engine.LoadNow( "MainMenu" );
 		Assert.Equal( new Vector3( 0, 1000, 0 ), Find<SpriteText>( "FishPackText" ).transform.localPosition );
+		Assert.Empty( Engine.Exceptions );
+	}
+
+	[Fact]
+	public void TheResultsScreensStoreListsTheItemsARowUpgradesItsItemShortCoinsBringThePopupAndFreeCoinsTheOfferWall( )
+	{
+		Boot( );
+		MainMenuControl.ms_queuedPanel = "IAPPanel";	// as the results screen's Store button leaves it
+		Engine.LoadNow( "MainMenu" );
+		MainMenuControl menu = WaitMenu( );
+		Assert.Equal( "IAPPanel", Current( menu.m_menuPanelMgr ) );
+		Assert.Equal( "StorePanel", Current( menu.m_storePanelMgr ) );
+		Assert.Equal( 14, Find<UIScrollList>( "StorePanel/StoreList" ).Count );
+		UIPanelManager popups = Find<UIPanelManager>( "StorePopups" );
+		Press( "KnifeJade/Buy" );
+		Assert.Equal( "PopupPanel", Current( popups ) );
+		Assert.Equal( 0, Level( "KnifeJade" ) );
+
+		JALVANEXCurrency.Instance.AddCurrency( 0, 2400 );
+		Func<string> row = ( ) => Find<SpriteText>( "KnifeJade/status" ).Text + " " + Find<SpriteText>( "KnifeJade/cost" ).Text;
+		Assert.Equal( "UNLOCK 800", row( ) );
+		Press( "KnifeJade/Buy" );
+		Assert.Equal( "ConfirmPanel", Current( popups ) );
+		Assert.Equal( "KnifeJade?", Find<SpriteText>( "ConfirmPanel/itemText" ).Text );
+		Press( "ConfirmPanel/Yes" );
+		Assert.Equal( new int[] { 1600, 1 }, new int[] { Coins, Level( "KnifeJade" ) } );
+		Assert.Equal( "UPGRADE 1600", row( ) );
+		Press( "KnifeJade/Buy" );
+		Press( "ConfirmPanel/Yes" );
+		Assert.Equal( new int[] { 0, 2 }, new int[] { Coins, Level( "KnifeJade" ) } );
+		Assert.Equal( "FULLY UPGRADED", Find<SpriteText>( "KnifeJade/status" ).Text );
+
+		Press( "StorePanel/GetMoreCoins" );
+		Engine.Run( 0.5f );
+		Assert.Matches( "TapjoyAndroid.showOffers|W3i: showOfferWall", Logs.Of( ( ) => Press( "MoreCoinsPanel/FreeCoins" ) ) );	// the wall the config chose
 		Assert.Empty( Engine.Exceptions );
 	}
 
@@ -338,15 +382,21 @@ public class SettingsMenuTests : MenuTest
 			Assert.False( Find<MusicControl>( "Music" ).audio.isPlaying );
 			Press( "Options/Fullscreen" );
 			Engine.Step( );
+			Assert.Equal( "1280x720", Find<UIButton>( "Options/Resolution" ).Text );
+			Press( "Options/Resolution" );
+			Assert.Equal( "1366x768", Find<UIButton>( "Options/Resolution" ).Text );
+			Press( "Options/Quality" );
+			Assert.Equal( "Beautiful", Find<UIButton>( "Options/Quality" ).Text );
 			Press( "Options/ApplyRes" );
-			Assert.Equal( new int[] { 0, 0, 1, 1280, 720 }, Array.ConvertAll( new string[] { "music", "sfx", "FS", "ResX", "ResY" }, k => PlayerPrefs.GetInt( k ) ) );
+			Assert.Equal( new int[] { 0, 0, 1, 1366, 768 }, Array.ConvertAll( new string[] { "music", "sfx", "FS", "ResX", "ResY" }, k => PlayerPrefs.GetInt( k ) ) );
+			Assert.Equal( 4, QualitySettings.GetQualityLevel( ) );
 
 			// The next start: the options as saved, the screen as it was.
 			Screen.SetResolution( 960, 640, false );
 			Engine.Reset( );
 			FreshProcess( );
 			Boot( );
-			Assert.Equal( new object[] { 1280, 720, true }, new object[] { Screen.width, Screen.height, Screen.fullScreen } );
+			Assert.Equal( new object[] { 1366, 768, true }, new object[] { Screen.width, Screen.height, Screen.fullScreen } );
 			Assert.False( OptionsHandler.m_bMusicOn || OptionsHandler.m_bSfxOn );
 			Assert.False( Find<MusicControl>( "Music" ).audio.isPlaying || Find<SFXOnOff>( "MenuAmbience" ).audio.isPlaying );
 			Press( "MainMenuPanel/Options" );
@@ -358,6 +408,7 @@ public class SettingsMenuTests : MenuTest
 		finally
 		{
 			Screen.SetResolution( 960, 640, false );
+			QualitySettings.SetQualityLevel( 3 );
 		}
 	}
 
