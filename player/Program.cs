@@ -127,9 +127,9 @@ public static class Program
 	// A button on screen, by its object's name, or a button of the open alert, by its text.
 	static void Press( string name )
 	{
-		string[] alert = JALVANEXEtcetera.Exists( ) ? JALVANEXEtcetera.Instance.OpenAlertButtons : null;
+		string[] alert = EtceteraAndroidManager.OpenAlertButtons;
 		if ( alert != null && Array.IndexOf( alert, name ) >= 0 )
-			JALVANEXEtcetera.Instance.Answer( name );
+			EtceteraAndroidManager.Answer( name );
 		else
 		{
 			GameObject go = GameObject.Find( name );

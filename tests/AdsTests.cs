@@ -214,7 +214,7 @@ public class AdsTests : PartnerTest
 		Assert.Equal( 0, Coins );					// the points are spent first
 		TapjoyAndroidManager.RaiseSpendPointsResponse( "0" );
 		Assert.Equal( 40, Coins );
-		Assert.True( JALVANEXEtcetera.Instance.Answer( "OK" ) );
+		Assert.True( EtceteraAndroidManager.Answer( "OK" ) );
 
 		Engine.Run( 3.1f );						// a request within 3 s is ignored
 		AdManager.bW3iOfferwall = true;				// as the config's bW3iOfferwall sets it
@@ -225,11 +225,11 @@ public class AdsTests : PartnerTest
 
 		MartazManager.RaiseGotReward( 2, 15 );
 		Assert.Equal( 95, Coins );
-		Assert.True( JALVANEXEtcetera.Instance.Answer( "OK" ) );
+		Assert.True( EtceteraAndroidManager.Answer( "OK" ) );
 		PlayHavenManager.RaiseRewardGiven( 1, new PlayHaven.Reward { name = "coins", quantity = 5 } );
 		PlayHavenManager.RaiseRewardGiven( 2, new PlayHaven.Reward { name = "gems", quantity = 5 } );
 		Assert.Equal( 100, Coins );
-		Assert.Null( JALVANEXEtcetera.Instance.OpenAlertButtons );
+		Assert.Null( EtceteraAndroidManager.OpenAlertButtons );
 
 		// A refunded pack takes its coins back; a refund of an unknown product takes nothing.
 		GoogleIABManager.RaiseQueryInventorySucceeded( new List<GooglePurchase> {

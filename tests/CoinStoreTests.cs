@@ -122,14 +122,14 @@ public class CoinStoreTests : GameTest
 		Engine.Step( );
 		shop.OnBuyItem( kPack );
 		Assert.Equal( 1, refused );
-		Assert.True( JALVANEXEtcetera.Instance.Answer( "OK" ) );
+		Assert.True( EtceteraAndroidManager.Answer( "OK" ) );
 
 		Assert.True( Engine.RunUntil( ( ) => JALVANEXStoreKit.Instance.CanMakePayments( ), 1f ) );
 		Application.internetReachability = NetworkReachability.NotReachable;
 		shop.OnBuyItem( kPack );
 		Engine.Run( 0.5f );
 		Assert.Equal( 2, refused );
-		Assert.True( JALVANEXEtcetera.Instance.Answer( "OK" ) );
+		Assert.True( EtceteraAndroidManager.Answer( "OK" ) );
 		Assert.Equal( new string[] { "init True" }, m_events );	// neither request reached the store
 	}
 

@@ -208,10 +208,10 @@ public class ConfigTests : PartnerTest
 		Assert.Contains( "PlayHaven: ShowCrossPromotionWidget", log );
 		AdManager.bUseChartboostMoreGames = true;				// as the config sets it; nothing is cached
 		more.SendMessage( "OnOtherGames" );
-		Assert.True( JALVANEXEtcetera.Instance.Answer( "OK" ) );
+		Assert.True( EtceteraAndroidManager.Answer( "OK" ) );
 		Application.internetReachability = NetworkReachability.NotReachable;
 		Assert.DoesNotContain( "ChartBoost", Logs.Of( ( ) => more.SendMessage( "OnOtherGames" ) ) );
-		Assert.True( JALVANEXEtcetera.Instance.Answer( "OK" ) );
+		Assert.True( EtceteraAndroidManager.Answer( "OK" ) );
 		PlayHavenMoreGamesHandler.ms_urlRedirect = "http://games.example/all";
 		Assert.Contains( "Application.OpenURL: http://games.example/all", Logs.Of( ( ) => more.SendMessage( "OnOtherGames" ) ) );
 		PlayHavenMoreGamesHandler.ms_urlRedirect = null;

@@ -30,14 +30,17 @@ public abstract class GameTest : IDisposable
 	}
 
 	// The game's statics as a new process has them: the one-time start-up not run yet, nobody
-	// listening to the billing, alert and Tapjoy events, no slow motion, special mode or tournament on.
+	// listening to the billing, alert and Tapjoy events, no alert open, no slow motion, special mode or tournament on.
 	protected static void FreshProcess( )
 	{
 		Static( typeof( SushiChop_GameInfo ), "ms_bInitialized", false );
-		foreach ( Type t in new Type[] { typeof( GoogleIABManager ), typeof( AmazonIAPManager ), typeof( JALVANEXStoreKitManager ), typeof( JALVANEXEtceteraManager ), typeof( TapjoyAndroidManager ) } )
+		foreach ( Type t in new Type[] { typeof( GoogleIABManager ), typeof( AmazonIAPManager ), typeof( JALVANEXStoreKitManager ), typeof( JALVANEXEtceteraManager ),
+			typeof( EtceteraAndroidManager ), typeof( TapjoyAndroidManager ) } )
 			foreach ( FieldInfo f in t.GetFields( BindingFlags.Static | BindingFlags.NonPublic ) )
 				if ( typeof( Delegate ).IsAssignableFrom( f.FieldType ) )
 					f.SetValue( null, null );
+				else if ( f.GetValue( null ) is System.Collections.IList open )
+					open.Clear( );	// no alert left open
 		JALVANEXAnimDoneDelegate.m_globalOnDoneDelegate = null;
 		JALVANEXTime.ResetTimeScale( );
 		Static( typeof( JALVANEXTime ), "m_bSlowMoInAction", false );

@@ -179,7 +179,7 @@ public class HudTests : MenuTest
 		Assert.Equal( "Get the 1000 coin pack for Unavailable?", chance.m_buyCoinMainText.Text );
 		Press( "BuyCoinPanels/Offer/Yes" );
 		Engine.Run( 0.2f );
-		Assert.True( JALVANEXEtcetera.Instance.Answer( "OK" ) );	// bought unpaid: it failed
+		Assert.True( EtceteraAndroidManager.Answer( "OK" ) );	// bought unpaid: it failed
 		Assert.Equal( GameManager.eGameState.LASTCHANCE, GameManager.Instance.GameState );
 		Press( "LastChancePanels/Offer/No" );
 		Assert.True( GameManager.Instance.GameOver );

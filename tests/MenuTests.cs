@@ -212,7 +212,7 @@ public class StoreMenuTests : MenuTest
 		string log = Logs.Of( ( ) => { Press( "Pack0" ); Engine.Run( 0.2f ); } );
 		Assert.Contains( "GoogleIAB.purchaseProduct sushichop_0_1000: unpaid, fails", log );
 		Assert.Contains( "Alert: Purchase failed / Billing Unavailable.  Please try again [OK]", log );
-		Assert.True( JALVANEXEtcetera.Instance.Answer( "OK" ) );
+		Assert.True( EtceteraAndroidManager.Answer( "OK" ) );
 		Assert.Equal( 0, Coins );
 		Press( "MoreCoinsPanel/Back" );
 		Press( "IAPPanel/Back" );
@@ -295,7 +295,7 @@ public class StoreMenuTests : MenuTest
 			Assert.False( JALVANEXStoreKit.Instance.IsRestoring );
 			Assert.Equal( "StorePanel", Current( menu.m_storePanelMgr ) );
 			Assert.Contains( amazon ? "Alert: Restoring your old purchases complete [OK]" : "Alert: Restoring your previous purchases failed", log );
-			Assert.True( JALVANEXEtcetera.Instance.Answer( "OK" ) );
+			Assert.True( EtceteraAndroidManager.Answer( "OK" ) );
 			Assert.Equal( 0, Level( "KnifeJade" ) );
 			Assert.Equal( 0, Coins );
 		}

@@ -8,7 +8,6 @@ using System.Collections.Generic;
 /// </summary>
 public class JALVANEXAnalytics : AutoCreatedSingleton<JALVANEXAnalytics>
 {
-	private static string ms_sessionKey;
 	private static Dictionary<string, float> ms_timedEvents = new Dictionary<string, float>();
 
 	private int m_swrveAppId;
@@ -20,7 +19,6 @@ public class JALVANEXAnalytics : AutoCreatedSingleton<JALVANEXAnalytics>
 
 	public static void StartSession( string apiKey )
 	{
-		ms_sessionKey = apiKey;
 		Record( "StartSession", null );
 	}
 

@@ -24,7 +24,7 @@ public class LocalizedString
 		m_text = text;
 	}
 
-	// No translations ship with the game data here, so every language reads the English text.
+	// The text SetString gave for the current language, else the English text.
 	public override string ToString( )
 	{
 		return m_text ?? m_string;

@@ -1,8 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Debug console shown over the game; lines are kept only while m_bEnableLog is on. This program
-/// has no screen to draw it on, so the lines go to the log.
+/// Debug console of the game: while m_bEnableLog is on, its lines go to the log.
 /// </summary>
 public class OnscreenLog
 {

@@ -2,30 +2,65 @@ using UnityEngine;
 using System;
 
 /// <summary>
-/// Facebook sign-in and posting. The Facebook service is not in this program: calls are logged, no
-/// sign-in succeeds, and nothing is posted, so every result handed back is false.
+/// Facebook sign-in and posting through the Facebook plugin. Each call's result comes back from the
+/// plugin's events and is handed to its onDone.
 /// </summary>
 public class JALVANEXFacebook : AutoCreatedSingleton<JALVANEXFacebook>
 {
+	private Action<bool> m_onLogin;
+	private Action<bool> m_onPost;
+
+	void Awake()
+	{
+		FacebookAndroidManager.loginSucceededEvent += LoginSucceeded;
+		FacebookAndroidManager.loginFailedEvent += LoginFailed;
+		FacebookAndroidManager.postSucceededEvent += PostSucceeded;
+		FacebookAndroidManager.postFailedEvent += PostFailed;
+	}
+
+	void OnDestroy()
+	{
+		FacebookAndroidManager.loginSucceededEvent -= LoginSucceeded;
+		FacebookAndroidManager.loginFailedEvent -= LoginFailed;
+		FacebookAndroidManager.postSucceededEvent -= PostSucceeded;
+		FacebookAndroidManager.postFailedEvent -= PostFailed;
+	}
+
 	public void Init(string appId)
 	{
-		Debug.Log("Facebook: init " + appId);
+		FacebookAndroid.init(appId);
 	}
 
 	public bool IsLoggedIn()
 	{
-		return false;
+		return FacebookAndroid.isSessionValid();
 	}
 
 	public void LoginWithRequestedPermissions(Action<bool> onDone, string[] permissions)
 	{
-		Debug.Log("Facebook: login asking for " + string.Join(", ", permissions) + ": no sign-in service");
-		onDone(false);
+		m_onLogin = onDone;
+		FacebookAndroid.loginWithRequestedPermissions(permissions);
 	}
 
 	public void PostMessageWithLinkAndLinkToImage(Action<bool> onDone, string message, string link, string linkName, string imageUrl, string caption)
 	{
-		Debug.Log("Facebook: post \"" + message + "\" with " + linkName + " " + link + ": not signed in");
-		onDone(false);
+		m_onPost = onDone;
+		FacebookAndroid.postMessageWithLinkAndLinkToImage(message, link, linkName, imageUrl, caption);
+	}
+
+	void LoginSucceeded() { Done(ref m_onLogin, true); }
+	void LoginFailed(string error) { Debug.Log("Facebook login failed: " + error); Done(ref m_onLogin, false); }
+	void PostSucceeded() { Done(ref m_onPost, true); }
+	void PostFailed(string error) { Debug.Log("Facebook post failed: " + error); Done(ref m_onPost, false); }
+
+	// Hands a result to the caller waiting for it, once.
+	private static void Done(ref Action<bool> onDone, bool result)
+	{
+		Action<bool> del = onDone;
+		onDone = null;
+		if (del != null)
+		{
+			del(result);
+		}
 	}
 }
