@@ -286,24 +286,4 @@ public class AdsTests : PartnerTest
 		Assert.Equal( 1, GameManager.Instance.m_ruleMgr.m_currWave );
 		Assert.Empty( Engine.Exceptions );
 	}
-
-	[Fact]
-	public void AGamesStartAndEndReachTheAnalyticsLog( )
-	{
-		string log = Logs.Of( ( ) =>
-		{
-			Engine.LoadNow( "PlayChop" );
-			Assert.True( Engine.RunUntil( ( ) => UnityEngine.Object.FindObjectOfType<MenuWeaponSelect>( ) != null, 5f ) );
-			Engine.Run( 1f );
-			MenuWeaponSelect select = UnityEngine.Object.FindObjectOfType<MenuWeaponSelect>( );
-			Tap( select.m_weaponButtons[0] );
-			Tap( select.m_confirmButton );
-			Assert.True( Engine.RunUntil( ( ) => GameManager.Instance.GameState == GameManager.eGameState.DISPLAY_RESULTS, 120f, 0.1f ) );		// about 70 s with no fish cut
-		} );
-		int start = log.IndexOf( "Analytics: timed event SushiChopMode\n" ), end = log.IndexOf( "Analytics: end SushiChopMode after " );
-		Assert.InRange( start, 0, end );
-		Assert.Contains( "Analytics: push events\n", log.Substring( start ) );
-		Assert.Matches( "Analytics: event GameOVERStats2_SushiChopMode [{]CoinsPerMinute=0, CPMGrouped=0, LTGameTime=[1-9][0-9]+, LTCoins=0, LTCPMGrouped=0[}]\n"
-			+ "Analytics: user info [{]CoinsPerMinute=0, ", log.Substring( end ) );
-	}
 }

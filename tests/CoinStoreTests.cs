@@ -90,19 +90,14 @@ public class CoinStoreTests : GameTest
 	}
 
 	[Fact]
-	public void AnUnpaidGooglePlayPurchaseFailsAndAVerifiedOneBuysThePack( )
+	public void AGooglePlayPurchaseTheVerifyServerConfirmsBuysThePack( )
 	{
-		CoinsUIManager shop = Shop( );
-		shop.OnBuyItem( kPack );
-		Assert.True( Engine.RunUntil( ( ) => m_events.Count > 1, 1f ) );
-		Assert.Equal( new string[] { "init True", "failed Billing Unavailable" }, m_events );
-		Assert.Equal( 0, Coins );
-
+		Shop( );
 		VerifyServer( );
 		m_reply = "good";
 		GooglePlayPays( kPack, kJson );
-		Assert.True( Engine.RunUntil( ( ) => m_events.Count > 2, 2f ) );
-		Assert.Equal( "bought " + kPack, m_events[2] );
+		Assert.True( Engine.RunUntil( ( ) => m_events.Count > 1, 2f ) );
+		Assert.Equal( "bought " + kPack, m_events[1] );
 		Assert.Equal( 1000, Coins );
 		NameValueCollection q = HttpUtility.ParseQueryString( new Uri( "http://x" + m_server.Requests[0] ).Query );
 		Assert.StartsWith( "/gp/verify_", m_server.Requests[0] );

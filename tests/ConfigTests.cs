@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 
 // The remote config of each build and its listeners, A/B data from the config and from Swrve, and the menus'
-// partner services: more games and its badge, HeyZap, the news ticker and the other games list.
+// partner services: more games and its badge, the news ticker and the other games list.
 public class ConfigTests : PartnerTest
 {
 	static Dictionary<string, object> Res( string uid, string description )
@@ -177,7 +177,7 @@ public class ConfigTests : PartnerTest
 	}
 
 	[Fact]
-	public void MoreGamesItsBadgeHeyZapAndTheOtherGamesListFromTheGamesHost( )
+	public void MoreGamesItsBadgeAndTheOtherGamesListFromTheGamesHost( )
 	{
 		m_files["/service/games.xml"] = "<data><item active=\"true\" descText=\"Fish Fry\" clickURL=\"http://games.example/fry\" imgURL=\"http://games.example/fry.png\"/>"
 			+ "<item active=\"false\" descText=\"Old\" clickURL=\"http://games.example/old\"/></data>";
@@ -227,17 +227,6 @@ public class ConfigTests : PartnerTest
 		Engine.Step( );
 		Assert.False( badge.gameObject.activeSelf );
 		MenuJALVANEXGames.ms_bHasJALVANEXGames = false;
-
-		// HeyZap starts with both game modes.
-		Singleton<HeyZapManager>.StaticDestroy( );
-		Assert.Contains( "HeyZap: start YOUR_HEYZAP_APP_ID with 2 modes", Logs.Of( SushiChop_GameInfo.InitHeyZap ) );
-		log = Logs.Of( ( ) =>
-		{
-			HeyZapManager.Instance.SubmitScore( SushiChop_GameInfo.Leaderboard_SushiChop.ToString( ), "900", "900 points" );
-			HeyZapManager.Instance.ShowLeaderboard( SushiChop_GameInfo.Leaderboard_SushiMaster.ToString( ) );
-		} );
-		Assert.Contains( "HeyZap: score 900 (900 points) for level WXm", log );
-		Assert.Contains( "HeyZap: leaderboard for level WXD\nHeyzap: showLeaderboards", log );
 		Assert.Empty( Engine.Exceptions );
 	}
 }

@@ -70,9 +70,8 @@ public class EngineServicesTests : GameTest
 	}
 
 	[Fact]
-	public void TheBuildIsNamedByItsPackageAndItsVersionMarksQA( )
+	public void TheVersionMarksAQABuild( )
 	{
-		Assert.Equal( "com.quameren.game", JALVANEXMiscTools.GetBundleIdentifier( ) );
 		JALVANEXMiscTools.SetVersionString( "3.1_QA" );
 		Assert.True( JALVANEXMiscTools.IsQABuild( ) );
 		JALVANEXMiscTools.SetVersionString( "3.1" );

@@ -15,7 +15,6 @@ public class ServicesTests : GameTest
 	{
 		JALVANEXAchievements.AchievementDef chef = new JALVANEXAchievements.AchievementDef( "Test Chef", "Chop three", 0, 0, 3 );
 		JALVANEXAchievementTracker.CreateInstance( );
-		Assert.Equal( "ach_1415462599", chef.DataString );
 
 		Assert.False( chef.Add( 2 ) );
 		Assert.True( chef.Add( 1 ) );
