@@ -34,8 +34,8 @@ public abstract class GameTest : IDisposable
 	protected static void FreshProcess( )
 	{
 		Static( typeof( SushiChop_GameInfo ), "ms_bInitialized", false );
-		foreach ( Type t in new Type[] { typeof( GoogleIABManager ), typeof( AmazonIAPManager ), typeof( JALVANEXStoreKitManager ), typeof( JALVANEXEtceteraManager ), typeof( TapjoyAndroidManager ) } )
-			foreach ( FieldInfo f in t.GetFields( BindingFlags.Static | BindingFlags.NonPublic ) )
+		foreach ( Type t in new Type[] { typeof( GoogleIABManager ), typeof( AmazonIAPManager ), typeof( JALVANEXStoreKitManager ), typeof( JALVANEXEtceteraManager ), typeof( TapjoyAndroidManager ), typeof( PellaRaManager ) } )
+			foreach ( FieldInfo f in t.GetFields( BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public ) )
 				if ( typeof( Delegate ).IsAssignableFrom( f.FieldType ) )
 					f.SetValue( null, null );
 		JALVANEXAnimDoneDelegate.m_globalOnDoneDelegate = null;

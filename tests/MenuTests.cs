@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Reflection;
 using System.Text;
 using UnityEngine;
@@ -255,6 +256,31 @@ public class StoreMenuTests : MenuTest
 			Assert.Equal( 0, Level( "KnifeJade" ) );
 			Assert.Equal( 0, Coins );
 		}
+		Assert.Empty( Engine.Exceptions );
+	}
+
+	// On the native storefront's build the catalogue, a purchase and a restore go to it, not to Google Play.
+	[Fact]
+	public void OnTheNativeStorefrontTheCatalogueAPurchaseAndARestoreAskIt( )
+	{
+		BuildSettings( "disttag=pellara\n" );
+		string log = Logs.Of( ( ) => Boot( ) );
+		Assert.Contains( "[BFG] BFG recv goods: Success", log );
+		Assert.Equal( JALVANEXStoreKit.Status.NotAvailable, JALVANEXStoreKit.Instance.GetStatus( ) );	// its catalogue is empty
+		PellaRaManager.productListReceivedDelegate( new List<StoreKitProduct> { new StoreKitProduct { productIdentifier = "sushichop_0_1000" } } );	// the test's own
+		Assert.True( JALVANEXStoreKit.Instance.CanMakePayments( ) );
+		log += Logs.Of( ( ) =>
+		{
+			JALVANEXStoreKit.Instance.PurchaseProduct( "sushichop_0_1000" );
+			Engine.Run( 0.2f );
+			JALVANEXStoreKit.Instance.RestorePurchases( );
+			Engine.Run( 0.2f );
+		} );
+		Assert.Contains( "Alert: Purchase failed / Failure.  Please try again [OK]", log );	// the native answer's status
+		Assert.Contains( "[BFG] BFG recv goods: Failure", log );	// its restore answer
+		Assert.DoesNotContain( "GoogleIAB", log );
+		Assert.DoesNotContain( "RESTORE DOES NOT WORK", log );
+		Assert.Equal( 0, Coins );
 		Assert.Empty( Engine.Exceptions );
 	}
 

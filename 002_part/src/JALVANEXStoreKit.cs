@@ -196,7 +196,7 @@ public class JALVANEXStoreKit : AutoCreatedSingleton<JALVANEXStoreKit>
 		{
 			AmazonIAP.initiateItemDataRequest( new string[] { "sushichop_0_1000" } );
 		}
-		else
+		else if(!GameConfig.IsBFG)	// the native storefront starts with the game
 		{
 			GoogleIAB.init(publicKey);
 		}
@@ -213,6 +213,8 @@ public class JALVANEXStoreKit : AutoCreatedSingleton<JALVANEXStoreKit>
 		m_cachedIAPList = iaps;
 		if(Application.isEditor || JALVANEXCrossPlatformCfg.GetValue("FakeIAP") == "1")
 			m_status = Status.Available;
+		else if(GameConfig.IsBFG)
+			PellaRaManager.Instance.GetProducts();
 		else
 		{
 			if(m_status == Status.GetProducts)
@@ -278,6 +280,8 @@ public class JALVANEXStoreKit : AutoCreatedSingleton<JALVANEXStoreKit>
 		m_purchaseStartTime = JALVANEXTime.realtimeSinceStartup;
 		if(m_bUseAmazon)
 			AmazonIAP.initiatePurchaseRequest(productIdentifier);
+		else if(GameConfig.IsBFG)
+			PellaRaManager.Instance.MakePurchase(productIdentifier);
 		else
 			GoogleIAB.purchaseProduct(productIdentifier, UnityEngine.Random.Range(int.MinValue, int.MaxValue).ToString());
         m_validatingProductID = string.Empty;
@@ -335,6 +339,12 @@ public class JALVANEXStoreKit : AutoCreatedSingleton<JALVANEXStoreKit>
 			return;
 		}
 
+        if(GameConfig.IsBFG)
+		{
+			PellaRaManager.Instance.RestorePurchases();
+			return;
+		}
+
         Debug.LogError("RESTORE DOES NOT WORK THIS WAY ANY MORE ON GOOGLE PLAY");
         Invoke("GPRestoreFailed", 0f);	// answered as the stores answer, after the caller has set up
     }
@@ -366,6 +376,11 @@ public class JALVANEXStoreKit : AutoCreatedSingleton<JALVANEXStoreKit>
         AmazonIAPManager.purchaseUpdatesRequestSuccessfulEvent += AzpurchaseUpdatesRequestSuccessfulEvent;
         AmazonIAPManager.onSdkAvailableEvent += AzonSdkAvailableEvent;
         AmazonIAPManager.onGetUserIdResponseEvent += AzonGetUserIdResponseEvent;
+
+        PellaRaManager.purchaseCompleteDelegate += purchaseSuccessfulGeneric;
+        PellaRaManager.purchaseFailedDelegate += purchaseFailed;
+        PellaRaManager.productListReceivedDelegate += productListReceived;
+        PellaRaManager.productListFailedDelegate += productListRequestFailed;
 	}
 
     void GoogleIABManager_consumePurchaseSucceededEvent(GooglePurchase obj)
