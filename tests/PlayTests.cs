@@ -584,18 +584,20 @@ public class PlayTests : GameTest
 
 	// The tray: a perfect chop raises the chain and scores it; with both condiments the full tray is
 	// a perfect tray (most coins, perfect-tray achievements), without them it pays the perfect coins.
+	// A full tray scores each slice by its fish's level (the fish challenge raises it), times the wave.
 	[Fact]
 	public void Tray_PerfectChopAndBothCondiments_MakeAPerfectTray( )
 	{
+		Extra( "lvl_Salmon_Fish" ).SetValue( 2 );
 		StartRound( "PlayChop" );
 		GameManager gm = Game;
 		Slash( Launched<Fish>( "Ginger" ) );
 		Slash( Launched<Fish>( "Wasabi" ) );
 		Tray tray = gm.m_activeTray;
-		PerfectChop( Launched<Fish>( null, IsFish ) );
+		PerfectChop( Launched<Fish>( null, f => IsFish( f ) && f.name != "Salmon_Fish" ) );
 		Assert.True( tray.IsWaitingToLeave );
 		Assert.Equal( 1, gm.m_perfectChain );
-		Assert.Equal( 4 * tray.m_scorePerSlice + gm.m_perfectFishScore, gm.Score );
+		Assert.Equal( 4 * tray.m_scorePerSlice + gm.m_perfectFishScore, gm.Score );	// level 1 (never challenged), first wave
 		Assert.Equal( "PerfectFishPanel", gm.m_Hud.m_noticePanelMgr.CurrentPanel.name );
 		Assert.True( Engine.RunUntil( ( ) => gm.Coins == Info.Coins_TrayUltimate, 1f ) );
 		Assert.True( Info.Achievement_1PerfectTray.IsUnlocked( ) );
@@ -603,9 +605,10 @@ public class PlayTests : GameTest
 
 		Assert.True( Engine.RunUntil( ( ) => gm.m_activeTray != null && gm.m_activeTray != tray && gm.m_activeTray.IsReady, 5f ) );
 		int score = gm.Score, coins = gm.Coins;
-		PerfectChop( Launched<Fish>( null, IsFish ) );
+		Assert.Equal( 2, gm.m_ruleMgr.m_currWave );
+		PerfectChop( Launched<Fish>( "Salmon_Fish" ) );
 		Assert.Equal( 2, gm.m_perfectChain );
-		Assert.Equal( score + 40 + 2 * gm.m_perfectFishScore, gm.Score );
+		Assert.Equal( score + 4 * 10 * 2 * 2 + 2 * gm.m_perfectFishScore, gm.Score );	// level 2 slices in the second wave
 		Assert.Equal( "PerfectStreakPanel", gm.m_Hud.m_noticePanelMgr.CurrentPanel.name );
 		Assert.Equal( "x2", gm.m_Hud.m_perfectMultLabel.Text );
 		Assert.True( Engine.RunUntil( ( ) => gm.Coins == coins + Info.Coins_TrayPerfect, 1f ) );

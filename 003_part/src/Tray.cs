@@ -35,6 +35,7 @@ public class Tray : MonoBehaviour
 	int m_lastPerfectFrame = -1;
 	string[] m_slotSushi;			// what each slot holds, null while open
 	string[] m_slotOrder;			// the ordered sushi a slot is kept for, null for any
+	int[] m_slotLevel;				// the level of the fish each slot's slice came from
 	bool[] m_specialFilled;
 	List<GameManager.FishDefinition> m_orders;
 
@@ -59,6 +60,7 @@ public class Tray : MonoBehaviour
 	{
 		m_slotSushi = new string[m_targets.Length];
 		m_slotOrder = new string[m_targets.Length];
+		m_slotLevel = new int[m_targets.Length];
 		m_specialFilled = new bool[m_specialTargets != null ? m_specialTargets.Length : 0];
 	}
 
@@ -163,6 +165,7 @@ public class Tray : MonoBehaviour
 		if ( slot < 0 )
 			return null;
 		m_slotSushi[slot] = sushiName;
+		m_slotLevel[slot] = level;
 
 		if ( bCheckPerfect )
 			Perfect( );
@@ -245,8 +248,8 @@ public class Tray : MonoBehaviour
 			SushiChop_GameInfo.Achievement_50StreakJade.SetValue( 1 );
 	}
 
-	// Every sushi slot is full: the order scores and pays; a perfect chop with both condiments
-	// makes a perfect tray.
+	// Every sushi slot is full: each slice scores by its fish's level, times the wave; the order
+	// pays; a perfect chop with both condiments makes a perfect tray.
 	void Finish()
 	{
 		m_state = eState.Finished;
@@ -255,7 +258,10 @@ public class Tray : MonoBehaviour
 			return;
 
 		GameManager gm = GameManager.Instance;
-		gm.AddScore( m_scorePerSlice * m_targets.Length );
+		int score = 0;
+		foreach ( int level in m_slotLevel )
+			score += m_scorePerSlice * Mathf.Max( 1, level );
+		gm.AddScore( score * gm.m_ruleMgr.m_currWave );
 
 		bool bCondiments = m_specialFilled.Length > 0 && System.Array.TrueForAll( m_specialFilled, b => b );
 		int coins = SushiChop_GameInfo.Coins_Tray;
