@@ -169,11 +169,13 @@ public class HudTests : MenuTest
 		Assert.Null( chance.m_panelMgr.CurrentPanel );
 	}
 
+	// The wallet holds the item's cost, not the price risen while the offer was up.
 	[Fact]
 	public void ALastChanceThePlayerCannotPayOffersTheClosestCoinPackAndRefusedTheRoundEnds( )
 	{
-		MenuLastChance chance = LastChance( 0 );
+		MenuLastChance chance = LastChance( 100 );
 		Assert.True( Engine.RunUntil( Store, 1f ) );
+		Assert.True( Engine.RunUntil( ( ) => chance.m_offerText.Text != "One more life for 100 coins?", 3f ) );
 		Press( "LastChancePanels/Offer/OK" );
 		Assert.Equal( "Offer", Current( chance.m_buyCoinPanelMgr ) );
 		Assert.Equal( "Get the 1000 coin pack for Unavailable?", chance.m_buyCoinMainText.Text );
@@ -184,7 +186,7 @@ public class HudTests : MenuTest
 		Press( "LastChancePanels/Offer/No" );
 		Assert.True( GameManager.Instance.GameOver );
 		Assert.True( Engine.RunUntil( ( ) => HUDManager.Instance.m_RankUpPopupMgr.CurrentPanel != null, 3f ) );	// the results
-		Assert.Equal( 0, Coins );
+		Assert.Equal( 100, Coins );
 	}
 
 	[Fact]

@@ -116,7 +116,7 @@ public class MenuLastChance : MonoSingleton<MenuLastChance>
 
     private void OnOK()
     {
-        if (m_lastChanceItem.CanAfford())
+        if (JALVANEXCurrency.Instance.GetCurrencyAmount(0) >= m_coinCost)
         {
             SuccessfulLife();
         }
