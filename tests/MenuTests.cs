@@ -287,10 +287,12 @@ public class StoreMenuTests : MenuTest
 	[Fact]
 	public void OldSavesMigrateTheirPurchaseFlagsToStoreItemsAndTheirBoardKeys( )
 	{
-		// A 1.x save: its purchases in the prefs.
+		// A 1.x save: its purchases and achievements in the prefs.
 		PlayerPrefs.SetInt( "SushiChopKnifePack1", 1 );
 		PlayerPrefs.SetInt( "SushiChopKids", 1 );
+		PlayerPrefs.SetInt( SushiChop_GameInfo.Achievement_100Fish.DataString, 40 );
 		Boot( );
+		Assert.Equal( new int[] { 40, 40 }, new int[] { SushiChop_GameInfo.Achievement_100Fish.GetCurrentVal( ), Extra( SushiChop_GameInfo.Achievement_100Fish.DataString ).AsInt( ) } );
 		string[] items = { "KnifeJade", "KnifeShurikens", "KnifeThrowing", "KnifeTwin", "Kids", "FishPackA" };
 		Assert.Equal( new int[] { 1, 1, 1, 1, 1, 0 }, Array.ConvertAll( items, Level ) );
 		Assert.False( PlayerPrefs.HasKey( "SushiChopKnifePack1" ) || PlayerPrefs.HasKey( "SushiChopKids" ) );

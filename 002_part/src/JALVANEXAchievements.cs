@@ -62,6 +62,7 @@ public class JALVANEXAchievements
 				pext.SetValue(val);
 			}
 		}
+		RefreshAchievements();	// so the next save keeps the moved values
 	}
 
 	/// <summary>
