@@ -132,6 +132,12 @@ public class HudTests : MenuTest
 		Press( "Score/Quit" );
 		Assert.True( Engine.RunUntil( ( ) => Loaded( "MainMenu" ), 5f ) );
 		Assert.Empty( Engine.Exceptions );
+
+		// The rank shown is saved: the next start reads it back, so the same title is no rank-up again.
+		Engine.Reset( );
+		FreshProcess( );
+		Boot( );
+		Assert.Equal( 1, Extra( "lastRank" ).AsInt( ) );
 	}
 
 	// A round of 1200 points, within 1000 of the best, that fails: the knife, then the offer.

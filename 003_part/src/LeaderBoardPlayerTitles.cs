@@ -101,6 +101,7 @@ public class LeaderBoardPlayerTitles : MonoBehaviour {
 		{
 			higherRank = true;
 			AutoCreatedSingleton<JALVANEXPlayer>.Instance.PlayerExtra["lastRank"].SetValue(i);
+			AutoCreatedSingleton<JALVANEXPlayer>.Instance.SetDirty();	// the round's save came before this
 		}
 		else
 		{
