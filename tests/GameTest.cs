@@ -35,8 +35,8 @@ public abstract class GameTest : IDisposable
 	{
 		Static( typeof( SushiChop_GameInfo ), "ms_bInitialized", false );
 		foreach ( Type t in new Type[] { typeof( GoogleIABManager ), typeof( AmazonIAPManager ), typeof( JALVANEXStoreKitManager ), typeof( JALVANEXEtceteraManager ),
-			typeof( EtceteraAndroidManager ), typeof( TapjoyAndroidManager ) } )
-			foreach ( FieldInfo f in t.GetFields( BindingFlags.Static | BindingFlags.NonPublic ) )
+			typeof( EtceteraAndroidManager ), typeof( TapjoyAndroidManager ), typeof( PellaRaManager ) } )
+			foreach ( FieldInfo f in t.GetFields( BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public ) )
 				if ( typeof( Delegate ).IsAssignableFrom( f.FieldType ) )
 					f.SetValue( null, null );
 				else if ( f.GetValue( null ) is System.Collections.IList open )

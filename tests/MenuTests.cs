@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Reflection;
 using System.Text;
 using UnityEngine;
@@ -302,13 +303,40 @@ public class StoreMenuTests : MenuTest
 		Assert.Empty( Engine.Exceptions );
 	}
 
+	// On the native storefront's build the catalogue, a purchase and a restore go to it, not to Google Play.
+	[Fact]
+	public void OnTheNativeStorefrontTheCatalogueAPurchaseAndARestoreAskIt( )
+	{
+		BuildSettings( "disttag=pellara\n" );
+		string log = Logs.Of( ( ) => Boot( ) );
+		Assert.Contains( "[BFG] BFG recv goods: Success", log );
+		Assert.Equal( JALVANEXStoreKit.Status.NotAvailable, JALVANEXStoreKit.Instance.GetStatus( ) );	// its catalogue is empty
+		PellaRaManager.productListReceivedDelegate( new List<StoreKitProduct> { new StoreKitProduct { productIdentifier = "sushichop_0_1000" } } );	// the test's own
+		Assert.True( JALVANEXStoreKit.Instance.CanMakePayments( ) );
+		log += Logs.Of( ( ) =>
+		{
+			JALVANEXStoreKit.Instance.PurchaseProduct( "sushichop_0_1000" );
+			Engine.Run( 0.2f );
+			JALVANEXStoreKit.Instance.RestorePurchases( );
+			Engine.Run( 0.2f );
+		} );
+		Assert.Contains( "Alert: Purchase failed / Failure.  Please try again [OK]", log );	// the native answer's status
+		Assert.Contains( "[BFG] BFG recv goods: Failure", log );	// its restore answer
+		Assert.DoesNotContain( "GoogleIAB", log );
+		Assert.DoesNotContain( "RESTORE DOES NOT WORK", log );
+		Assert.Equal( 0, Coins );
+		Assert.Empty( Engine.Exceptions );
+	}
+
 	[Fact]
 	public void OldSavesMigrateTheirPurchaseFlagsToStoreItemsAndTheirBoardKeys( )
 	{
-		// A 1.x save: its purchases in the prefs.
+		// A 1.x save: its purchases and achievements in the prefs.
 		PlayerPrefs.SetInt( "SushiChopKnifePack1", 1 );
 		PlayerPrefs.SetInt( "SushiChopKids", 1 );
+		PlayerPrefs.SetInt( SushiChop_GameInfo.Achievement_100Fish.DataString, 40 );
 		Boot( );
+		Assert.Equal( new int[] { 40, 40 }, new int[] { SushiChop_GameInfo.Achievement_100Fish.GetCurrentVal( ), Extra( SushiChop_GameInfo.Achievement_100Fish.DataString ).AsInt( ) } );
 		string[] items = { "KnifeJade", "KnifeShurikens", "KnifeThrowing", "KnifeTwin", "Kids", "FishPackA" };
 		Assert.Equal( new int[] { 1, 1, 1, 1, 1, 0 }, Array.ConvertAll( items, Level ) );
 		Assert.False( PlayerPrefs.HasKey( "SushiChopKnifePack1" ) || PlayerPrefs.HasKey( "SushiChopKids" ) );
