@@ -114,12 +114,11 @@ public static class Program
 		ms_shownScore = score;
 	}
 
-	// A finger on the screen; as on a device, it also holds the mouse button and the "Slice" button.
+	// A finger on the screen; as on a device, it also moves the mouse position and holds the "Slice" button.
 	static void Touch( TouchPhase phase, float x, float y )
 	{
 		Input.mousePosition = new Vector3( x, y, 0f );
 		Input.AddTouch( new Touch( 0, new Vector2( x, y ), phase ) );
-		Input.SetMouseButton( 0, phase != TouchPhase.Ended );
 		Input.SetButton( "Slice", phase != TouchPhase.Ended );
 		Engine.Step( kFrame );
 	}

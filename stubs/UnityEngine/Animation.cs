@@ -5,8 +5,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum WrapMode { Default = 0, Once = 1, Clamp = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
-	public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
+	public enum WrapMode { Default = 0, Once = 1, Loop = 2 }
 
 	public sealed class AnimationEvent
 	{
@@ -31,13 +30,11 @@ namespace UnityEngine
 		public bool enabled;
 		public WrapMode wrapMode;
 		public float length { get { return clip.length; } }
-		public float normalizedTime { get { return length > 0f ? time / length : 1f; } set { time = value * length; } }
 	}
 
 	public class Animation : Behaviour, IEnumerable
 	{
 		public AnimationClip clip;
-		public bool playAutomatically = true;
 		public WrapMode wrapMode;
 		public List<AnimationClip> m_clips = new List<AnimationClip>( );
 		[System.NonSerialized] List<AnimationState> m_states;
@@ -60,22 +57,8 @@ namespace UnityEngine
 
 		public AnimationState this[string name] { get { return States.Find( s => s.name == name ); } }
 		public IEnumerator GetEnumerator( ) { return States.GetEnumerator( ); }
-		public bool isPlaying { get { return States.Exists( s => s.enabled ); } }
-		public bool IsPlaying( string name ) { AnimationState s = this[name]; return s != null && s.enabled; }
-		public int GetClipCount( ) { return States.Count; }
-		public AnimationClip GetClip( string name ) { AnimationState s = this[name]; return s != null ? s.clip : null; }
-
-		public void AddClip( AnimationClip c, string name )
-		{
-			States.RemoveAll( s => s.name == name );
-			States.Add( new AnimationState { clip = c, name = name, wrapMode = c.wrapMode } );
-		}
 
 		public bool Play( ) { return clip != null && Play( clip.name ); }
-		public bool Play( PlayMode mode ) { return Play( ); }
-		public bool Play( string name, PlayMode mode ) { return Play( name ); }
-		public void CrossFade( string name ) { Play( name ); }
-		public void CrossFade( string name, float fadeLength ) { Play( name ); }
 
 		public bool Play( string name )
 		{
@@ -89,11 +72,7 @@ namespace UnityEngine
 			st.weight = 1f;
 			return true;
 		}
-
-		public void Stop( ) { foreach ( AnimationState s in States ) s.enabled = false; }
-		public void Stop( string name ) { AnimationState s = this[name]; if ( s != null ) s.enabled = false; }
 		public void Rewind( ) { foreach ( AnimationState s in States ) s.time = 0f; }
-		public void Sample( ) { }
 
 		void Advance( )
 		{

@@ -6,11 +6,10 @@ namespace UnityEngine
 {
 	public enum RuntimePlatform
 	{
-		OSXEditor, OSXPlayer, WindowsPlayer, OSXWebPlayer, OSXDashboardPlayer, WindowsWebPlayer,
-		WindowsEditor, IPhonePlayer, XBOX360, PS3, Android, LinuxPlayer, MetroPlayerX86, MetroPlayerX64, MetroPlayerARM
+		WindowsPlayer, WindowsEditor, Android, LinuxPlayer
 	}
 
-	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+	public enum NetworkReachability { NotReachable, ReachableViaLocalAreaNetwork }
 
 	public sealed class Application
 	{
@@ -48,11 +47,9 @@ namespace UnityEngine
 		}
 
 		public static string loadedLevelName { get { return m_loadedLevelName; } }
-		public static int loadedLevel { get { return Engine.LevelIndex( m_loadedLevelName ); } }
 		public static bool isLoadingLevel { get { return Engine.Loading; } }
 
 		public static void LoadLevel( string name ) { Engine.QueueLoad( name, false ); }
-		public static void LoadLevelAdditive( string name ) { Engine.QueueLoad( name, true ); }
 		public static AsyncOperation LoadLevelAsync( string name ) { return Engine.QueueLoad( name, false ); }
 		public static AsyncOperation LoadLevelAdditiveAsync( string name ) { return Engine.QueueLoad( name, true ); }
 

@@ -16,7 +16,7 @@ namespace UnityEngine
 	{
 		public AudioClip clip;
 		public float volume = 1f, pitch = 1f;
-		public bool loop, mute, playOnAwake = true, ignoreListenerPause;
+		public bool loop;
 		float m_startedAt = -1f;
 
 		public bool isPlaying
@@ -29,19 +29,14 @@ namespace UnityEngine
 			}
 		}
 
-		public float time { get { return isPlaying ? Time.realtimeSinceStartup - m_startedAt : 0f; } }
-
 		public void Play( ) { m_startedAt = Time.realtimeSinceStartup; }
 		public void Play( ulong delay ) { Play( ); }
 		public void Stop( ) { m_startedAt = -1f; }
 		public void Pause( ) { m_startedAt = -1f; }
 		public void PlayOneShot( AudioClip clip ) { }
-		public void PlayOneShot( AudioClip clip, float volumeScale ) { }
 	}
 
 	public class AudioListener : Behaviour
 	{
-		public static float volume = 1f;
-		public static bool pause;
 	}
 }

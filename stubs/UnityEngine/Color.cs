@@ -9,25 +9,14 @@ namespace UnityEngine
 		public Color( float r, float g, float b ) : this( r, g, b, 1f ) { }
 
 		public static Color white { get { return new Color( 1f, 1f, 1f ); } }
-		public static Color black { get { return new Color( 0f, 0f, 0f ); } }
-		public static Color red { get { return new Color( 1f, 0f, 0f ); } }
-		public static Color green { get { return new Color( 0f, 1f, 0f ); } }
-		public static Color blue { get { return new Color( 0f, 0f, 1f ); } }
 		public static Color yellow { get { return new Color( 1f, 0.921568632f, 0.0156862754f ); } }
 		public static Color grey { get { return new Color( 0.5f, 0.5f, 0.5f ); } }
-		public static Color gray { get { return grey; } }
-		public static Color clear { get { return new Color( 0f, 0f, 0f, 0f ); } }
 
 		public static Color Lerp( Color a, Color b, float t )
 		{
 			t = Mathf.Clamp01( t );
 			return new Color( a.r + ( b.r - a.r ) * t, a.g + ( b.g - a.g ) * t, a.b + ( b.b - a.b ) * t, a.a + ( b.a - a.a ) * t );
 		}
-
-		public static Color operator *( Color c, float f ) { return new Color( c.r * f, c.g * f, c.b * f, c.a * f ); }
-		public static Color operator *( Color x, Color y ) { return new Color( x.r * y.r, x.g * y.g, x.b * y.b, x.a * y.a ); }
-		public static Color operator +( Color x, Color y ) { return new Color( x.r + y.r, x.g + y.g, x.b + y.b, x.a + y.a ); }
-		public static Color operator -( Color x, Color y ) { return new Color( x.r - y.r, x.g - y.g, x.b - y.b, x.a - y.a ); }
 		public static bool operator ==( Color x, Color y ) { return x.r == y.r && x.g == y.g && x.b == y.b && x.a == y.a; }
 		public static bool operator !=( Color x, Color y ) { return !( x == y ); }
 		public override bool Equals( object o ) { return o is Color && this == (Color)o; }

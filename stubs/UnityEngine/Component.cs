@@ -17,30 +17,17 @@ namespace UnityEngine
 		public AudioSource audio { get { return m_gameObject.audio; } }
 		public Rigidbody rigidbody { get { return m_gameObject.rigidbody; } }
 		public Collider collider { get { return m_gameObject.collider; } }
-		public Animation animation { get { return m_gameObject.animation; } }
-		public Camera camera { get { return m_gameObject.camera; } }
 		public ParticleEmitter particleEmitter { get { return m_gameObject.particleEmitter; } }
-		public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>( ); } }
 
 		public bool CompareTag( string t ) { return m_gameObject.tag == t; }
-		public Component GetComponent( Type type ) { return m_gameObject.GetComponent( type ); }
 		public T GetComponent<T>( ) { return m_gameObject.GetComponent<T>( ); }
-		public Component GetComponent( string type ) { return m_gameObject.GetComponent( type ); }
-		public Component[] GetComponents( Type type ) { return m_gameObject.GetComponents( type ); }
 		public T[] GetComponents<T>( ) { return m_gameObject.GetComponents<T>( ); }
 		public T GetComponentInChildren<T>( ) { return transform.GetComponentInChildren<T>( ); }
 		public T[] GetComponentsInChildren<T>( ) { return transform.GetComponentsInChildren<T>( false ); }
 		public T[] GetComponentsInChildren<T>( bool includeInactive ) { return transform.GetComponentsInChildren<T>( includeInactive ); }
-		public Component[] GetComponentsInChildren( Type type ) { return transform.GetComponentsInChildren( type, false ); }
-		public Component[] GetComponentsInChildren( Type type, bool includeInactive ) { return transform.GetComponentsInChildren( type, includeInactive ); }
 
 		public void SendMessage( string methodName ) { m_gameObject.SendMessage( methodName ); }
-		public void SendMessage( string methodName, object value ) { m_gameObject.SendMessage( methodName, value ); }
-		public void SendMessage( string methodName, object value, SendMessageOptions options ) { m_gameObject.SendMessage( methodName, value, options ); }
-		public void SendMessage( string methodName, SendMessageOptions options ) { m_gameObject.SendMessage( methodName, options ); }
 		public void BroadcastMessage( string methodName ) { m_gameObject.BroadcastMessage( methodName ); }
-		public void BroadcastMessage( string methodName, object parameter ) { m_gameObject.BroadcastMessage( methodName, parameter ); }
-		public void BroadcastMessage( string methodName, object parameter, SendMessageOptions options ) { m_gameObject.BroadcastMessage( methodName, parameter, options ); }
 		public void BroadcastMessage( string methodName, SendMessageOptions options ) { m_gameObject.BroadcastMessage( methodName, options ); }
 	}
 
@@ -59,8 +46,6 @@ namespace UnityEngine
 				Engine.EnabledChanged( this );
 			}
 		}
-
-		public bool isActiveAndEnabled { get { return m_enabled && m_gameObject.activeInHierarchy; } }
 	}
 
 	public class MonoBehaviour : Behaviour
@@ -68,10 +53,8 @@ namespace UnityEngine
 		internal bool m_awoken;
 		internal bool m_started;
 		internal bool m_liveEnabled;	// OnEnable sent and OnDisable not yet
-		public bool useGUILayout = true;
 
 		public Coroutine StartCoroutine( IEnumerator routine ) { return Engine.StartCoroutine( this, routine, null ); }
-		public Coroutine StartCoroutine_Auto( IEnumerator routine ) { return StartCoroutine( routine ); }
 		public Coroutine StartCoroutine( string methodName ) { return StartCoroutine( methodName, null ); }
 
 		public Coroutine StartCoroutine( string methodName, object value )
@@ -81,17 +64,7 @@ namespace UnityEngine
 		}
 
 		public void StopCoroutine( string methodName ) { Engine.StopCoroutines( this, c => c.m_methodName == methodName ); }
-		public void StopCoroutine( IEnumerator routine ) { Engine.StopCoroutines( this, c => c.m_routine == routine ); }
-		public void StopCoroutine( Coroutine routine ) { Engine.StopCoroutines( this, c => c == routine ); }
-		public void StopAllCoroutines( ) { Engine.StopCoroutines( this, c => true ); }
 
 		public void Invoke( string methodName, float time ) { Engine.ScheduleInvoke( this, methodName, time, -1f ); }
-		public void InvokeRepeating( string methodName, float time, float repeatRate ) { Engine.ScheduleInvoke( this, methodName, time, repeatRate ); }
-		public void CancelInvoke( ) { Engine.CancelInvokes( this, null ); }
-		public void CancelInvoke( string methodName ) { Engine.CancelInvokes( this, methodName ); }
-		public bool IsInvoking( string methodName ) { return Engine.IsInvoking( this, methodName ); }
-		public bool IsInvoking( ) { return Engine.IsInvoking( this, null ); }
-
-		public static void print( object message ) { Debug.Log( message ); }
 	}
 }

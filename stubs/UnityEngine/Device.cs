@@ -10,9 +10,7 @@ namespace UnityEngine
 	{
 		public static string deviceUniqueIdentifier = Environment.MachineName;
 		public static string deviceModel = "Headless";
-		public static string deviceName = Environment.MachineName;
 		public static string operatingSystem = Environment.OSVersion.ToString( );
-		public static int systemMemorySize = 2048;
 	}
 
 	public class AndroidJavaObject : IDisposable
@@ -40,7 +38,6 @@ namespace UnityEngine
 
 		public void Call( string method, params object[] args ) { Answer<object>( method, args ); }
 		public T Call<T>( string method, params object[] args ) { return Answer<T>( method, args ); }
-		public void CallStatic( string method, params object[] args ) { Answer<object>( method, args ); }
 		public T CallStatic<T>( string method, params object[] args ) { return Answer<T>( method, args ); }
 		public T Get<T>( string field ) { return Answer<T>( field, null ); }
 		public T GetStatic<T>( string field ) { return Answer<T>( field, null ); }

@@ -69,7 +69,6 @@ namespace UnityEngine
 
 		internal static bool BuildingAsset { get { return ms_assetDepth > 0; } }
 		internal static int LevelIndex( string name ) { return ms_sceneOrder.IndexOf( name ); }
-		internal static bool HasLevel( string name ) { return ms_scenes.ContainsKey( name ); }
 
 		internal static Object LoadResource( string path )
 		{
@@ -210,17 +209,6 @@ namespace UnityEngine
 		{
 			Transform p = go.transform.parent;
 			return (object)p == null ? go.name : PathOf( p.gameObject ) + "/" + go.name;
-		}
-
-		internal static Type FindType( string name )
-		{
-			foreach ( Assembly a in AppDomain.CurrentDomain.GetAssemblies( ) )
-			{
-				Type t = a.GetType( name );
-				if ( t != null )
-					return t;
-			}
-			return null;
 		}
 
 		internal static void Added( Component c )
@@ -524,11 +512,6 @@ namespace UnityEngine
 		internal static void CancelInvokes( MonoBehaviour owner, string method )
 		{
 			ms_invokes.RemoveAll( i => i.owner == (object)owner && ( method == null || i.method == method ) );
-		}
-
-		internal static bool IsInvoking( MonoBehaviour owner, string method )
-		{
-			return ms_invokes.Exists( i => i.owner == (object)owner && ( method == null || i.method == method ) );
 		}
 
 		static void RunInvokes( )

@@ -38,7 +38,6 @@ namespace UnityEngine
 		public Rigidbody rigidbody { get { return GetComponent<Rigidbody>( ); } }
 		public Collider collider { get { return GetComponent<Collider>( ); } }
 		public Animation animation { get { return GetComponent<Animation>( ); } }
-		public Camera camera { get { return GetComponent<Camera>( ); } }
 		public ParticleEmitter particleEmitter { get { return GetComponent<ParticleEmitter>( ); } }
 
 		public bool activeSelf { get { return m_activeSelf; } }
@@ -69,8 +68,6 @@ namespace UnityEngine
 			Engine.RefreshActivation( this );
 		}
 
-		public bool CompareTag( string t ) { return tag == t; }
-
 		public Component AddComponent( Type type )
 		{
 			foreach ( RequireComponent req in type.GetCustomAttributes( typeof( RequireComponent ), true ) )
@@ -84,7 +81,6 @@ namespace UnityEngine
 		}
 
 		public T AddComponent<T>( ) where T : Component { return (T)AddComponent( typeof( T ) ); }
-		public Component AddComponent( string className ) { return AddComponent( Engine.FindType( className ) ); }
 
 		public Component GetComponent( Type type )
 		{
@@ -95,18 +91,13 @@ namespace UnityEngine
 		}
 
 		public T GetComponent<T>( ) { return (T)(object)GetComponent( typeof( T ) ); }
-		public Component GetComponent( string type ) { Type t = Engine.FindType( type ); return t == null ? null : GetComponent( t ); }
 		public Component[] GetComponents( Type type ) { return m_components.FindAll( c => type.IsInstanceOfType( c ) && !c.m_destroyed ).ToArray( ); }
 		public T[] GetComponents<T>( ) { return Array.ConvertAll( GetComponents( typeof( T ) ), c => (T)(object)c ); }
 		public T GetComponentInChildren<T>( ) { return transform.GetComponentInChildren<T>( ); }
 		public T[] GetComponentsInChildren<T>( ) { return transform.GetComponentsInChildren<T>( false ); }
 		public T[] GetComponentsInChildren<T>( bool includeInactive ) { return transform.GetComponentsInChildren<T>( includeInactive ); }
-		public Component[] GetComponentsInChildren( Type type ) { return transform.GetComponentsInChildren( type, false ); }
-		public Component[] GetComponentsInChildren( Type type, bool includeInactive ) { return transform.GetComponentsInChildren( type, includeInactive ); }
 
 		public void SendMessage( string methodName ) { SendMessage( methodName, null, SendMessageOptions.RequireReceiver ); }
-		public void SendMessage( string methodName, object value ) { SendMessage( methodName, value, SendMessageOptions.RequireReceiver ); }
-		public void SendMessage( string methodName, SendMessageOptions options ) { SendMessage( methodName, null, options ); }
 
 		public void SendMessage( string methodName, object value, SendMessageOptions options )
 		{
@@ -119,19 +110,12 @@ namespace UnityEngine
 		}
 
 		public void BroadcastMessage( string methodName ) { BroadcastMessage( methodName, null, SendMessageOptions.RequireReceiver ); }
-		public void BroadcastMessage( string methodName, object parameter ) { BroadcastMessage( methodName, parameter, SendMessageOptions.RequireReceiver ); }
 		public void BroadcastMessage( string methodName, SendMessageOptions options ) { BroadcastMessage( methodName, null, options ); }
 
 		public void BroadcastMessage( string methodName, object parameter, SendMessageOptions options )
 		{
 			foreach ( Transform t in transform.GetComponentsInChildren<Transform>( false ) )
 				t.gameObject.SendMessage( methodName, parameter, SendMessageOptions.DontRequireReceiver );
-		}
-
-		public void SendMessageUpwards( string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver )
-		{
-			for ( Transform t = transform; t != null; t = t.parent )
-				t.gameObject.SendMessage( methodName, value, SendMessageOptions.DontRequireReceiver );
 		}
 
 		public static GameObject Find( string name )
@@ -147,8 +131,6 @@ namespace UnityEngine
 			}
 			return null;
 		}
-
-		public static GameObject FindWithTag( string tag ) { return FindGameObjectWithTag( tag ); }
 
 		public static GameObject FindGameObjectWithTag( string tag )
 		{

@@ -4,8 +4,8 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
-	public enum DeviceOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, FaceUp, FaceDown }
+	public enum TouchPhase { Began, Moved, Ended }
+	public enum DeviceOrientation { LandscapeLeft }
 
 	public enum KeyCode
 	{
@@ -40,11 +40,9 @@ namespace UnityEngine
 
 		public static Vector3 mousePosition;
 		public static DeviceOrientation deviceOrientation = DeviceOrientation.LandscapeLeft;
-		public static bool multiTouchEnabled = true;
 
 		public static Touch[] touches { get { return ms_touches.ToArray( ); } }
 		public static int touchCount { get { return ms_touches.Count; } }
-		public static Touch GetTouch( int index ) { return ms_touches[index]; }
 
 		// ---- set by the player or a test ----
 
@@ -53,7 +51,6 @@ namespace UnityEngine
 
 		public static void SetButton( string name, bool down ) { Set( "button:" + name, down ); }
 		public static void SetKey( KeyCode key, bool down ) { Set( "key:" + key, down ); }
-		public static void SetMouseButton( int button, bool down ) { Set( "mouse:" + button, down ); }
 
 		static void Set( string id, bool down )
 		{
@@ -73,12 +70,8 @@ namespace UnityEngine
 		public static bool GetButton( string name ) { return Is( "button:" + name, 1 ); }
 		public static bool GetButtonDown( string name ) { return Is( "button:" + name, 2 ); }
 		public static bool GetButtonUp( string name ) { return Is( "button:" + name, 4 ); }
-		public static bool GetKey( KeyCode key ) { return Is( "key:" + key, 1 ); }
 		public static bool GetKeyDown( KeyCode key ) { return Is( "key:" + key, 2 ); }
 		public static bool GetKeyUp( KeyCode key ) { return Is( "key:" + key, 4 ); }
-		public static bool GetMouseButton( int button ) { return Is( "mouse:" + button, 1 ); }
-		public static bool GetMouseButtonDown( int button ) { return Is( "mouse:" + button, 2 ); }
-		public static bool GetMouseButtonUp( int button ) { return Is( "mouse:" + button, 4 ); }
 
 		internal static void EndFrame( )
 		{

@@ -82,19 +82,6 @@ namespace UnityEngine
 				this[2, 0] * p.x + this[2, 1] * p.y + this[2, 2] * p.z + this[2, 3] );
 		}
 
-		public Vector3 MultiplyPoint( Vector3 p )
-		{
-			float w = this[3, 0] * p.x + this[3, 1] * p.y + this[3, 2] * p.z + this[3, 3];
-			return MultiplyPoint3x4( p ) / ( w == 0f ? 1f : w );
-		}
-
-		public Vector3 MultiplyVector( Vector3 v )
-		{
-			return new Vector3( this[0, 0] * v.x + this[0, 1] * v.y + this[0, 2] * v.z,
-				this[1, 0] * v.x + this[1, 1] * v.y + this[1, 2] * v.z,
-				this[2, 0] * v.x + this[2, 1] * v.y + this[2, 2] * v.z );
-		}
-
 		// General inverse by Gauss-Jordan elimination.
 		public Matrix4x4 inverse
 		{

@@ -6,7 +6,7 @@ using System.Collections.Generic;
 namespace UnityEngine
 {
 	[Flags]
-	public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSave = 4, NotEditable = 8, HideAndDontSave = 13 }
+	public enum HideFlags { DontSave = 4, HideAndDontSave = 13 }
 
 	public class Object
 	{
@@ -42,7 +42,6 @@ namespace UnityEngine
 		public static void Destroy( Object obj ) { Destroy( obj, 0f ); }
 		public static void Destroy( Object obj, float t ) { if ( !IsNull( obj ) ) Engine.QueueDestroy( obj, t ); }
 		public static void DestroyImmediate( Object obj ) { if ( !IsNull( obj ) ) Engine.DestroyNow( obj ); }
-		public static void DestroyObject( Object obj ) { Destroy( obj ); }
 
 		public static void DontDestroyOnLoad( Object target )
 		{
@@ -76,8 +75,6 @@ namespace UnityEngine
 	// Inspector attributes: no inspector here, they only have to exist.
 	[AttributeUsage( AttributeTargets.Field )] public sealed class SerializeField : Attribute { }
 	[AttributeUsage( AttributeTargets.Field )] public sealed class HideInInspector : Attribute { }
-	[AttributeUsage( AttributeTargets.Class )] public sealed class ExecuteInEditMode : Attribute { }
-	[AttributeUsage( AttributeTargets.Class )] public sealed class AddComponentMenu : Attribute { public AddComponentMenu( string menuName ) { } }
 
 	[AttributeUsage( AttributeTargets.Class, AllowMultiple = true )]
 	public sealed class RequireComponent : Attribute

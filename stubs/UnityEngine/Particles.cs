@@ -5,7 +5,7 @@ namespace UnityEngine
 	public class ParticleEmitter : Component
 	{
 		public bool emit = true, enabled = true;
-		public float minEmission = 50f, maxEmission = 50f, minEnergy = 1f, maxEnergy = 1f;
+		public float minEmission = 50f, maxEmission = 50f, maxEnergy = 1f;
 		float m_lastEmitTime = -1f, m_burstEnd = -1f;
 		int m_burst;
 
@@ -21,19 +21,6 @@ namespace UnityEngine
 				return count;
 			}
 		}
-
-		public void Emit( ) { Emit( Mathf.RoundToInt( Random.Range( minEmission, maxEmission ) ) ); }
-
-		public void Emit( int count )
-		{
-			m_burst = Time.time < m_burstEnd ? m_burst + count : count;
-			m_burstEnd = Time.time + maxEnergy;
-		}
-
-		public void ClearParticles( )
-		{
-			m_burstEnd = m_lastEmitTime = -1f;
-		}
 	}
 
 	public class ParticleAnimator : Component
@@ -45,15 +32,9 @@ namespace UnityEngine
 
 	public class ParticleSystem : Component
 	{
-		public float duration = 5f, startLifetime = 5f, emissionRate = 10f;
-		public bool loop = true, playOnAwake = true, enableEmission = true;
+		public float duration = 5f, startLifetime = 5f;
+		public bool loop = true;
 		float m_playedAt = -1f;
-
-		public bool isPlaying { get { return m_playedAt >= 0f && ( loop || Time.time - m_playedAt < duration ); } }
-		public int particleCount { get { return IsAlive( ) ? Mathf.Max( 1, Mathf.RoundToInt( emissionRate * startLifetime ) ) : 0; } }
 		public bool IsAlive( ) { return m_playedAt >= 0f && ( loop || Time.time - m_playedAt < duration + startLifetime ); }
-		public void Play( ) { m_playedAt = Time.time; }
-		public void Stop( ) { m_playedAt = -1f; }
-		public void Clear( ) { }
 	}
 }

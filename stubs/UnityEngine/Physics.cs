@@ -5,7 +5,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
+	public enum ForceMode { Force = 0, Impulse = 1, Acceleration = 5 }
 
 	public class Collider : Component
 	{
@@ -29,13 +29,6 @@ namespace UnityEngine
 
 		// The nearest point of the shape to p, p itself when inside.
 		internal virtual Vector3 ClosestPoint( Vector3 p ) { return transform.TransformPoint( center ); }
-
-		public Bounds bounds { get { return new Bounds( transform.TransformPoint( center ), transform.lossyScale ); } }
-
-		public bool Raycast( Ray ray, out RaycastHit hit, float distance )
-		{
-			return Physics.Cast( this, ray.origin, ray.origin, 0f, ray.direction, distance, out hit );
-		}
 	}
 
 	public class SphereCollider : Collider
@@ -50,37 +43,6 @@ namespace UnityEngine
 			return d.magnitude <= r ? p : c + d.normalized * r;
 		}
 	}
-
-	public class BoxCollider : Collider
-	{
-		public Vector3 size = Vector3.one;
-
-		internal override Vector3 ClosestPoint( Vector3 p )
-		{
-			Vector3 l = transform.InverseTransformPoint( p ) - center, h = size * 0.5f;
-			l = new Vector3( Mathf.Clamp( l.x, -h.x, h.x ), Mathf.Clamp( l.y, -h.y, h.y ), Mathf.Clamp( l.z, -h.z, h.z ) );
-			return transform.TransformPoint( l + center );
-		}
-	}
-
-	public class CapsuleCollider : Collider
-	{
-		public float radius = 0.5f, height = 2f;
-		public int direction = 1;
-
-		internal override Vector3 ClosestPoint( Vector3 p )
-		{
-			Vector3 axis = Vector3.zero;
-			axis[direction] = Mathf.Max( 0f, height * 0.5f - radius );
-			Vector3 a = transform.TransformPoint( center - axis ), b = transform.TransformPoint( center + axis );
-			Vector3 s = transform.lossyScale;
-			float r = radius * Mathf.Max( Mathf.Abs( s.x ), Mathf.Max( Mathf.Abs( s.y ), Mathf.Abs( s.z ) ) );
-			Vector3 q = Physics.ClosestOnSegment( a, b, p ), d = p - q;
-			return d.magnitude <= r ? p : q + d.normalized * r;
-		}
-	}
-
-	public class MeshCollider : BoxCollider { }
 
 	public class Rigidbody : Component
 	{
@@ -201,22 +163,6 @@ namespace UnityEngine
 				}
 			}
 			return found;
-		}
-
-		public static bool Raycast( Ray ray, out RaycastHit hit, float distance = Mathf.Infinity, int layerMask = -1 )
-		{
-			return CastAll( ray.origin, ray.origin, 0f, ray.direction, out hit, Mathf.Min( distance, 1000f ), layerMask );
-		}
-
-		public static bool Raycast( Vector3 origin, Vector3 direction, float distance = Mathf.Infinity, int layerMask = -1 )
-		{
-			RaycastHit hit;
-			return Raycast( new Ray( origin, direction ), out hit, distance, layerMask );
-		}
-
-		public static bool SphereCast( Ray ray, float radius, out RaycastHit hit, float distance = Mathf.Infinity, int layerMask = -1 )
-		{
-			return CastAll( ray.origin, ray.origin, radius, ray.direction, out hit, Mathf.Min( distance, 1000f ), layerMask );
 		}
 
 		public static bool CapsuleCast( Vector3 point1, Vector3 point2, float radius, Vector3 direction, out RaycastHit hit, float distance = Mathf.Infinity, int layerMask = -1 )

@@ -52,7 +52,6 @@ namespace UnityEngine
 
 		public static Quaternion Inverse( Quaternion q ) { return new Quaternion( -q.x, -q.y, -q.z, q.w ); }
 		public static float Dot( Quaternion a, Quaternion b ) { return a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w; }
-		public static float Angle( Quaternion a, Quaternion b ) { return (float)Math.Acos( Math.Min( Math.Abs( Dot( a, b ) ), 1f ) ) * 2f * Mathf.Rad2Deg; }
 
 		public static Quaternion LookRotation( Vector3 forward ) { return LookRotation( forward, Vector3.up ); }
 
@@ -84,31 +83,6 @@ namespace UnityEngine
 			}
 			float s2 = (float)Math.Sqrt( 1f + f.z - r.x - u.y ) * 2f;
 			return new Quaternion( ( f.x + r.z ) / s2, ( f.y + u.z ) / s2, 0.25f * s2, ( r.y - u.x ) / s2 );
-		}
-
-		public static Quaternion FromToRotation( Vector3 from, Vector3 to )
-		{
-			Vector3 axis = Vector3.Cross( from, to );
-			float angle = Vector3.Angle( from, to );
-			if ( axis.sqrMagnitude < 1e-10f )
-				axis = Math.Abs( from.x ) < 0.9f ? Vector3.Cross( from, Vector3.right ) : Vector3.Cross( from, Vector3.up );
-			return AngleAxis( angle, axis );
-		}
-
-		public static Quaternion Slerp( Quaternion a, Quaternion b, float t )
-		{
-			t = Mathf.Clamp01( t );
-			float d = Dot( a, b );
-			if ( d < 0f )
-			{
-				b = new Quaternion( -b.x, -b.y, -b.z, -b.w );
-				d = -d;
-			}
-			if ( d > 0.9995f )
-				return Lerp( a, b, t );
-			double th = Math.Acos( d ), sn = Math.Sin( th );
-			float wa = (float)( Math.Sin( ( 1 - t ) * th ) / sn ), wb = (float)( Math.Sin( t * th ) / sn );
-			return new Quaternion( a.x * wa + b.x * wb, a.y * wa + b.y * wb, a.z * wa + b.z * wb, a.w * wa + b.w * wb );
 		}
 
 		public static Quaternion Lerp( Quaternion a, Quaternion b, float t )

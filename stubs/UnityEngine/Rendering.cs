@@ -5,8 +5,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum FogMode { Linear = 1, Exponential, ExponentialSquared }
-	public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
+	public enum FogMode { ExponentialSquared }
 
 	public class Camera : Behaviour
 	{
@@ -14,12 +13,7 @@ namespace UnityEngine
 		public bool orthographic;
 		public float orthographicSize = 5f;
 		public float nearClipPlane = 0.3f;
-		public float farClipPlane = 1000f;
-		public float depth;
-		public int cullingMask = -1;
 		public Rect rect = new Rect( 0f, 0f, 1f, 1f );
-		public Color backgroundColor;
-		public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
 
 		public static Camera main
 		{
@@ -86,12 +80,6 @@ namespace UnityEngine
 			return ViewportToWorldPoint( new Vector3( ( screen.x - r.x ) / r.width, ( screen.y - r.y ) / r.height, screen.z ) );
 		}
 
-		public Vector3 ScreenToViewportPoint( Vector3 screen )
-		{
-			Rect r = pixelRect;
-			return new Vector3( ( screen.x - r.x ) / r.width, ( screen.y - r.y ) / r.height, screen.z );
-		}
-
 		public Ray ScreenPointToRay( Vector3 screen )
 		{
 			Vector3 near = ScreenToWorldPoint( new Vector3( screen.x, screen.y, nearClipPlane ) );
@@ -103,11 +91,7 @@ namespace UnityEngine
 	public class Texture : Object
 	{
 		public int width, height;
-		public TextureWrapMode wrapMode;
 	}
-
-	public enum TextureWrapMode { Repeat, Clamp }
-	public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
 
 	// A blank texture: the pixels of downloaded images are not decoded, only their size.
 	public class Texture2D : Texture
@@ -118,8 +102,6 @@ namespace UnityEngine
 			this.height = height;
 		}
 
-		public Texture2D( int width, int height, TextureFormat format, bool mipmap ) : this( width, height ) { }
-
 		public bool LoadImage( byte[] data )
 		{
 			// PNG: the size is in the IHDR chunk; other formats keep their size.
@@ -129,13 +111,10 @@ namespace UnityEngine
 			height = data[20] << 24 | data[21] << 16 | data[22] << 8 | data[23];
 			return true;
 		}
-
-		public void Apply( ) { }
 	}
 
 	public class Shader : Object
 	{
-		public static Shader Find( string name ) { return new Shader { name = name }; }
 	}
 
 	public class Material : Object
@@ -145,7 +124,6 @@ namespace UnityEngine
 		public Texture mainTexture;
 		public Vector2 mainTextureOffset, mainTextureScale = Vector2.one;
 		public Shader shader;
-		public int renderQueue;
 
 		public Material( Material source )
 		{
@@ -163,9 +141,6 @@ namespace UnityEngine
 		public Color color { get { return GetColor( "_Color" ); } set { SetColor( "_Color", value ); } }
 		public void SetColor( string property, Color c ) { m_colors[property] = c; }
 		public Color GetColor( string property ) { Color c; return m_colors.TryGetValue( property, out c ) ? c : Color.white; }
-		public bool HasProperty( string property ) { return m_colors.ContainsKey( property ) || m_floats.ContainsKey( property ); }
-		public void SetFloat( string property, float f ) { m_floats[property] = f; }
-		public float GetFloat( string property ) { float f; return m_floats.TryGetValue( property, out f ) ? f : 0f; }
 	}
 
 	public class Renderer : Component
@@ -173,8 +148,6 @@ namespace UnityEngine
 		Material[] m_shared = new Material[0];
 		bool m_instanced;
 		public bool enabled = true;
-		public bool castShadows, receiveShadows;
-		public int sortingOrder;
 
 		public Material sharedMaterial
 		{
@@ -204,8 +177,6 @@ namespace UnityEngine
 			get { Material[] all = materials; return all.Length > 0 ? all[0] : null; }
 			set { sharedMaterial = value; m_instanced = true; }
 		}
-
-		public bool isVisible { get { return enabled && gameObject.activeInHierarchy; } }
 		public Bounds bounds { get { return new Bounds( transform.position, transform.lossyScale ); } }
 	}
 
@@ -214,11 +185,9 @@ namespace UnityEngine
 	{
 		public Transform[] bones = new Transform[0];
 	}
-	public class LineRenderer : Renderer { }
 
 	public class TrailRenderer : Renderer
 	{
-		public float time = 5f, startWidth = 1f, endWidth = 1f;
 	}
 
 	public sealed class RenderSettings
@@ -227,7 +196,6 @@ namespace UnityEngine
 		public static Color fogColor;
 		public static FogMode fogMode = FogMode.ExponentialSquared;
 		public static float fogDensity, fogStartDistance, fogEndDistance = 300f;
-		public static Color ambientLight;
 	}
 
 	public sealed class QualitySettings
@@ -236,7 +204,6 @@ namespace UnityEngine
 		public static string[] names { get { return new string[] { "Fastest", "Fast", "Simple", "Good", "Beautiful", "Fantastic" }; } }
 		public static int GetQualityLevel( ) { return ms_level; }
 		public static void SetQualityLevel( int index ) { ms_level = Mathf.Clamp( index, 0, names.Length - 1 ); }
-		public static void SetQualityLevel( int index, bool applyExpensiveChanges ) { SetQualityLevel( index ); }
 	}
 
 	public sealed class Gizmos

@@ -16,7 +16,6 @@ namespace UnityEngine
 		}
 
 		public string text { get { return new System.Text.UTF8Encoding( false ).GetString( m_bytes ).TrimStart( '\uFEFF' ); } }
-		public byte[] bytes { get { return m_bytes; } }
 		public override string ToString( ) { return text; }
 	}
 
@@ -40,22 +39,12 @@ namespace UnityEngine
 			}
 			return o != null && type.IsInstanceOfType( o ) ? o : null;
 		}
-
-		public static T Load<T>( string path ) where T : Object { return (T)Load( path, typeof( T ) ); }
 		public static Object[] FindObjectsOfTypeAll( Type type ) { return Engine.FindLive( type, true ).ToArray( ); }
-
-		public static AsyncOperation UnloadUnusedAssets( )
-		{
-			AsyncOperation op = new AsyncOperation( );
-			op.m_done = true;
-			return op;
-		}
 	}
 
 	// A downloaded bundle of assets; this program has none, so a bundle holds only what its maker put in.
 	public sealed class AssetBundle : Object
 	{
 		public Object mainAsset;
-		public void Unload( bool unloadAllLoadedObjects ) { Destroy( this ); }
 	}
 }

@@ -2,7 +2,7 @@
 using System.Collections.Generic;
 namespace UnityEngine
 {
-	public enum ScreenOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, AutoRotation, Landscape = LandscapeLeft }
+	public enum ScreenOrientation { LandscapeLeft, AutoRotation }
 
 	public struct Resolution
 	{
@@ -13,11 +13,9 @@ namespace UnityEngine
 	{
 		public static int width = 960;
 		public static int height = 640;
-		public static float dpi = 160f;
 		public static bool fullScreen;
 		public static ScreenOrientation orientation = ScreenOrientation.LandscapeLeft;
 		public static bool autorotateToPortrait, autorotateToPortraitUpsideDown, autorotateToLandscapeLeft, autorotateToLandscapeRight;
-		public static int sleepTimeout;
 
 		public static Resolution currentResolution { get { return new Resolution { width = width, height = height, refreshRate = 60 }; } }
 		// A few common desktop sizes, the current one among them.

@@ -12,8 +12,6 @@ namespace UnityEngine
 		public static float unscaledDeltaTime { get; private set; }
 		public static int frameCount { get; private set; }
 		public static float fixedDeltaTime = 0.02f;
-		public static float fixedTime { get { return time; } }
-		public static float smoothDeltaTime { get { return deltaTime; } }
 		public static float maximumDeltaTime = 0.3333333f;
 
 		public static float timeScale

@@ -40,20 +40,10 @@ namespace UnityEngine
 
 		static float Div( float a, float b ) { return b == 0f ? a : a / b; }
 
-		public void SetParent( Transform p ) { parent = p; }
-
 		public Transform root { get { Transform t = this; while ( (object)t.m_parent != null ) t = t.m_parent; return t; } }
-		public int childCount { get { return m_children.Count; } }
 		public int GetChildCount( ) { return m_children.Count; }
 		public Transform GetChild( int index ) { return m_children[index]; }
 		public IEnumerator GetEnumerator( ) { return m_children.ToArray( ).GetEnumerator( ); }
-		public bool IsChildOf( Transform p ) { for ( Transform t = this; t != null; t = t.m_parent ) if ( t == p ) return true; return false; }
-
-		public void DetachChildren( )
-		{
-			foreach ( Transform c in m_children.ToArray( ) )
-				c.parent = null;
-		}
 
 		public Transform Find( string name )
 		{
@@ -93,26 +83,11 @@ namespace UnityEngine
 		}
 
 		public Vector3 lossyScale { get { return (object)m_parent == null ? localScale : Vector3.Scale( m_parent.lossyScale, localScale ); } }
-		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler( value ); } }
-		public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler( value ); } }
-		public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.LookRotation( value ); } }
-		public Vector3 up { get { return rotation * Vector3.up; } }
-		public Vector3 right { get { return rotation * Vector3.right; } }
 
 		public Vector3 TransformPoint( Vector3 p ) { return localToWorldMatrix.MultiplyPoint3x4( p ); }
 		public Vector3 InverseTransformPoint( Vector3 p ) { return worldToLocalMatrix.MultiplyPoint3x4( p ); }
-		public Vector3 TransformDirection( Vector3 d ) { return rotation * d; }
-		public Vector3 InverseTransformDirection( Vector3 d ) { return Quaternion.Inverse( rotation ) * d; }
-
-		public void Translate( Vector3 translation ) { Translate( translation, Space.Self ); }
-		public void Translate( float x, float y, float z ) { Translate( new Vector3( x, y, z ), Space.Self ); }
-		public void Translate( Vector3 translation, Space relativeTo ) { position += relativeTo == Space.World ? translation : TransformDirection( translation ); }
-
-		public void Rotate( Vector3 eulers ) { Rotate( eulers, Space.Self ); }
 		public void Rotate( float x, float y, float z ) { Rotate( new Vector3( x, y, z ), Space.Self ); }
 		public void Rotate( float x, float y, float z, Space relativeTo ) { Rotate( new Vector3( x, y, z ), relativeTo ); }
-		public void Rotate( Vector3 axis, float angle ) { Rotate( axis, angle, Space.Self ); }
-		public void Rotate( Vector3 axis, float angle, Space relativeTo ) { Rotate( Quaternion.AngleAxis( angle, axis ), relativeTo ); }
 		public void Rotate( Vector3 eulers, Space relativeTo ) { Rotate( Quaternion.Euler( eulers ), relativeTo ); }
 
 		void Rotate( Quaternion q, Space relativeTo )
@@ -122,10 +97,6 @@ namespace UnityEngine
 			else
 				rotation = q * rotation;
 		}
-
-		public void LookAt( Transform target ) { LookAt( target.position, Vector3.up ); }
-		public void LookAt( Vector3 worldPosition ) { LookAt( worldPosition, Vector3.up ); }
-		public void LookAt( Vector3 worldPosition, Vector3 worldUp ) { rotation = Quaternion.LookRotation( worldPosition - position, worldUp ); }
 
 		internal T GetComponentInChildren<T>( )
 		{

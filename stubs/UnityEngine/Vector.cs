@@ -1,4 +1,4 @@
-// Stand-in for the engine's vector types Vector2, Vector3 and Vector4.
+// Stand-in for the engine's vector types Vector2 and Vector3.
 using System;
 
 namespace UnityEngine
@@ -11,24 +11,13 @@ namespace UnityEngine
 
 		public static Vector2 zero { get { return new Vector2( 0f, 0f ); } }
 		public static Vector2 one { get { return new Vector2( 1f, 1f ); } }
-		public static Vector2 up { get { return new Vector2( 0f, 1f ); } }
-		public static Vector2 right { get { return new Vector2( 1f, 0f ); } }
-
-		public float this[int i] { get { return i == 0 ? x : y; } set { if ( i == 0 ) x = value; else y = value; } }
 		public float magnitude { get { return (float)Math.Sqrt( x * x + y * y ); } }
 		public float sqrMagnitude { get { return x * x + y * y; } }
 		public Vector2 normalized { get { float m = magnitude; return m > 1e-5f ? this / m : zero; } }
-		public void Normalize( ) { this = normalized; }
-
-		public static float Distance( Vector2 a, Vector2 b ) { return ( a - b ).magnitude; }
-		public static float Dot( Vector2 a, Vector2 b ) { return a.x * b.x + a.y * b.y; }
-		public static Vector2 Lerp( Vector2 a, Vector2 b, float t ) { t = Mathf.Clamp01( t ); return a + ( b - a ) * t; }
 
 		public static Vector2 operator +( Vector2 a, Vector2 b ) { return new Vector2( a.x + b.x, a.y + b.y ); }
 		public static Vector2 operator -( Vector2 a, Vector2 b ) { return new Vector2( a.x - b.x, a.y - b.y ); }
-		public static Vector2 operator -( Vector2 a ) { return new Vector2( -a.x, -a.y ); }
 		public static Vector2 operator *( Vector2 a, float d ) { return new Vector2( a.x * d, a.y * d ); }
-		public static Vector2 operator *( float d, Vector2 a ) { return new Vector2( a.x * d, a.y * d ); }
 		public static Vector2 operator /( Vector2 a, float d ) { return new Vector2( a.x / d, a.y / d ); }
 		public static bool operator ==( Vector2 a, Vector2 b ) { return ( a - b ).sqrMagnitude < 9.99999944E-11f; }
 		public static bool operator !=( Vector2 a, Vector2 b ) { return !( a == b ); }
@@ -44,16 +33,12 @@ namespace UnityEngine
 		public float x, y, z;
 
 		public Vector3( float x, float y, float z ) { this.x = x; this.y = y; this.z = z; }
-		public Vector3( float x, float y ) { this.x = x; this.y = y; z = 0f; }
 
 		public static Vector3 zero { get { return new Vector3( 0f, 0f, 0f ); } }
 		public static Vector3 one { get { return new Vector3( 1f, 1f, 1f ); } }
 		public static Vector3 up { get { return new Vector3( 0f, 1f, 0f ); } }
-		public static Vector3 down { get { return new Vector3( 0f, -1f, 0f ); } }
 		public static Vector3 right { get { return new Vector3( 1f, 0f, 0f ); } }
-		public static Vector3 left { get { return new Vector3( -1f, 0f, 0f ); } }
 		public static Vector3 forward { get { return new Vector3( 0f, 0f, 1f ); } }
-		public static Vector3 back { get { return new Vector3( 0f, 0f, -1f ); } }
 
 		public float this[int i]
 		{
@@ -65,16 +50,12 @@ namespace UnityEngine
 		public float sqrMagnitude { get { return x * x + y * y + z * z; } }
 		public Vector3 normalized { get { return Normalize( this ); } }
 		public void Normalize( ) { this = Normalize( this ); }
-		public void Set( float nx, float ny, float nz ) { x = nx; y = ny; z = nz; }
 
 		public static Vector3 Normalize( Vector3 v ) { float m = v.magnitude; return m > 1e-5f ? v / m : zero; }
 		public static float Dot( Vector3 a, Vector3 b ) { return a.x * b.x + a.y * b.y + a.z * b.z; }
 		public static Vector3 Cross( Vector3 a, Vector3 b ) { return new Vector3( a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x ); }
-		public static float Distance( Vector3 a, Vector3 b ) { return ( a - b ).magnitude; }
 		public static Vector3 Scale( Vector3 a, Vector3 b ) { return new Vector3( a.x * b.x, a.y * b.y, a.z * b.z ); }
 		public static Vector3 Lerp( Vector3 a, Vector3 b, float t ) { t = Mathf.Clamp01( t ); return a + ( b - a ) * t; }
-		public static Vector3 Min( Vector3 a, Vector3 b ) { return new Vector3( Mathf.Min( a.x, b.x ), Mathf.Min( a.y, b.y ), Mathf.Min( a.z, b.z ) ); }
-		public static Vector3 Max( Vector3 a, Vector3 b ) { return new Vector3( Mathf.Max( a.x, b.x ), Mathf.Max( a.y, b.y ), Mathf.Max( a.z, b.z ) ); }
 
 		public static float Angle( Vector3 from, Vector3 to )
 		{
@@ -94,21 +75,5 @@ namespace UnityEngine
 		public override bool Equals( object o ) { return o is Vector3 && this == (Vector3)o; }
 		public override int GetHashCode( ) { return x.GetHashCode( ) ^ ( y.GetHashCode( ) << 2 ) ^ ( z.GetHashCode( ) >> 2 ); }
 		public override string ToString( ) { return string.Format( "({0:F1}, {1:F1}, {2:F1})", x, y, z ); }
-	}
-
-	public struct Vector4
-	{
-		public float x, y, z, w;
-
-		public Vector4( float x, float y, float z, float w ) { this.x = x; this.y = y; this.z = z; this.w = w; }
-
-		public float this[int i]
-		{
-			get { return i == 0 ? x : i == 1 ? y : i == 2 ? z : w; }
-			set { if ( i == 0 ) x = value; else if ( i == 1 ) y = value; else if ( i == 2 ) z = value; else w = value; }
-		}
-
-		public static implicit operator Vector4( Vector3 v ) { return new Vector4( v.x, v.y, v.z, 0f ); }
-		public static implicit operator Vector3( Vector4 v ) { return new Vector3( v.x, v.y, v.z ); }
 	}
 }

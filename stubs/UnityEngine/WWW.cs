@@ -19,7 +19,6 @@ namespace UnityEngine
 		readonly List<KeyValuePair<string, string>> m_fields = new List<KeyValuePair<string, string>>( );
 
 		public void AddField( string fieldName, string value ) { m_fields.Add( new KeyValuePair<string, string>( fieldName, value ) ); }
-		public void AddField( string fieldName, int i ) { AddField( fieldName, i.ToString( ) ); }
 
 		public byte[] data
 		{
@@ -51,7 +50,6 @@ namespace UnityEngine
 
 		public WWW( string url ) : this( url, null, null ) { }
 		public WWW( string url, WWWForm form ) : this( url, form.data, form.headers ) { }
-		public WWW( string url, byte[] postData ) : this( url, postData, null ) { }
 
 		public WWW( string url, byte[] postData, Hashtable headers )
 		{
@@ -127,7 +125,6 @@ namespace UnityEngine
 		}
 
 		public bool isDone { get { return m_task.IsCompleted; } }
-		public float progress { get { return isDone ? 1f : 0f; } }
 		public string error { get { return isDone ? m_error : null; } }
 		public byte[] bytes { get { return isDone ? m_bytes : new byte[0]; } }
 		public string text { get { return isDone ? Encoding.UTF8.GetString( m_bytes ) : ""; } }
@@ -148,6 +145,5 @@ namespace UnityEngine
 		public void Dispose( ) { }
 
 		public static string EscapeURL( string s ) { return WebUtility.UrlEncode( s ); }
-		public static string UnEscapeURL( string s ) { return WebUtility.UrlDecode( s ); }
 	}
 }

@@ -7,7 +7,6 @@ namespace UnityEngine
 	public class YieldInstruction { }
 
 	public sealed class WaitForEndOfFrame : YieldInstruction { }
-	public sealed class WaitForFixedUpdate : YieldInstruction { }
 
 	public sealed class WaitForSeconds : YieldInstruction
 	{
@@ -39,8 +38,5 @@ namespace UnityEngine
 	{
 		internal bool m_done;
 		public bool isDone { get { return m_done; } }
-		public float progress { get { return m_done ? 1f : 0f; } }
-		public int priority { get; set; }
-		public bool allowSceneActivation { get; set; }
 	}
 }

@@ -25,20 +25,18 @@ typedef void (*StartShowingWindowCallback)(unsigned int width, unsigned int heig
 typedef void (*StopShowingWindowCallback)(void);
 
 static CollectionCallback s_virtualGoods, s_notifications, s_verifyReceipt;
-static PurchaseGameCallback s_purchaseGame;
 static PurchaseVirtualGoodCallback s_purchaseVirtualGood;
 static RestorePurchaseCallback s_restorePurchases;
-static StartShowingWindowCallback s_startShowingWindow;
-static StopShowingWindowCallback s_stopShowingWindow;
 
 void IGP_RegisterGetVirtualGoodsCallback(CollectionCallback cb) { s_virtualGoods = cb; }
 void IGP_RegisterGetNotificationsCallback(CollectionCallback cb) { s_notifications = cb; }
 void IGP_RegisterVerifyReceiptCallback(CollectionCallback cb) { s_verifyReceipt = cb; }
 void IGP_RegisterRestorePurchasesCallback(RestorePurchaseCallback cb) { s_restorePurchases = cb; }
-void IGP_RegisterPurchaseGameCallback(PurchaseGameCallback cb) { s_purchaseGame = cb; }
 void IGP_RegisterPurchaseVirtualGoodCallback(PurchaseVirtualGoodCallback cb) { s_purchaseVirtualGood = cb; }
-void IGP_RegisterStartShowingWindowCallback(StartShowingWindowCallback cb) { s_startShowingWindow = cb; }
-void IGP_RegisterStopShowingWindowCallback(StopShowingWindowCallback cb) { s_stopShowingWindow = cb; }
+/* No game purchase and no store window is ever started here, so these are never called. */
+void IGP_RegisterPurchaseGameCallback(PurchaseGameCallback cb) { (void)cb; }
+void IGP_RegisterStartShowingWindowCallback(StartShowingWindowCallback cb) { (void)cb; }
+void IGP_RegisterStopShowingWindowCallback(StopShowingWindowCallback cb) { (void)cb; }
 
 /* Marshalled as a 4-byte BOOL. */
 int IGP_Initialize(int sdkType) { (void)sdkType; return 1; }
@@ -69,9 +67,6 @@ void IGP_VerifyReceipt(const char *receiptInfo, const char *publicKey)
 void IGP_Shutdown(void)
 {
 	s_virtualGoods = s_notifications = s_verifyReceipt = NULL;
-	s_purchaseGame = NULL;
 	s_purchaseVirtualGood = NULL;
 	s_restorePurchases = NULL;
-	s_startShowingWindow = NULL;
-	s_stopShowingWindow = NULL;
 }

@@ -28,12 +28,6 @@ public class AmazonIAPManager : MonoBehaviour
 		}
 	}
 
-	public static void RaiseItemDataRequestFailed( )
-	{
-		if( itemDataRequestFailedEvent != null )
-			itemDataRequestFailedEvent( );
-	}
-
 	public static void RaiseItemDataRequestFinished( List<string> unavailableSkus, List<AmazonItem> availableItems )
 	{
 		if( itemDataRequestFinishedEvent != null )
@@ -52,12 +46,6 @@ public class AmazonIAPManager : MonoBehaviour
 			purchaseSuccessfulEvent( receipt );
 	}
 
-	public static void RaisePurchaseUpdatesRequestFailed( )
-	{
-		if( purchaseUpdatesRequestFailedEvent != null )
-			purchaseUpdatesRequestFailedEvent( );
-	}
-
 	public static void RaisePurchaseUpdatesRequestSuccessful( List<string> revokedSkus, List<AmazonReceipt> receipts )
 	{
 		if( purchaseUpdatesRequestSuccessfulEvent != null )
@@ -68,11 +56,5 @@ public class AmazonIAPManager : MonoBehaviour
 	{
 		if( onSdkAvailableEvent != null )
 			onSdkAvailableEvent( isTestMode );
-	}
-
-	public static void RaiseGetUserIdResponse( string userId )
-	{
-		if( onGetUserIdResponseEvent != null )
-			onGetUserIdResponseEvent( userId );
 	}
 }

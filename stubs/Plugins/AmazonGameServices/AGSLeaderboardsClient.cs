@@ -1,4 +1,4 @@
-// Stand-in for the Amazon GameCircle leaderboards client: requests are logged; no board comes back unless a test raises it.
+// Stand-in for the Amazon GameCircle leaderboards client: requests are logged; no board comes back.
 using System;
 using System.Collections.Generic;
 
@@ -10,18 +10,5 @@ public static class AGSLeaderboardsClient
 	public static void RequestLeaderboards( )
 	{
 		UnityEngine.Debug.Log( "AGSLeaderboardsClient.RequestLeaderboards" );
-	}
-
-	// For tests.
-	public static void RaiseRequestLeaderboardsSucceeded( List<AGSLeaderboard> leaderboards )
-	{
-		if( RequestLeaderboardsSucceededEvent != null )
-			RequestLeaderboardsSucceededEvent( leaderboards );
-	}
-
-	public static void RaiseRequestLeaderboardsFailed( string error )
-	{
-		if( RequestLeaderboardsFailedEvent != null )
-			RequestLeaderboardsFailedEvent( error );
 	}
 }

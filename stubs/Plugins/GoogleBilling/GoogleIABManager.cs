@@ -23,22 +23,10 @@ public class GoogleIABManager : MonoBehaviour
 			billingSupportedEvent( );
 	}
 
-	public static void RaiseBillingNotSupported( string error )
-	{
-		if( billingNotSupportedEvent != null )
-			billingNotSupportedEvent( error );
-	}
-
 	public static void RaiseQueryInventorySucceeded( List<GooglePurchase> purchases, List<GoogleSkuInfo> skus )
 	{
 		if( queryInventorySucceededEvent != null )
 			queryInventorySucceededEvent( purchases, skus );
-	}
-
-	public static void RaiseQueryInventoryFailed( string error )
-	{
-		if( queryInventoryFailedEvent != null )
-			queryInventoryFailedEvent( error );
 	}
 
 	public static void RaisePurchaseCompleteAwaitingVerification( string signedData, string signature )
@@ -57,12 +45,6 @@ public class GoogleIABManager : MonoBehaviour
 	{
 		if( purchaseFailedEvent != null )
 			purchaseFailedEvent( error );
-	}
-
-	public static void RaiseConsumePurchaseSucceeded( GooglePurchase purchase )
-	{
-		if( consumePurchaseSucceededEvent != null )
-			consumePurchaseSucceededEvent( purchase );
 	}
 
 	public static void RaiseConsumePurchaseFailed( string error )

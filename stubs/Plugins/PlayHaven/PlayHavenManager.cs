@@ -1,4 +1,4 @@
-// Stand-in for the PlayHaven SDK's manager component: requests are logged and none starts; events fire only through a test's Raise call.
+// Stand-in for the PlayHaven SDK's manager component: requests are logged and none starts; only a test's Raise call gives a badge or a reward.
 using UnityEngine;
 using PlayHaven;
 
@@ -67,19 +67,6 @@ public class PlayHavenManager : MonoBehaviour
 	public void ShowCrossPromotionWidget()
 	{
 		UnityEngine.Debug.Log( "PlayHaven: ShowCrossPromotionWidget" );
-	}
-
-	// Test hooks: fire an event on the current instance, as the SDK would when content ends, fails or rewards, or set its badge.
-	public static void RaiseDismissContent( int requestId, DismissType dismissType )
-	{
-		if ( ms_instance != null && ms_instance.OnDismissContent != null )
-			ms_instance.OnDismissContent( requestId, dismissType );
-	}
-
-	public static void RaiseErrorContentRequest( int requestId, Error error )
-	{
-		if ( ms_instance != null && ms_instance.OnErrorContentRequest != null )
-			ms_instance.OnErrorContentRequest( requestId, error );
 	}
 
 	public static void RaiseBadge( string badge )

@@ -8,15 +8,10 @@ namespace PlayHaven
 	// Why a content unit went away.
 	public enum DismissType
 	{
-		Unknown,
-		ContentUnitTriggered,
-		CloseButtonTriggered,
-		NoContentTriggered
 	}
 
 	public enum PurchaseResolution
 	{
-		Buy,
 		Cancel,
 		Error
 	}

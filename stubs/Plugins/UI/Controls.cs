@@ -7,9 +7,6 @@ public struct POINTER_INFO
 {
 	public enum INPUT_EVENT
 	{
-		NO_CHANGE,
-		PRESS,
-		RELEASE,
 		TAP
 	}
 
@@ -24,13 +21,6 @@ public class AutoSpriteControlBase : AutoSpriteBase
 	public string methodToInvoke = "";
 	public object data;
 	[SerializeField] bool m_controlIsEnabled = true;
-
-	/// <summary>A disabled control ignores input.</summary>
-	public bool controlIsEnabled
-	{
-		get { return m_controlIsEnabled; }
-		set { m_controlIsEnabled = value; }
-	}
 
 	// The label lives in the control's SpriteText when it has one.
 	public string Text

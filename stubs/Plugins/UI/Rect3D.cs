@@ -13,11 +13,6 @@ public struct Rect3D
 		m_br = tr + ( bl - tl );
 	}
 
-	public Vector3 topLeft { get { return m_tl; } }
-	public Vector3 topRight { get { return m_tr; } }
-	public Vector3 bottomLeft { get { return m_bl; } }
-	public Vector3 bottomRight { get { return m_br; } }
-
 	// Transforms the four corners by the matrix.
 	public void MultFast( Matrix4x4 mat )
 	{

@@ -24,9 +24,6 @@ public class UIScrollList : MonoBehaviour
 	public int Count { get { return m_items.Count; } }
 	public IUIListObject SelectedItem { get { return m_selected; } }
 
-	/// <summary>0 at the top of the list, 1 at the end.</summary>
-	public float ScrollPosition { get { return m_scrollPos; } }
-
 	public IUIListObject GetItem( int index )
 	{
 		return index >= 0 && index < m_items.Count ? m_items[index] : null;

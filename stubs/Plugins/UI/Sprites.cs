@@ -70,7 +70,6 @@ public class SimpleSprite : SpriteRoot
 [Serializable]
 public class UVAnimation
 {
-	public string name = "";
 	public float framerate = 15f;
 }
 

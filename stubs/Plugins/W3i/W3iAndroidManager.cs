@@ -1,4 +1,4 @@
-// Stand-in for the W3i Android plugin's event manager: the events exist; only a test's Raise call fires them.
+// Stand-in for the W3i Android plugin's event manager: the events exist; only a test's RaiseRedeem call fires the redeem event.
 using System;
 using System.Collections.Generic;
 
@@ -11,11 +11,5 @@ public static class W3iAndroidManager
 	{
 		if ( onRedeemEvent != null )
 			onRedeemEvent( balances );
-	}
-
-	public static void RaiseDialogShown( string message )
-	{
-		if ( dialogShownEvent != null )
-			dialogShownEvent( message );
 	}
 }
