@@ -1,4 +1,4 @@
-// Stand-in for the UI toolkit's controls (buttons, toggle buttons, progress bars, sliders): a tap given to OnInput calls the control's target method by name, as a click does; nothing is drawn.
+// Stand-in for the UI toolkit's controls (buttons, panel-changing buttons, toggle buttons, progress bars, sliders): a tap given to OnInput calls the control's target method by name, as a click does; nothing is drawn.
 using System.Reflection;
 using UnityEngine;
 
@@ -110,6 +110,29 @@ public class UIButton : AutoSpriteControlBase
 		base.Pressed( );
 		if ( m_clickResponder != null )
 			m_clickResponder.OnUIButtonPressed( m_buttonId );
+	}
+}
+
+// A button that brings in a panel of its manager, or dismisses the current one, then calls its method.
+public class UIBtnChangePanel : UIButton
+{
+	public enum ChangeType
+	{
+		BringIn,
+		DismissCurrent
+	}
+
+	public UIPanelManager panelManager;
+	public ChangeType changeType;
+	public string panel = "";
+
+	protected override void Pressed( )
+	{
+		if ( changeType == ChangeType.BringIn )
+			panelManager.BringIn( panel );
+		else
+			panelManager.Dismiss( );
+		base.Pressed( );
 	}
 }
 

@@ -114,7 +114,12 @@ public class UIPanelManager : MonoBehaviour
 	{
 		foreach ( UIPanelBase p in Panels( ) )
 			if ( p != m_current && !p.IsTransitioning && p.gameObject.activeSelf )
-				p.gameObject.SetActiveRecursively( false );
+			{
+				if ( p.deactivateAllOnDismiss )
+					p.gameObject.SetActiveRecursively( false );
+				else
+					p.gameObject.SetActive( false );
+			}
 	}
 
 	// The panels are the manager's direct children that carry a UIPanelBase.
