@@ -294,22 +294,25 @@ public static class PlayScenes
 		hud.m_storePopupMgr = BootScenes.Panels( "StorePopup", root.transform, "PopupPanel" );
 		hud.m_RankUpPopupMgr = BootScenes.Panels( "RankUpPopup", root.transform, "PopupPanel" );
 		hud.m_playingHUD = BootScenes.Panel( hud.m_panelMgr, "PlayingHUD" ).gameObject;
+		hud.m_playingHUD.GetComponent<UIPanel>( ).deactivateAllOnDismiss = false;	// the HUD shows and hides its parts itself
 		hud.m_scoreLabel = Build.Add<SpriteText>( "Score", Build.Obj( "ScoreSection", hud.m_playingHUD.transform ).transform );
 		hud.m_coinsMgr = Build.Add<HUDCoins>( "Coins", hud.m_playingHUD.transform );
 		hud.m_coinsMgr.m_prefab = Engine.Asset( ( ) => Build.Add<PackedSprite>( "Coin" ).gameObject );
 		hud.m_trayTimer = Build.Add<UIProgressBar>( "TrayTimer", hud.m_playingHUD.transform );
 		hud.m_waveNumberLabel = Build.Add<SpriteText>( "WaveLabel", hud.m_playingHUD.transform );
+		hud.m_waveLabelTransitionTime = 1f;
 		hud.m_newHighScoreLabel = Build.Add<SpriteText>( "NewHighScore", hud.m_playingHUD.transform ).gameObject;
 		Build.Add<SpriteText>( "moveLabel", hud.m_waveNumberLabel.transform );
 		hud.m_BadFishIcons = new GameObject[] { Build.Obj( "Life0", hud.m_playingHUD.transform ), Build.Obj( "Life1", hud.m_playingHUD.transform ),
 			Build.Obj( "Life2", hud.m_playingHUD.transform ), Build.Obj( "Life3", hud.m_playingHUD.transform ) };
+		hud.m_pauseButton = MenuScenes.Button( "Pause", hud.m_playingHUD.transform, hud, "OnApplicationLostFocus" ).gameObject;	// the HUD's pause, as a lost focus
 		hud.m_timerScrollBarAnimator = Scroll( "TimerScroll", hud.m_playingHUD.transform, true );
 		hud.m_powerupScrollAnimator = Scroll( "PowerupScroll", hud.m_playingHUD.transform, true );
 		WeaponSelect( BootScenes.Panel( hud.m_panelMgr, "KnifeSelectPanel" ).transform );
 		PauseAndResults( hud );
 		WeaponPopups( hud.GetComponentInChildren<MenuWeaponSelect>( ) );
 		Build.Fill( hud );
-		hud.m_playerTitles.m_titlesParsed.m_data = hud.m_rankUpLeaderboardTitles.m_titlesParsed.m_data = Build.Text( "PlayerTitles" );
+		hud.m_rankUpLeaderboardTitles.m_titlesParsed.m_data = Build.Text( "PlayerTitles" );
 
 		HUDMasterBaiter baiter = Build.Add<HUDMasterBaiter>( "HUDMasterBaiter", root.transform );
 		baiter.m_panelMgr = BootScenes.Panels( "BaiterPanels", baiter.transform, "Start", "Success", "Fail" );
@@ -321,12 +324,24 @@ public static class PlayScenes
 		baiter.m_resultDisplayTime = 2f;
 		Build.Fill( baiter );
 
-		MenuLastChance lastChance = Build.Add<MenuLastChance>( "LastChance", root.transform );
-		lastChance.m_panelMgr = BootScenes.Panels( "LastChancePanels", lastChance.transform, "Offer" );
-		lastChance.m_buyCoinPanelMgr = BootScenes.Panels( "BuyCoinPanels", lastChance.transform, "Store", "NoIAP", "Buying", "Failed", "Done", "Offer" );
+		// The last chance lives on its offer, so its price rises only while the offer is up; added
+		// before the offer's manager, it reads its item at the start, before the manager hides the offer.
+		Transform chance = Build.Obj( "LastChance", root.transform ).transform;
+		Transform offers = Build.Obj( "LastChancePanels", chance ).transform;
+		MenuLastChance lastChance = Build.Add<UIPanel>( "Offer", offers ).gameObject.AddComponent<MenuLastChance>( );
+		lastChance.m_panelMgr = offers.gameObject.AddComponent<UIPanelManager>( );
+		lastChance.m_buyCoinPanelMgr = BootScenes.Panels( "BuyCoinPanels", chance, "Store", "NoIAP", "Buying", "Failed", "Done", "Offer" );
 		lastChance.m_lastChanceItem = JALVANEXStoreRegistry.Instance.GetItem( "LastChance" );
 		Build.Fill( lastChance );
 		LastChanceButtons( lastChance );
+
+		// The remove-ads promo that may stand in for an ad on leaving a round.
+		MenuNoAdsAd promo = Build.Add<MenuNoAdsAd>( "NoAdsAd", root.transform );
+		promo.m_panelMgr = BootScenes.Panels( "NoAdsPanels", promo.transform, "NoAds" );
+		Transform noAds = BootScenes.Panel( promo.m_panelMgr, "NoAds" ).transform;
+		promo.m_storeButton = MenuScenes.Button( "Store", noAds, hud, "GoToStore" );
+		promo.m_noButton = MenuScenes.Button( "No", noAds, promo, "OnNoThanks" );
+		Build.Fill( promo ).m_camera.enabled = false;	// on while the promo is up
 	}
 
 	// The three stars of a fish's level.
@@ -384,7 +399,7 @@ public static class PlayScenes
 	}
 
 	// The pause panel with its options, and the end of game: the score lines, the recent
-	// achievements and the rank-up popup.
+	// achievements, the rank-up popup and the board.
 	static void PauseAndResults( HUDManager hud )
 	{
 		Transform pause = BootScenes.Panel( hud.m_pausePanelMgr, "PausePanel" ).transform;
@@ -397,9 +412,7 @@ public static class PlayScenes
 		hud.m_EOGScoreObjects = new GameObject[6];
 		for ( int i = 0; i < hud.m_EOGScoreObjects.Length; i++ )
 			hud.m_EOGScoreObjects[i] = Build.Obj( "ScoreLine" + i, score );
-		MenuScenes.Button( "Restart", score, hud, "RestartGame" );
-		MenuScenes.Button( "Quit", score, hud, "QuitGame" );
-		MenuScenes.Button( "Store", score, hud, "GoToStore" );
+		hud.m_scoreNextButton = ChangePanel( "Next", score, hud.m_endOfGameMgr, "Leaderboard", Board( hud ), "LeaderboardStarted" ).gameObject;
 		hud.m_EOGRecentScoreLabels = new SpriteText[5];
 		for ( int i = 0; i < hud.m_EOGRecentScoreLabels.Length; i++ )
 			hud.m_EOGRecentScoreLabels[i] = Build.Add<SpriteText>( "Recent" + i, score );
@@ -408,11 +421,46 @@ public static class PlayScenes
 		hud.m_achievementCompletedScrollList.slider = Build.Add<UISlider>( "Slider", hud.m_achievementCompletedScrollList.transform );
 		hud.m_AchievementItemPrefab = Engine.Asset( ( ) => MenuScenes.AchievementRow( "AchievementItem", null ) );
 		hud.m_nextAchievementItem = MenuScenes.AchievementRow( "NextAchievement", achievements );
-		MenuScenes.Button( "Next", achievements, hud, "AchievementNextPressed" );
+		hud.m_achievementNextButton = MenuScenes.Button( "Next", achievements, hud, "AchievementNextPressed" ).gameObject;
 		Transform popup = BootScenes.Panel( hud.m_RankUpPopupMgr, "PopupPanel" ).transform;
 		foreach ( string text in new string[] { "rankText", "nextTitleAtScore", "rankDescText" } )
 			Build.Add<SpriteText>( text, popup );
-		MenuScenes.Button( "Next", popup, hud, "RankNextPressed" );
+		hud.m_rankNextButton = ChangePanel( "Next", popup, hud.m_RankUpPopupMgr, null, hud, "RankNextPressed" ).gameObject;
+	}
+
+	// A button that brings in the panel of that name (none: takes the current one out), then calls target's method.
+	static UIBtnChangePanel ChangePanel( string name, Transform parent, UIPanelManager mgr, string panel, MonoBehaviour target, string method )
+	{
+		UIBtnChangePanel b = Build.Add<UIBtnChangePanel>( name, parent );
+		b.spriteText = Build.Add<SpriteText>( "Label", b.transform );
+		b.panelManager = mgr;
+		b.changeType = panel == null ? UIBtnChangePanel.ChangeType.DismissCurrent : UIBtnChangePanel.ChangeType.BringIn;
+		b.panel = panel;
+		b.scriptWithMethodToInvoke = target;
+		b.methodToInvoke = method;
+		return b;
+	}
+
+	// The end of game's board, with the rank title, and the buttons to play again, leave or shop.
+	static LeaderboardControl Board( HUDManager hud )
+	{
+		Transform panel = BootScenes.Panel( hud.m_endOfGameMgr, "Leaderboard" ).transform;
+		LeaderboardControl lb = Build.Add<LeaderboardControl>( "LeaderboardControl", panel );
+		lb.m_HUDManager = hud;
+		lb.m_playerTitles = hud.m_playerTitles = MenuScenes.Titles( "PlayerTitles", hud.transform );
+		lb.m_leaderboardPlayerItem = Engine.Asset( ( ) =>
+		{
+			GameObject row = Build.Obj( "BoardRow" );
+			UIWaveyText text = Build.Add<UIWaveyText>( "Text", row.transform );
+			foreach ( string label in new string[] { "Name", "Score", "Rank" } )
+				Build.Add<SpriteText>( label, text.transform );
+			return row;
+		} );
+		lb.m_EOGMoveButtonsAd = Build.Obj( "Buttons", panel );
+		hud.m_restartButton = MenuScenes.Button( "Restart", lb.m_EOGMoveButtonsAd.transform, hud, "RestartGame" );
+		MenuScenes.Button( "Quit", lb.m_EOGMoveButtonsAd.transform, hud, "QuitGame" );
+		MenuScenes.Button( "Store", lb.m_EOGMoveButtonsAd.transform, hud, "GoToStore" );
+		return Build.Fill( lb );
 	}
 
 	static void LastChanceButtons( MenuLastChance lastChance )

@@ -303,7 +303,7 @@ public class AdsTests : PartnerTest
 		int start = log.IndexOf( "Analytics: timed event SushiChopMode\n" ), end = log.IndexOf( "Analytics: end SushiChopMode after " );
 		Assert.InRange( start, 0, end );
 		Assert.Contains( "Analytics: push events\n", log.Substring( start ) );
-		Assert.Matches( "Analytics: event GameOVERStats2_SushiChopMode [{]CoinsPerMinute=0, CPMGrouped=0, LTGameTime=[1-9][0-9]+, LTCoins=0, LTCPMGrouped=0[}]\n"
-			+ "Analytics: user info [{]CoinsPerMinute=0, ", log.Substring( end ) );
+		Assert.Matches( "Analytics: event GameOVERStats2_SushiChopMode [{]CoinsPerMinute=[1-9][0-9]*, CPMGrouped=[0-9]+, LTGameTime=[1-9][0-9]+, LTCoins=15, LTCPMGrouped=[0-9]+[}]\n"
+			+ "Analytics: user info [{]CoinsPerMinute=[1-9]", log.Substring( end ) );	// the coins of wave 2
 	}
 }

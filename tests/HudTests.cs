@@ -40,6 +40,7 @@ public class HudTests : MenuTest
 		HUDManager hud = Play( );
 		GameManager gm = GameManager.Instance;
 		Assert.Equal( "PlayingHUD", Current( hud.m_panelMgr ) );
+		Assert.Equal( new bool[] { false, true, true, true }, Array.ConvertAll( hud.m_BadFishIcons, i => i.activeSelf ) );	// three lives
 		gm.AddScore( 150 );
 		gm.AddCoins( 7 );
 		Engine.Step( );
@@ -64,13 +65,14 @@ public class HudTests : MenuTest
 		Assert.Empty( Engine.Exceptions );
 	}
 
+	// The pause button, or the back key, pauses.
 	[Fact]
 	public void PauseResumeRestartAndQuitRecordThePlayTimeOnce( )
 	{
 		Boot( );
 		HUDManager hud = Play( );
 		Engine.Run( 2f );
-		Key( KeyCode.Escape );
+		Press( "PlayingHUD/Pause" );
 		Assert.Equal( "PausePanel", Current( hud.m_pausePanelMgr ) );
 		Assert.True( JALVANEXTime.IsPaused( ) );
 		float first = GameManager.Instance.m_gameElapsed;
@@ -91,7 +93,6 @@ public class HudTests : MenuTest
 		Engine.Run( 1f );
 		Key( KeyCode.Escape );
 		float second = GameManager.Instance.m_gameElapsed;
-		Press( "PausePanel/Quit" );
 		Press( "PausePanel/Quit" );
 		Assert.True( Engine.RunUntil( ( ) => Loaded( "MainMenu" ), 5f ) );
 		Assert.Equal( first + second, Extra( "LTGameTime" ).AsFloat( ), 3 );
@@ -119,6 +120,7 @@ public class HudTests : MenuTest
 		Assert.Equal( "Apprentice", hud.m_rankUpLeaderboardTitles.m_title.Text );
 		Engine.Run( 3f );
 		Press( "PopupPanel/Next" );
+		Assert.Null( hud.m_RankUpPopupMgr.CurrentPanel );
 		Assert.True( Engine.RunUntil( ( ) => Current( hud.m_endOfGameMgr ) == "Achievements", 1f ) );
 		Engine.Run( 0.5f );
 		Assert.Equal( 1, hud.m_achievementCompletedScrollList.Count );
@@ -129,7 +131,31 @@ public class HudTests : MenuTest
 		Engine.Run( 2f );
 		Assert.Equal( "Score", Current( hud.m_endOfGameMgr ) );
 		Assert.True( Array.TrueForAll( hud.m_EOGScoreObjects, o => o.activeSelf ) );
-		Press( "Score/Quit" );
+
+		// The board after the score: the end screen's banner and review prompt, the score to HeyZap.
+		string log = Logs.Of( ( ) => Press( "Score/Next" ) );
+		Assert.Equal( "Leaderboard", Current( hud.m_endOfGameMgr ) );
+		Assert.Contains( "EndScreen True", log );
+		Assert.Contains( "Etcetera: askForReview", log );
+		Assert.Contains( "HeyZap: score 800 (800 points) for level WXm", log );
+		Press( "Buttons/Quit" );
+		Assert.True( Engine.RunUntil( ( ) => Loaded( "MainMenu" ), 5f ) );
+		Assert.Empty( Engine.Exceptions );
+	}
+
+	// Leaving a round, the remove-ads promo may stand in for an ad; ads disabled, it closes and the game goes on.
+	[Fact]
+	public void TheRemoveAdsPromoStandsInForTheAdOnLeavingARound( )
+	{
+		Boot( );
+		Play( );
+		AdManager.fullscreenPercRemoveAds = 1f;	// the served config leaves the other weights and the plays before an ad at 0
+		Key( KeyCode.Escape );
+		Press( "PausePanel/Quit" );
+		Assert.Equal( "NoAds", Current( MenuNoAdsAd.Instance.m_panelMgr ) );
+		Engine.Run( 1f );
+		Assert.True( Loaded( "PlayChop" ) && !ScreenDoorControl.Instance.IsClosed );
+		AdManager.Instance.DisableAds( );
 		Assert.True( Engine.RunUntil( ( ) => Loaded( "MainMenu" ), 5f ) );
 		Assert.Empty( Engine.Exceptions );
 	}
@@ -155,10 +181,12 @@ public class HudTests : MenuTest
 	{
 		MenuLastChance chance = LastChance( 500 );
 		GameManager gm = GameManager.Instance;
-		int price = int.Parse( chance.m_offerText.Text.Split( ' ' )[4] );	// "One more life for {0} coins?", 100 and rising
-		Assert.InRange( price, 100, 200 );
+		// The price starts at the item's 100 when offered, beside the wallet, and rises by 10 every 1.5 s.
+		Assert.Equal( new string[] { "One more life for 100 coins?", "500" }, new string[] { chance.m_offerText.Text, chance.m_coinsText.Text } );
+		Engine.Run( 1.6f );
+		Assert.Equal( "One more life for 110 coins?", chance.m_offerText.Text );
 		Press( "LastChancePanels/Offer/OK" );
-		Assert.Equal( 500 - price, Coins );
+		Assert.Equal( 390, Coins );
 		Assert.Equal( GameManager.eGameState.PLAYING, gm.GameState );
 		Assert.False( gm.m_eogKnifeAnimObj.activeSelf );
 		Assert.Equal( 2, YoureFired.Instance.NumFuckups );

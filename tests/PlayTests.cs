@@ -171,6 +171,7 @@ public class PlayTests : GameTest
 	{
 		public HashSet<Tray> trays = new HashSet<Tray>( );
 		public List<string> landed = new List<string>( );
+		public HashSet<string> waveLabels = new HashSet<string>( );
 		public int maxChain, scored;
 		public bool perfectPanel;
 		public float wave2At;
@@ -191,6 +192,7 @@ public class PlayTests : GameTest
 		{
 			if ( r.wave2At == 0f && gm.m_ruleMgr.m_currWave == 2 )
 				r.wave2At = Time.timeSinceLevelLoad;
+			r.waveLabels.Add( gm.m_Hud.m_waveNumberLabel.Text );
 			return gm.GameOver;
 		};
 		while ( r.trays.Count < 3 && Time.time < 30f )
@@ -225,6 +227,7 @@ public class PlayTests : GameTest
 		Round r = PlayRound( "PlayChop" );
 		GameManager gm = Game;
 		Assert.True( r.wave2At >= 12f );	// steps 0 and 1, 6 s each
+		Assert.Contains( "2", r.waveLabels );
 		Assert.True( r.maxChain >= 1 && r.perfectPanel && gm.m_maxPerfects == r.maxChain );
 		Assert.True( Info.Achievement_PerfectCut.IsUnlocked( ) && Info.Achievement_1Perfect.IsUnlocked( ) );
 		Assert.True( gm.Coins > 0 );
@@ -396,7 +399,7 @@ public class PlayTests : GameTest
 			Assert.Equal( wave, Game.m_ruleMgr.m_currWave );
 			Assert.Equal( wave > 6 ? 1 : 0, Item( "StartRound5" ).GetConsumableCount( ) );
 			Assert.Equal( 0, Item( "StartRound10" ).GetConsumableCount( ) );
-			Assert.True( Engine.RunUntil( ( ) => Game.m_Hud.m_waveNumberLabel.Text == wave.ToString( ), 3f ) );
+			Assert.True( Engine.RunUntil( ( ) => Game.m_Hud.m_waveNumberLabel.Text == wave.ToString( ), 6f ) );	// counted up to the wave before, then to it
 		}
 		Assert.Empty( Engine.Exceptions );
 	}

@@ -456,9 +456,9 @@ public class HUDManager : MonoSingleton<HUDManager>
 	
 	public void NotifyNextWave()
 	{
-		// Calls during a running transition are ignored. The coroutine reads the target wave once
-		// at its start, so later waves appear on the next call.
-		if( !m_bShowingNextWave ) {
+		// Calls during a running transition, or for the wave already shown, are ignored. The
+		// coroutine reads the target wave once at its start, so later waves appear on the next call.
+		if( !m_bShowingNextWave && GameManager.Instance.m_ruleMgr.m_currWave != m_currWaveNumber ) {
 			m_bShowingNextWave = true;
 			StartCoroutine(WaveLabelTransition());
 		}
