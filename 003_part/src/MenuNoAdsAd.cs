@@ -88,6 +88,7 @@ public class MenuNoAdsAd : MonoSingleton<MenuNoAdsAd>
         m_doneDelegate = del;
 
         m_camera.enabled = true;
+        UIManager.instance.blockInput = false;	// the HUD blocked its own buttons on leaving; the promo's must take taps
 
         JALVANEXAnalytics.LogEvent( "MenuNoAdsAd" );
     }

@@ -1,4 +1,4 @@
-// Stand-in for the UI toolkit's controls (buttons, toggle buttons, progress bars, sliders): a tap given to OnInput calls the control's target method by name, as a click does; nothing is drawn.
+// Stand-in for the UI toolkit's controls (buttons, panel-changing buttons, toggle buttons, progress bars, sliders): a tap given to OnInput calls the control's target method by name, as a click does; nothing is drawn.
 using System.Reflection;
 using UnityEngine;
 
@@ -106,6 +106,29 @@ public class UIButton : AutoSpriteControlBase
 		{
 			UnityEngine.Debug.LogException( e );	// a script error: logged, and the game goes on
 		}
+	}
+}
+
+// A button that brings in a panel of its manager, or dismisses the current one, then calls its method.
+public class UIBtnChangePanel : UIButton
+{
+	public enum ChangeType
+	{
+		BringIn,
+		DismissCurrent
+	}
+
+	public UIPanelManager panelManager;
+	public ChangeType changeType;
+	public string panel = "";
+
+	protected override void Pressed( )
+	{
+		if ( changeType == ChangeType.BringIn )
+			panelManager.BringIn( panel );
+		else
+			panelManager.Dismiss( );
+		base.Pressed( );
 	}
 }
 
