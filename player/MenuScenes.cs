@@ -209,20 +209,23 @@ public static class MenuScenes
 		return titles;
 	}
 
+	// A row of a board: its name, score and rank.
+	public static GameObject BoardRow()
+	{
+		GameObject row = Build.Obj( "BoardRow" );
+		UIWaveyText text = Build.Add<UIWaveyText>( "Text", row.transform );
+		foreach ( string label in new string[] { "Name", "Score", "Rank" } )
+			Build.Add<SpriteText>( label, text.transform );
+		return row;
+	}
+
 	// The main menu's board: the rows of the local board, the title, the way back.
 	static LeaderboardControl Leaderboards( Transform panel, MainMenuControl control )
 	{
 		LeaderboardControl lb = Build.Add<LeaderboardControl>( "LeaderboardControl", panel );
 		lb.m_isMainMenu = true;
 		lb.m_leaderBoardList = Build.Add<UIScrollList>( "Board", lb.transform );
-		lb.m_leaderboardPlayerItem = Engine.Asset( ( ) =>
-		{
-			GameObject row = Build.Obj( "BoardRow" );
-			UIWaveyText text = Build.Add<UIWaveyText>( "Text", row.transform );
-			foreach ( string label in new string[] { "Name", "Score", "Rank" } )
-				Build.Add<SpriteText>( label, text.transform );
-			return row;
-		} );
+		lb.m_leaderboardPlayerItem = Engine.Asset( BoardRow );
 		lb.m_newItemsBadge = Build.Add<PackedSprite>( "NewItemsBadge", lb.transform );
 		lb.m_newItemsText = Build.Add<SpriteText>( "NewItemsText", lb.m_newItemsBadge.transform );
 		lb.m_EOGNoLeaderboardsAvailableLabel = Build.Add<SpriteText>( "NoBoards", lb.transform );

@@ -448,14 +448,7 @@ public static class PlayScenes
 		LeaderboardControl lb = Build.Add<LeaderboardControl>( "LeaderboardControl", panel );
 		lb.m_HUDManager = hud;
 		lb.m_playerTitles = hud.m_playerTitles = MenuScenes.Titles( "PlayerTitles", hud.transform );
-		lb.m_leaderboardPlayerItem = Engine.Asset( ( ) =>
-		{
-			GameObject row = Build.Obj( "BoardRow" );
-			UIWaveyText text = Build.Add<UIWaveyText>( "Text", row.transform );
-			foreach ( string label in new string[] { "Name", "Score", "Rank" } )
-				Build.Add<SpriteText>( label, text.transform );
-			return row;
-		} );
+		lb.m_leaderboardPlayerItem = Engine.Asset( MenuScenes.BoardRow );
 		lb.m_EOGMoveButtonsAd = Build.Obj( "Buttons", panel );
 		hud.m_restartButton = MenuScenes.Button( "Restart", lb.m_EOGMoveButtonsAd.transform, hud, "RestartGame" );
 		MenuScenes.Button( "Quit", lb.m_EOGMoveButtonsAd.transform, hud, "QuitGame" );

@@ -12,7 +12,6 @@ public abstract class PartnerTest : GameTest
 	static readonly string[] kHosts = { "svc.game-config.example", "alt.game-config.example", "www.games-service.example" };
 	protected readonly Dictionary<string, string> m_files = new Dictionary<string, string>( );
 	protected readonly LocalServer m_server;
-	protected static readonly POINTER_INFO kTap = new POINTER_INFO { evt = POINTER_INFO.INPUT_EVENT.TAP };
 
 	protected PartnerTest( )
 	{
@@ -32,11 +31,9 @@ public abstract class PartnerTest : GameTest
 		m_server.Dispose( );
 		Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 		Bundle( "com.quameren.game" );
-		BuildCfg( null );
+		BuildSettings( null );
 		base.Dispose( );
 	}
-
-	protected static int Coins { get { return JALVANEXCurrency.Instance.GetCurrencyAmount( 0 ); } }
 
 	// The installed package's name, read afresh (the game keeps its first answer).
 	protected static void Bundle( string id )
@@ -45,25 +42,12 @@ public abstract class PartnerTest : GameTest
 		typeof( JALVANEXMiscTools ).GetField( "ms_bundleID", BindingFlags.NonPublic | BindingFlags.Static ).SetValue( null, null );
 	}
 
-	// The build's distribution settings; null for the shipped file.
-	protected static void BuildCfg( string text )
-	{
-		Engine.RegisterResource( "JALVANEXCrossPlatformCfg", ( ) => text == null ? null : new TextAsset( "JALVANEXCrossPlatformCfg", Encoding.UTF8.GetBytes( text ) ) );
-		JALVANEXCrossPlatformCfg.StaticInitialize( );
-	}
-
 	protected static UIButton Button( MonoBehaviour target, string method )
 	{
 		UIButton b = Build.Add<UIButton>( method );
 		b.scriptWithMethodToInvoke = target;
 		b.methodToInvoke = method;
 		return b;
-	}
-
-	protected static void Tap( UIButton b )
-	{
-		POINTER_INFO p = kTap;
-		b.OnInput( ref p );
 	}
 }
 
@@ -116,6 +100,7 @@ public class AdsTests : PartnerTest
 		MenuNoAdsAd promo = null;
 		Engine.Build( ( ) =>
 		{
+			Build.Add<UIManager>( "UI" );
 			promo = Build.Add<MenuNoAdsAd>( "NoAdsAd" );
 			promo.m_panelMgr = BootScenes.Panels( "NoAdsPanels", promo.transform, "NoAds" );
 			Build.Fill( promo ).m_camera.enabled = false;
@@ -143,12 +128,12 @@ public class AdsTests : PartnerTest
 		Ads( 0, 1, "fullscreenPercAppLovin", 1, "bannerJALVANEXPerc", 1 );
 		AdManager ads = AdManager.Instance;
 		Assert.False( ads.AdsDisabled );
-		Action[] offs = { ( ) => ads.DisableAds( ), ( ) => Bundle( "com.quameren.gameHD" ), ( ) => BuildCfg( "premium=5\n" ) };
+		Action[] offs = { ( ) => ads.DisableAds( ), ( ) => Bundle( "com.quameren.gameHD" ), ( ) => BuildSettings( "premium=5\n" ) };
 		foreach ( Action off in offs )
 		{
 			JALVANEXPlayer.Instance.PlayerExtra["AdsDisabled"].SetValue( 0 );
 			Bundle( "com.quameren.game" );
-			BuildCfg( null );
+			BuildSettings( null );
 			off( );
 			Assert.True( ads.AdsDisabled );
 			int goneOn = 0;
@@ -267,18 +252,19 @@ public class AdsTests : PartnerTest
 		Assert.Equal( 4, GameManager.Instance.m_ruleMgr.m_currWave );		// three waves skipped past the first
 		Assert.Equal( Vector3.zero, HUDManager.Instance.m_restartButton.transform.localScale );
 		Skillz.Random.SetSeed( 5 );
-		float draw = RandomManager.value;
+		float[] draws = { RandomManager.Range( 0f, 10f ), RandomManager.value, RandomManager.Range( 0, 100 ), RandomManager.onUnitSphere.x };
 		Skillz.Random.SetSeed( 5 );
-		Assert.Equal( Skillz.Random.Value( ), draw );
+		Assert.Equal( new[] { Skillz.Random.Range( 0f, 10f ), Skillz.Random.Value( ), Skillz.Random.Range( 0, 100 ), Skillz.Random.OnUnitSphere( ).x }, draws );
 
 		GameManager.Instance.DebugSetScore( 1234 );
 		log = Logs.Of( ( ) => Assert.True( Engine.RunUntil( ( ) => Application.loadedLevelName == "MainMenu", 30f ) ) );
 		Assert.InRange( Time.time - start, 20f, 30f );
 		Assert.Contains( "Skillz: ReportFinalScore score=1234", log );
 		Assert.False( SkillzDelegate.IsSkillzGame );
-		Skillz.Random.SetSeed( 5 );
 		UnityEngine.Random.seed = 6;
-		Assert.NotEqual( Skillz.Random.Value( ), RandomManager.value );
+		float roll = RandomManager.value;	// the engine's stream again
+		UnityEngine.Random.seed = 6;
+		Assert.Equal( UnityEngine.Random.value, roll );
 
 		// The next game outside a tournament starts at its first wave.
 		Engine.LoadNow( "PlayKids" );

@@ -57,8 +57,6 @@ public class CoinStoreTests : GameTest
 		base.Dispose( );
 	}
 
-	static int Coins { get { return JALVANEXCurrency.Instance.GetCurrencyAmount( 0 ); } }
-
 	// The coins menu as the game opens it: it starts the store kit and takes the packs from the downloaded config.
 	CoinsUIManager Shop( )
 	{

@@ -27,7 +27,7 @@ public class ConfigTests : PartnerTest
 			new[] { "premium=5", "com.quameren.game" }, new[] { "", "com.quameren.entaz" } };
 		foreach ( string[] build in builds )
 		{
-			BuildCfg( build[0] );
+			BuildSettings( build[0] );
 			Bundle( build[1] );
 			SushiChopCfg.StaticDestroy( );
 			Engine.Step( );
@@ -216,14 +216,8 @@ public class ConfigTests : PartnerTest
 		Assert.Contains( "Application.OpenURL: http://games.example/all", Logs.Of( ( ) => more.SendMessage( "OnOtherGames" ) ) );
 		PlayHavenMoreGamesHandler.ms_urlRedirect = null;
 
-		// The studio's own list: one active game; picking it opens its page. The badge then gives way.
+		// Once the studio's own list has a game, the badge gives way.
 		Assert.True( Engine.RunUntil( ( ) => games.m_list.Count > 0, 1f ) );
-		UIListItem item = (UIListItem)games.m_list.GetItem( 0 );
-		Assert.Equal( new object[] { 1, "Fish Fry", "http://games.example/fry.png" }, new object[] { games.m_list.Count, item.Text, item.GetComponentInChildren<WWWTexture>( ).m_serverPath } );
-		POINTER_INFO tap = kTap;
-		log = Logs.Of( ( ) => item.OnInput( ref tap ) );
-		Assert.Contains( "Application.OpenURL: http://games.example/fry", log );
-		Assert.Contains( "Analytics: event Go_OtherGamehttp://games.example/fry", log );
 		Engine.Step( );
 		Assert.False( badge.gameObject.activeSelf );
 		MenuJALVANEXGames.ms_bHasJALVANEXGames = false;

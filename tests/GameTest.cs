@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Reflection;
+using System.Text;
 using UnityEngine;
 
 // Each test starts the engine afresh, with its save folder in a new temporary directory.
@@ -50,6 +51,22 @@ public abstract class GameTest : IDisposable
 		SpecialModeBase.m_activeMode = null;
 		SkillzDelegate.IsSkillzGame = false;
 		SkillzDelegate.ms_gameParams = null;
+	}
+
+	protected static int Coins => JALVANEXCurrency.Instance.GetCurrencyAmount( 0 );
+
+	// A tap on a control, as a finger gives it.
+	protected static void Tap( AutoSpriteControlBase control )
+	{
+		POINTER_INFO tap = new POINTER_INFO { evt = POINTER_INFO.INPUT_EVENT.TAP };
+		control.OnInput( ref tap );
+	}
+
+	// The build's distribution settings; null for the shipped file.
+	protected static void BuildSettings( string text )
+	{
+		Engine.RegisterResource( "JALVANEXCrossPlatformCfg", ( ) => text == null ? null : new TextAsset( "JALVANEXCrossPlatformCfg", Encoding.UTF8.GetBytes( text ) ) );
+		JALVANEXCrossPlatformCfg.StaticInitialize( );
 	}
 
 	protected string WriteFile( string name, string text )

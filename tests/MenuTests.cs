@@ -24,17 +24,12 @@ public abstract class MenuTest : GameTest
 
 	public override void Dispose( )
 	{
-		Engine.RegisterResource( "JALVANEXCrossPlatformCfg", ( ) => null );
+		BuildSettings( null );
 		JALVANEXStoreKit.m_bUseAmazon = false;
 		WWW.Hosts.Remove( "svc.game-config.example" );
 		WWW.Hosts.Remove( "www.games-service.example" );
 		m_server.Dispose( );
 		base.Dispose( );
-	}
-
-	protected static void BuildSettings( string cfg )
-	{
-		Engine.RegisterResource( "JALVANEXCrossPlatformCfg", ( ) => new TextAsset( "JALVANEXCrossPlatformCfg", Encoding.UTF8.GetBytes( cfg ) ) );
 	}
 
 	// Started with the intro seen: the main menu up, its doors open, its buttons taking taps.
@@ -58,7 +53,6 @@ public abstract class MenuTest : GameTest
 	protected static bool Loaded( string level ) => Application.loadedLevelName == level;
 	protected static bool Store( ) => JALVANEXStoreKit.Instance.CanMakePayments( ) && JALVANEXCurrencyIAPManager.Instance.m_idToInfo.ContainsKey( "sushichop_0_5000" );
 	protected static string Current( UIPanelManager mgr ) => mgr.CurrentPanel == null ? null : mgr.CurrentPanel.name;
-	protected static int Coins => JALVANEXCurrency.Instance.GetCurrencyAmount( 0 );
 	protected static KapiNode Extra( string key ) => JALVANEXPlayer.Instance.PlayerExtra[key];
 	protected static int Level( string item ) => JALVANEXStoreRegistry.Instance.GetItem( item ).PurchasedLevel( );
 
@@ -78,8 +72,7 @@ public abstract class MenuTest : GameTest
 
 	protected static void Press( string path )
 	{
-		POINTER_INFO tap = new POINTER_INFO { evt = POINTER_INFO.INPUT_EVENT.TAP };
-		Find<AutoSpriteControlBase>( path ).OnInput( ref tap );
+		Tap( Find<AutoSpriteControlBase>( path ) );
 	}
 
 	protected static void Key( KeyCode key )

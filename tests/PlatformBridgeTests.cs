@@ -257,11 +257,9 @@ public class PlatformBridgeTests : GameTest
 	[Fact]
 	public void APlatformHandlerKeepsItsObjectByTheBuildSettingsAndTheDevicesMaker( )
 	{
-		Engine.RegisterResource( "JALVANEXCrossPlatformCfg", ( ) => new TextAsset( "JALVANEXCrossPlatformCfg",
-			Encoding.UTF8.GetBytes( "# test build\nazas=1\ndisttag=sg\nMartazKey=\n" ) ) );
+		BuildSettings( "# test build\nazas=1\ndisttag=sg\nMartazKey=\n" );
 		try
 		{
-			JALVANEXCrossPlatformCfg.StaticInitialize( );
 			Assert.False( Kept( h => h.m_destroyFilters = new[] { Filter( "azas", "1" ) } ) );
 			Assert.True( Kept( h => h.m_destroyFilters = new[] { Filter( "MartazKey", "!^" ), Filter( "premium", "5" ) } ) );
 			Assert.False( Kept( h => h.m_keepFilters = new[] { Filter( "disttag", "pellara" ), Filter( "MartazKey", "!^" ) } ) );
@@ -276,7 +274,7 @@ public class PlatformBridgeTests : GameTest
 		finally
 		{
 			AndroidJavaObject.Answers.Remove( "MANUFACTURER" );
-			Engine.RegisterResource( "JALVANEXCrossPlatformCfg", ( ) => null );
+			BuildSettings( null );
 		}
 		Assert.DoesNotContain( "No cross platform config found", Logs.Of( JALVANEXCrossPlatformCfg.StaticInitialize ) );
 		Assert.Equal( "", JALVANEXCrossPlatformCfg.GetValue( "azas" ) );

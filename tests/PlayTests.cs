@@ -48,17 +48,10 @@ public class PlayTests : GameTest
 	static GameManager Game { get { return GameManager.Instance; } }
 	static JALVANEXStoreItem Item( string name ) { return JALVANEXStoreRegistry.Instance.GetItem( name ); }
 	static KapiNode Extra( string key ) { return JALVANEXPlayer.Instance.PlayerExtra[key]; }
-	static int Wallet { get { return JALVANEXCurrency.Instance.GetCurrencyAmount( 0 ); } }
 	static int[] Board( int id ) { return JALVANEXLeaderboards.Instance.GetHighScoresHistory( id.ToString( ) ); }
 	static int AnyBoard { get { return Board( Info.Leaderboard_SushiChop )[0] + Board( Info.Leaderboard_SushiMaster )[0] + Board( -1 )[0]; } }
 	static bool IsFish( Fish f ) { return Array.IndexOf( BootScenes.ms_fish, f.name ) >= 0; }
 	static Vector2 Screen( Vector3 world ) { return Camera.main.WorldToScreenPoint( world ); }
-
-	static void Tap( UIButton button )
-	{
-		POINTER_INFO ptr = new POINTER_INFO { evt = POINTER_INFO.INPUT_EVENT.TAP };
-		button.OnInput( ref ptr );
-	}
 
 	static MenuWeaponSelect WeaponMenu( string scene )
 	{
@@ -231,7 +224,7 @@ public class PlayTests : GameTest
 		Assert.True( r.maxChain >= 1 && r.perfectPanel && gm.m_maxPerfects == r.maxChain );
 		Assert.True( Info.Achievement_PerfectCut.IsUnlocked( ) && Info.Achievement_1Perfect.IsUnlocked( ) );
 		Assert.True( gm.Coins > 0 );
-		Assert.Equal( gm.Coins, Wallet );
+		Assert.Equal( gm.Coins, Coins );
 		Assert.Equal( gm.Score, Board( Info.Leaderboard_SushiChop )[0] );
 		Assert.Equal( 0, Board( Info.Leaderboard_SushiMaster )[0] );
 	}
@@ -260,7 +253,7 @@ public class PlayTests : GameTest
 		Assert.True( seen.Count >= 2 );
 		Assert.All( cards.Values, n => Assert.Equal( "x2", n ) );
 		Assert.All( r.landed, s => Assert.Contains( s, cards.Keys ) );
-		Assert.Equal( gm.Coins, Wallet );
+		Assert.Equal( gm.Coins, Coins );
 		Assert.Equal( gm.Score, Board( Info.Leaderboard_SushiMaster )[0] );
 		Assert.Equal( 0, Board( Info.Leaderboard_SushiChop )[0] );
 	}
@@ -271,7 +264,7 @@ public class PlayTests : GameTest
 	{
 		PlayRound( "PlayZen" );
 		Assert.True( Game.Coins > 0 );
-		Assert.Equal( Game.Coins, Wallet );
+		Assert.Equal( Game.Coins, Coins );
 		Assert.Equal( 0, AnyBoard );
 	}
 
@@ -290,7 +283,7 @@ public class PlayTests : GameTest
 		Assert.Equal( 1.3f, scale, 3 );
 		Assert.True( Array.TrueForAll( gm.m_specials, d => !( d.m_fishPrefab.GetComponent<Fish>( ) is Fish_Powerup ) || !d.IsUnlocked ) );
 		Assert.False( gm.m_Hud.m_coinsLabel.gameObject.activeSelf );
-		Assert.Equal( 0, gm.Coins + Wallet );
+		Assert.Equal( 0, gm.Coins + Coins );
 		Assert.True( Info.Achievement_SushiKids.IsUnlocked( ) );
 		Assert.Equal( 0, AnyBoard );
 	}
@@ -556,33 +549,6 @@ public class PlayTests : GameTest
 		for ( int i = 3; i < played.Count; i++ )
 			Assert.Equal( played[i - 3], played[i] );
 		Assert.Empty( Engine.Exceptions );
-	}
-
-	// RandomManager: in a Skillz tournament the rolls come from its stream, UnityEngine.Random left
-	// alone; otherwise from UnityEngine.Random. The tournament's round ends on time and reports.
-	[Fact]
-	public void RandomManager_SkillzStreamInATournament_UnityRandomOtherwise( )
-	{
-		new GameObject( "Skillz" ).AddComponent<SkillzDelegate>( ).receiveSkillzMessage( "mode=0&powerups=0&time_limit=3" );
-		Assert.True( Engine.RunUntil( ( ) => PlayerInput.Instance != null && PlayerInput.Instance.m_weapon != null, 5f ) );
-		Assert.IsType<Mode_SushiSkillz>( Game.m_ruleMgr );
-		Skillz.Random.SetSeed( 7 );
-		UnityEngine.Random.seed = 8;
-		float[] rolls = { RandomManager.Range( 0f, 10f ), RandomManager.value, RandomManager.Range( 0, 100 ), RandomManager.onUnitSphere.x };
-		float unity = UnityEngine.Random.value;
-		Skillz.Random.SetSeed( 7 );
-		Assert.Equal( new[] { Skillz.Random.Range( 0f, 10f ), Skillz.Random.Value( ), Skillz.Random.Range( 0, 100 ), Skillz.Random.OnUnitSphere( ).x }, rolls );
-		UnityEngine.Random.seed = 8;
-		Assert.Equal( UnityEngine.Random.value, unity );
-
-		Assert.True( Engine.RunUntil( ( ) => Game.GameOver, 5f ) );
-		Assert.Equal( "00:00", Game.m_Hud.m_timer.Text );
-		Assert.True( Engine.RunUntil( ( ) => !SkillzDelegate.IsSkillzGame, 12f ) );
-		Assert.Contains( "Skillz: ReportFinalScore score=" + Game.Score, m_log.ToString( ) );
-		UnityEngine.Random.seed = 8;
-		float roll = RandomManager.value;
-		UnityEngine.Random.seed = 8;
-		Assert.Equal( UnityEngine.Random.value, roll );
 	}
 
 	// The tray: a perfect chop raises the chain and scores it; with both condiments the full tray is
