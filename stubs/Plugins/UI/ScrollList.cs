@@ -8,7 +8,6 @@ public interface IUIListObject
 	Transform transform { get; }
 	int Index { get; }
 	void SetList( UIScrollList list );
-	UIScrollList GetScrollList( );
 }
 
 public class UIScrollList : MonoBehaviour
@@ -101,7 +100,6 @@ public class UIListItem : UIButton, IUIListObject
 
 	public int Index { get { return m_list != null ? m_list.IndexOf( this ) : -1; } }
 	public void SetList( UIScrollList list ) { m_list = list; }
-	public UIScrollList GetScrollList( ) { return m_list; }
 
 	protected override void Pressed( )
 	{
@@ -118,7 +116,6 @@ public class UIListItemContainer : MonoBehaviour, IUIListObject
 
 	public int Index { get { return m_list != null ? m_list.IndexOf( this ) : -1; } }
 	public void SetList( UIScrollList list ) { m_list = list; }
-	public UIScrollList GetScrollList( ) { return m_list; }
 
 	// The toolkit stops managing (clipping) the child; there is no clipping here, so nothing changes.
 	public void RemoveChild( GameObject child )
