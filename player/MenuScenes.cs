@@ -124,7 +124,12 @@ public static class MenuScenes
 	/// <summary>A button that calls target's method when pressed.</summary>
 	public static UIButton Button( string name, Transform parent, MonoBehaviour target, string method )
 	{
-		UIButton b = Build.Add<UIButton>( name, parent );
+		return Button<UIButton>( name, parent, target, method );
+	}
+
+	public static T Button<T>( string name, Transform parent, MonoBehaviour target, string method ) where T : UIButton
+	{
+		T b = Build.Add<T>( name, parent );
 		b.spriteText = Build.Add<SpriteText>( "Label", b.transform );
 		b.scriptWithMethodToInvoke = target;
 		b.methodToInvoke = method;

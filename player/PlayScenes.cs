@@ -431,13 +431,10 @@ public static class PlayScenes
 	// A button that brings in the panel of that name (none: takes the current one out), then calls target's method.
 	static UIBtnChangePanel ChangePanel( string name, Transform parent, UIPanelManager mgr, string panel, MonoBehaviour target, string method )
 	{
-		UIBtnChangePanel b = Build.Add<UIBtnChangePanel>( name, parent );
-		b.spriteText = Build.Add<SpriteText>( "Label", b.transform );
+		UIBtnChangePanel b = MenuScenes.Button<UIBtnChangePanel>( name, parent, target, method );
 		b.panelManager = mgr;
 		b.changeType = panel == null ? UIBtnChangePanel.ChangeType.DismissCurrent : UIBtnChangePanel.ChangeType.BringIn;
 		b.panel = panel;
-		b.scriptWithMethodToInvoke = target;
-		b.methodToInvoke = method;
 		return b;
 	}
 

@@ -63,6 +63,15 @@ public class UIPanelBase : MonoBehaviour
 			EndTransition( );
 	}
 
+	// Out of sight: the panel with everything below it, or only its own object.
+	internal void Hide( )
+	{
+		if ( deactivateAllOnDismiss )
+			gameObject.SetActiveRecursively( false );
+		else
+			gameObject.SetActive( false );
+	}
+
 	internal void EndTransition( )
 	{
 		EZTransition transition = m_transition;
@@ -70,12 +79,7 @@ public class UIPanelBase : MonoBehaviour
 			return;
 		m_transition = null;
 		if ( m_dismissing )
-		{
-			if ( deactivateAllOnDismiss )
-				gameObject.SetActiveRecursively( false );
-			else
-				gameObject.SetActive( false );
-		}
+			Hide( );
 		Action<UIPanelBase, EZTransition>[] dels = m_tempDelegates.ToArray( );
 		m_tempDelegates.Clear( );
 		foreach ( Action<UIPanelBase, EZTransition> del in dels )
@@ -114,12 +118,7 @@ public class UIPanelManager : MonoBehaviour
 	{
 		foreach ( UIPanelBase p in Panels( ) )
 			if ( p != m_current && !p.IsTransitioning && p.gameObject.activeSelf )
-			{
-				if ( p.deactivateAllOnDismiss )
-					p.gameObject.SetActiveRecursively( false );
-				else
-					p.gameObject.SetActive( false );
-			}
+				p.Hide( );
 	}
 
 	// The panels are the manager's direct children that carry a UIPanelBase.
