@@ -21,8 +21,8 @@ public static class Program
 		{
 			if ( args[i] == "--data" && i + 1 < args.Length )
 				Application.persistentDataPath = Path.GetFullPath( args[++i] );
-			else if ( args[i] == "--cfg" && i + 1 < args.Length && args[i + 1].Split( '=' )[0].Trim( ) == "FakeIAP" )
-				Console.WriteLine( "Refused: --cfg " + args[++i] + " (the developer's fake purchase stays off)" );
+			else if ( args[i] == "--cfg" && i + 1 < args.Length && ( args[i + 1].Split( '=' )[0].Trim( ) == "FakeIAP" || args[i + 1].IndexOfAny( new char[] { '\n', '\r' } ) >= 0 ) )
+				Console.WriteLine( "Refused: --cfg " + args[++i] + " (one setting a line; the developer's fake purchase stays off)" );
 			else if ( args[i] == "--cfg" && i + 1 < args.Length )
 				cfg.Add( args[++i] );
 			else

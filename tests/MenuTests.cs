@@ -301,7 +301,8 @@ public class StoreMenuTests : MenuTest
 	public void OnTheNativeStorefrontTheCatalogueAPurchaseAndARestoreAskIt( )
 	{
 		BuildSettings( "disttag=pellara\n" );
-		string log = Logs.Of( ( ) => Boot( ) );
+		MainMenuControl menu = null;
+		string log = Logs.Of( ( ) => menu = Boot( ) );
 		Assert.Contains( "[BFG] BFG recv goods: Success", log );
 		Assert.Equal( JALVANEXStoreKit.Status.NotAvailable, JALVANEXStoreKit.Instance.GetStatus( ) );	// its catalogue is empty
 		PellaRaManager.productListReceivedDelegate( new List<StoreKitProduct> { new StoreKitProduct { productIdentifier = "sushichop_0_1000" } } );	// the test's own
@@ -310,9 +311,14 @@ public class StoreMenuTests : MenuTest
 		{
 			JALVANEXStoreKit.Instance.PurchaseProduct( "sushichop_0_1000" );
 			Engine.Run( 0.2f );
-			JALVANEXStoreKit.Instance.RestorePurchases( );
+			Assert.True( EtceteraAndroidManager.Answer( "OK" ) );
+			Press( "MainMenuPanel/Store" );
+			Press( "StorePanel/Restore" );
+			Assert.Equal( "IAPInProgress", Current( menu.m_storePanelMgr ) );
 			Engine.Run( 0.2f );
 		} );
+		Assert.Equal( "StorePanel", Current( menu.m_storePanelMgr ) );	// the restore ends; its receipts would come as purchases
+		Assert.Contains( "Alert: Restoring your old purchases complete [OK]", log );
 		Assert.Contains( "Alert: Purchase failed / Failure.  Please try again [OK]", log );	// the native answer's status
 		Assert.Contains( "[BFG] BFG recv goods: Failure", log );	// its restore answer
 		Assert.DoesNotContain( "GoogleIAB", log );

@@ -342,11 +342,17 @@ public class JALVANEXStoreKit : AutoCreatedSingleton<JALVANEXStoreKit>
         if(GameConfig.IsBFG)
 		{
 			PellaRaManager.Instance.RestorePurchases();
+			Invoke("BFGRestoreFinished", 0f);	// its receipts come back as purchases; the restore itself does not block
 			return;
 		}
 
         Debug.LogError("RESTORE DOES NOT WORK THIS WAY ANY MORE ON GOOGLE PLAY");
         Invoke("GPRestoreFailed", 0f);	// answered as the stores answer, after the caller has set up
+    }
+
+    void BFGRestoreFinished()
+    {
+        JALVANEXStoreKitManager.Instance.purchaseRestored(null);
     }
 
     void GPRestoreFailed()
