@@ -155,7 +155,11 @@ public static class MenuScenes
 		UIPanelManager popups = BootScenes.Panels( "StorePopups", panel, "ConfirmPanel", "PopupPanel" );
 		UIPanel confirm = BootScenes.Panel( popups, "ConfirmPanel" );
 		Build.Add<SpriteText>( "itemText", confirm.transform );
-		Button( "Yes", confirm.transform, null, "OnConfirmBuy" );
+		PlayScenes.ChangePanel( "Yes", confirm.transform, popups, null, null, "OnConfirmBuy" );
+		PlayScenes.ChangePanel( "No", confirm.transform, popups, null, null, null );
+		Transform notEnough = BootScenes.Panel( popups, "PopupPanel" ).transform;
+		Build.Add<SpriteText>( "Text", notEnough ).Text = "Not enough coins";
+		PlayScenes.ChangePanel( "OK", notEnough, popups, null, null, null );
 		rows.sceneItems = Array.ConvertAll( ms_storeItems, item =>
 		{
 			UIRRGStoreItem row = Build.Add<UIRRGStoreItem>( item, rows.transform );
@@ -290,6 +294,7 @@ public static class MenuScenes
 		kids.m_popupPanelMainText = Build.Add<SpriteText>( "mainText", popup );
 		Build.Add<SpriteText>( "titleText", popup );
 		Button( "Yes", popup, kids, "OnMoreCoinsPromptYes" );
+		PlayScenes.ChangePanel( "No", popup, popups, null, null, null );
 		kids.m_coinsManager = coins;
 		kids.m_lockIcon = Build.Add<PackedSprite>( "Lock", button.transform ).gameObject;
 		kids.m_scrollList = storeList;

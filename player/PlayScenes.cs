@@ -308,7 +308,8 @@ public static class PlayScenes
 		hud.m_pauseButton = MenuScenes.Button( "Pause", hud.m_playingHUD.transform, hud, "OnApplicationLostFocus" ).gameObject;	// the HUD's pause, as a lost focus
 		hud.m_timerScrollBarAnimator = Scroll( "TimerScroll", hud.m_playingHUD.transform, true );
 		hud.m_powerupScrollAnimator = Scroll( "PowerupScroll", hud.m_playingHUD.transform, true );
-		WeaponSelect( BootScenes.Panel( hud.m_panelMgr, "KnifeSelectPanel" ).transform );
+		CoinsUIManager coins = Build.Fill( Build.Add<CoinsUIManager>( "CoinsUIManager", root.transform ) );	// the round's one, for the weapon menu and the last chance
+		WeaponSelect( BootScenes.Panel( hud.m_panelMgr, "KnifeSelectPanel" ).transform, coins );
 		PauseAndResults( hud );
 		WeaponPopups( hud.GetComponentInChildren<MenuWeaponSelect>( ) );
 		Build.Fill( hud );
@@ -332,6 +333,7 @@ public static class PlayScenes
 		lastChance.m_panelMgr = offers.gameObject.AddComponent<UIPanelManager>( );
 		lastChance.m_buyCoinPanelMgr = BootScenes.Panels( "BuyCoinPanels", chance, "Store", "NoIAP", "Buying", "Failed", "Done", "Offer" );
 		lastChance.m_lastChanceItem = JALVANEXStoreRegistry.Instance.GetItem( "LastChance" );
+		lastChance.m_coinsManager = coins;
 		Build.Fill( lastChance );
 		LastChanceButtons( lastChance );
 
@@ -369,9 +371,10 @@ public static class PlayScenes
 	}
 
 	// The weapon list: one button a weapon, in a list item with its dimmed image and name.
-	static void WeaponSelect( Transform panel )
+	static void WeaponSelect( Transform panel, CoinsUIManager coins )
 	{
 		MenuWeaponSelect select = Build.Add<MenuWeaponSelect>( "WeaponSelect", panel );
+		select.m_coinsManager = coins;
 		select.m_scrollList = Build.Add<UIScrollList>( "WeaponList", select.transform );
 		select.m_scrollList.slider = Build.Add<UISlider>( "Slider", select.m_scrollList.transform );
 		Build.Add<UIScrollKnob>( "Knob", select.m_scrollList.slider.transform );
@@ -399,7 +402,7 @@ public static class PlayScenes
 	}
 
 	// The pause panel with its options, and the end of game: the score lines, the recent
-	// achievements, the rank-up popup and the board.
+	// achievements, the rank-up and store popups and the board.
 	static void PauseAndResults( HUDManager hud )
 	{
 		Transform pause = BootScenes.Panel( hud.m_pausePanelMgr, "PausePanel" ).transform;
@@ -426,10 +429,13 @@ public static class PlayScenes
 		foreach ( string text in new string[] { "rankText", "nextTitleAtScore", "rankDescText" } )
 			Build.Add<SpriteText>( text, popup );
 		hud.m_rankNextButton = ChangePanel( "Next", popup, hud.m_RankUpPopupMgr, null, hud, "RankNextPressed" ).gameObject;
+		Transform storePopup = BootScenes.Panel( hud.m_storePopupMgr, "PopupPanel" ).transform;
+		ChangePanel( "Store", storePopup, hud.m_storePopupMgr, null, hud, "GoToStore" );
+		ChangePanel( "No", storePopup, hud.m_storePopupMgr, null, null, null );
 	}
 
 	// A button that brings in the panel of that name (none: takes the current one out), then calls target's method.
-	static UIBtnChangePanel ChangePanel( string name, Transform parent, UIPanelManager mgr, string panel, MonoBehaviour target, string method )
+	public static UIBtnChangePanel ChangePanel( string name, Transform parent, UIPanelManager mgr, string panel, MonoBehaviour target, string method )
 	{
 		UIBtnChangePanel b = MenuScenes.Button<UIBtnChangePanel>( name, parent, target, method );
 		b.panelManager = mgr;
@@ -457,8 +463,10 @@ public static class PlayScenes
 	{
 		Transform offer = BootScenes.Panel( lastChance.m_panelMgr, "Offer" ).transform;
 		MenuScenes.Button( "OK", offer, lastChance, "OnOK" );
-		MenuScenes.Button( "No", offer, lastChance, "OnNo" );
-		MenuScenes.Button( "Yes", BootScenes.Panel( lastChance.m_buyCoinPanelMgr, "Offer" ).transform, lastChance, "OnMoreCoinsPromptYes" );
+		ChangePanel( "No", offer, lastChance.m_panelMgr, null, lastChance, "OnNo" );
+		Transform coinOffer = BootScenes.Panel( lastChance.m_buyCoinPanelMgr, "Offer" ).transform;
+		MenuScenes.Button( "Yes", coinOffer, lastChance, "OnMoreCoinsPromptYes" );
+		ChangePanel( "No", coinOffer, lastChance.m_buyCoinPanelMgr, null, null, null );
 	}
 
 	// The weapon menu's popups: the coin pack offered (0), no store (1), and the buy confirmed.
@@ -468,10 +476,12 @@ public static class PlayScenes
 		Transform offer = BootScenes.Panel( select.m_popupPanelMgr, "CoinOffer" ).transform;
 		select.m_popupPanelMainText = Build.Add<SpriteText>( "mainText", offer );
 		MenuScenes.Button( "Yes", offer, select, "OnMoreCoinsPromptYes" );
+		ChangePanel( "No", offer, select.m_popupPanelMgr, null, null, null );
 		select.m_confirmPanel = Build.Add<UIPanel>( "ConfirmBuy", select.m_popupPanelMgr.transform );
 		select.m_confirmPanel.index = 2;
 		Build.Add<SpriteText>( "itemText", select.m_confirmPanel.transform );
-		MenuScenes.Button( "Yes", select.m_confirmPanel.transform, select, "OnConfirmBuy" );
+		ChangePanel( "Yes", select.m_confirmPanel.transform, select.m_popupPanelMgr, null, select, "OnConfirmBuy" );
+		ChangePanel( "No", select.m_confirmPanel.transform, select.m_popupPanelMgr, null, null, null );
 	}
 
 	// ---- BG ----

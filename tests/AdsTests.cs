@@ -90,6 +90,19 @@ public class AdsTests : PartnerTest
 		}
 		Assert.Equal( 10, w3i + appLovin );		// every third play
 		Assert.InRange( w3i, 1, 4 );
+
+		// PlayHaven's end-of-level content: each time the game goes on once its request has ended.
+		PlayerPrefs.SetInt( "bUseChartboost", 0 );
+		Ads( 0, 1, "fullscreenPercPlayhaven", 1 );
+		UnityEngine.Object.Instantiate( Resources.Load( "PlayHavenManager" ) );
+		for ( int i = 31; i <= 32; i++ )
+		{
+			Assert.Contains( "PlayHaven: ContentRequest level_complete", Logs.Of( ( ) => AdManager.NotifyQuitRestart( ( ) => goneOn++ ) ) );
+			Assert.Equal( i - 1, goneOn );
+			Engine.Run( 0.1f );
+			Assert.Equal( i, goneOn );
+		}
+		AdManager.bUseChartboost = true;
 		Assert.Empty( Engine.Exceptions );
 	}
 

@@ -31,7 +31,8 @@ public abstract class GameTest : IDisposable
 	}
 
 	// The game's statics as a new process has them: the one-time start-up not run yet, nobody
-	// listening to the billing, alert and Tapjoy events, no alert open, no slow motion, special mode or tournament on.
+	// listening to the billing, alert and Tapjoy events, no alert open, no slow motion, special mode or
+	// tournament on, the end of game's store popup due.
 	protected static void FreshProcess( )
 	{
 		Static( typeof( SushiChop_GameInfo ), "ms_bInitialized", false );
@@ -51,6 +52,7 @@ public abstract class GameTest : IDisposable
 		SpecialModeBase.m_activeMode = null;
 		SkillzDelegate.IsSkillzGame = false;
 		SkillzDelegate.ms_gameParams = null;
+		HUDManager.m_numForStorePopup = 0;
 	}
 
 	protected static int Coins => JALVANEXCurrency.Instance.GetCurrencyAmount( 0 );

@@ -109,7 +109,7 @@ public class HudTests : MenuTest
 		HUDManager hud = Play( );
 		GameManager gm = GameManager.Instance;
 		gm.AddScore( 700 );
-		gm.AddCoins( 120 );
+		gm.AddCoins( 320 );	// enough for an item: the store popup comes with the board
 		Fail( 3 );	// below the last chance's lowest score: the round ends
 		Assert.True( gm.GameOver );
 		Assert.True( Engine.RunUntil( ( ) => hud.m_RankUpPopupMgr.CurrentPanel != null, 15f ) );
@@ -138,6 +138,9 @@ public class HudTests : MenuTest
 		Assert.Contains( "EndScreen True", log );
 		Assert.Contains( "Etcetera: askForReview", log );
 		Assert.Contains( "HeyZap: score 800 (800 points) for level WXm", log );
+		Assert.Equal( "PopupPanel", Current( hud.m_storePopupMgr ) );
+		Press( "StorePopup/PopupPanel/No" );
+		Assert.Null( Current( hud.m_storePopupMgr ) );
 		Press( "Buttons/Quit" );
 		Assert.True( Engine.RunUntil( ( ) => Loaded( "MainMenu" ), 5f ) );
 		Assert.Empty( Engine.Exceptions );
@@ -215,11 +218,18 @@ public class HudTests : MenuTest
 		Assert.Equal( "Get the 1000 coin pack for Unavailable?", chance.m_buyCoinMainText.Text );
 		Press( "BuyCoinPanels/Offer/Yes" );
 		Engine.Run( 0.2f );
-		Assert.True( EtceteraAndroidManager.Answer( "OK" ) );	// bought unpaid: it failed
+		Assert.True( EtceteraAndroidManager.Answer( "OK" ) );	// bought unpaid: it failed, told once
+		Assert.False( EtceteraAndroidManager.Answer( "OK" ) );
+		Press( "BuyCoinPanels/Offer/No" );
+		Assert.Null( Current( chance.m_buyCoinPanelMgr ) );
 		Assert.Equal( GameManager.eGameState.LASTCHANCE, GameManager.Instance.GameState );
 		Press( "LastChancePanels/Offer/No" );
+		Assert.Null( Current( chance.m_panelMgr ) );
 		Assert.True( GameManager.Instance.GameOver );
+		string price = chance.m_offerText.Text;
 		Assert.True( Engine.RunUntil( ( ) => HUDManager.Instance.m_RankUpPopupMgr.CurrentPanel != null, 3f ) );	// the results
+		Assert.Null( Find<UIButton>( "LastChancePanels/Offer/OK" ) );	// the declined offer is gone: no rising price, nothing to pay
+		Assert.Equal( price, chance.m_offerText.Text );
 		Assert.Equal( 100, Coins );
 	}
 
@@ -239,6 +249,7 @@ public class HudTests : MenuTest
 		Press( "Buy" );
 		Assert.Equal( "KnifeJade?", Find<SpriteText>( "ConfirmBuy/itemText" ).Text );
 		Press( "ConfirmBuy/Yes" );
+		Assert.Null( Current( select.m_popupPanelMgr ) );
 		Engine.Step( );
 		Assert.Equal( 200, Coins );
 		Assert.Equal( 1, Level( "KnifeJade" ) );
@@ -250,6 +261,8 @@ public class HudTests : MenuTest
 		Press( "Buy" );
 		Assert.Equal( "CoinOffer", Current( select.m_popupPanelMgr ) );
 		Assert.Equal( "Get the 5000 coin pack for Unavailable?", select.m_popupPanelMainText.Text );
+		Press( "CoinOffer/No" );
+		Assert.Null( Current( select.m_popupPanelMgr ) );
 
 		Press( "KnifeJadeButton" );
 		Press( "Confirm" );

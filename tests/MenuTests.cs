@@ -185,6 +185,9 @@ public class MenuTests : MenuTest
 		Press( "LeaderboardPanel/Back" );
 		Assert.True( ScreenDoorControl.Instance.IsClosed );
 		Assert.True( Engine.RunUntil( ( ) => Current( menus ) == "MainMenuPanel" && MenuUsable( ), 3f ) );
+		Key( KeyCode.Escape );		// on the menu: the exit question, whose Yes quits once the exit content request ends
+		Assert.True( EtceteraAndroidManager.Answer( "Yes" ) );
+		Assert.True( Engine.RunUntil( ( ) => Application.HasQuit, 1f ) );
 		Assert.Empty( Engine.Exceptions );
 	}
 }
@@ -219,6 +222,8 @@ public class StoreMenuTests : MenuTest
 		JALVANEXCurrency.Instance.AddCurrency( 0, 500 );
 		Press( "PlaySushiKids" );
 		Assert.Equal( "Get the 5000 coin pack for Unavailable?", Find<SpriteText>( "KidsPopup/mainText" ).Text );
+		Press( "KidsPopup/No" );
+		Assert.Null( Current( Find<UIPanelManager>( "KidsPopups" ) ) );
 		JALVANEXCurrency.Instance.AddCurrency( 0, 2000 );
 		Press( "PlaySushiKids" );
 		Assert.Equal( "Unlock Sushi Kids mode for 2000 coins? You have 2500 coins", Find<SpriteText>( "KidsPopup/mainText" ).Text );
@@ -247,6 +252,8 @@ public class StoreMenuTests : MenuTest
 		Press( "KnifeJade/Buy" );
 		Assert.Equal( "PopupPanel", Current( popups ) );
 		Assert.Equal( 0, Level( "KnifeJade" ) );
+		Press( "PopupPanel/OK" );
+		Assert.Null( Current( popups ) );
 
 		JALVANEXCurrency.Instance.AddCurrency( 0, 2400 );
 		Func<string> row = ( ) => Find<SpriteText>( "KnifeJade/status" ).Text + " " + Find<SpriteText>( "KnifeJade/cost" ).Text;
@@ -255,8 +262,13 @@ public class StoreMenuTests : MenuTest
 		Assert.Equal( "ConfirmPanel", Current( popups ) );
 		Assert.Equal( "KnifeJade?", Find<SpriteText>( "ConfirmPanel/itemText" ).Text );
 		Press( "ConfirmPanel/Yes" );
+		Assert.Null( Current( popups ) );	// a second Yes cannot buy again
 		Assert.Equal( new int[] { 1600, 1 }, new int[] { Coins, Level( "KnifeJade" ) } );
 		Assert.Equal( "UPGRADE 1600", row( ) );
+		Press( "KnifeJade/Buy" );
+		Press( "ConfirmPanel/No" );
+		Assert.Null( Current( popups ) );
+		Assert.Equal( 1600, Coins );
 		Press( "KnifeJade/Buy" );
 		Press( "ConfirmPanel/Yes" );
 		Assert.Equal( new int[] { 0, 2 }, new int[] { Coins, Level( "KnifeJade" ) } );

@@ -1,4 +1,5 @@
-// Stand-in for the PlayHaven SDK's manager component: requests are logged and none starts; only a test's Raise call gives a badge or a reward.
+// Stand-in for the PlayHaven SDK's manager component: each content request is logged and ends on the next frame with
+// an error (nothing to show); only a test's Raise call gives a badge or a reward.
 using UnityEngine;
 using PlayHaven;
 
@@ -17,6 +18,7 @@ public class PlayHavenManager : MonoBehaviour
 	public event RewardTriggerHandler OnRewardGiven;
 
 	string m_badge = string.Empty;
+	int m_lastRequestId;
 
 	// The notification badge text of the more-games placement; empty unless a test's RaiseBadge call sets it.
 	public string Badge
@@ -37,7 +39,7 @@ public class PlayHavenManager : MonoBehaviour
 			ms_instance = null;
 	}
 
-	// Returns the request id; 0 means no request was started, so the game's fall-backs run.
+	// Returns the request id of the started request.
 	public int ContentRequest( string placement )
 	{
 		return ContentRequest( placement, false );
@@ -46,7 +48,15 @@ public class PlayHavenManager : MonoBehaviour
 	public int ContentRequest( string placement, bool showsOverlayImmediately )
 	{
 		UnityEngine.Debug.Log( "PlayHaven: ContentRequest " + placement );
-		return 0;
+		StartCoroutine( EndRequest( ++m_lastRequestId ) );
+		return m_lastRequestId;
+	}
+
+	System.Collections.IEnumerator EndRequest( int requestId )
+	{
+		yield return null;
+		if ( OnErrorContentRequest != null )
+			OnErrorContentRequest( requestId, new Error { description = "no content to show" } );
 	}
 
 	public void ProductPurchaseResolutionRequest( PurchaseResolution resolution )
