@@ -85,6 +85,13 @@ public static class MenuScenes
 		Button( "HowToPlay", main, control, "OnTutorial" );
 		Button( "Credits", main, control, "OnCredits" );
 		Button( "Intro", main, control, "OnPlayIntro" );
+		Button( "HeyZap", main, control, "OnHeyZap" );
+		Button( "HeyZapBoard", main, control, "OnHeyZapLeaderboard" );
+		Button( "GameCircle", main, control, "OnGameCircle" );
+		Button( "OpenFeint", main, control, "OnOpenFeintDash" );
+		control.m_skillzIsNew = Build.Obj( "New", Button( "Skillz", main, control, "OnSkillz" ).transform );
+		UIButton moreGames = Button( "MoreGames", main, null, "OnOtherGames" );
+		moreGames.scriptWithMethodToInvoke = moreGames.gameObject.AddComponent<PlayHavenMoreGamesHandler>( );	// it removes its button when the config hides more games
 		DestroyIfPurchased fishPack = Build.Add<DestroyIfPurchased>( "FishPackOffer", main );
 		fishPack.m_item = JALVANEXStoreRegistry.Instance.GetItem( "FishPackA" );
 		fishPack.m_text = Build.Add<SpriteText>( "FishPackText", fishPack.transform );

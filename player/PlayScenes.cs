@@ -444,7 +444,7 @@ public static class PlayScenes
 		return b;
 	}
 
-	// The end of game's board, with the rank title, and the buttons to play again, leave or shop.
+	// The end of game's board, with the rank title, and the buttons to play again, leave, shop, share or see the partners' boards.
 	static LeaderboardControl Board( HUDManager hud )
 	{
 		Transform panel = BootScenes.Panel( hud.m_endOfGameMgr, "Leaderboard" ).transform;
@@ -456,6 +456,12 @@ public static class PlayScenes
 		hud.m_restartButton = MenuScenes.Button( "Restart", lb.m_EOGMoveButtonsAd.transform, hud, "RestartGame" );
 		MenuScenes.Button( "Quit", lb.m_EOGMoveButtonsAd.transform, hud, "QuitGame" );
 		MenuScenes.Button( "Store", lb.m_EOGMoveButtonsAd.transform, hud, "GoToStore" );
+		hud.m_FBButton = MenuScenes.Button( "Facebook", lb.m_EOGMoveButtonsAd.transform, hud, "FBTwitterPost" );
+		MenuScenes.Button( "HeyZap", lb.m_EOGMoveButtonsAd.transform, hud, "OnHeyZapCheckin" );
+		MenuScenes.Button( "HeyZapBoard", lb.m_EOGMoveButtonsAd.transform, lb, "OnHeyzapLeaderboard" );
+		hud.m_gameCircleButton = MenuScenes.Button( "GameCircle", lb.m_EOGMoveButtonsAd.transform, hud, "LeaderboardGameCircle" );
+		hud.m_OFButton = MenuScenes.Button( "OpenFeint", lb.m_EOGMoveButtonsAd.transform, hud, "LoginOF" );
+		MenuScenes.Button( "OpenFeintBoard", lb.m_EOGMoveButtonsAd.transform, hud, "LeaderboardOF" );
 		return Build.Fill( lb );
 	}
 
