@@ -5,8 +5,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum WrapMode { Default = 0, Once = 1, Loop = 2 }
-
 	public sealed class AnimationEvent
 	{
 		public string functionName, stringParameter;
@@ -18,7 +16,6 @@ namespace UnityEngine
 	public class AnimationClip : Object
 	{
 		public float length;
-		public WrapMode wrapMode;
 		public AnimationEvent[] events = new AnimationEvent[0];
 	}
 
@@ -26,16 +23,14 @@ namespace UnityEngine
 	{
 		public AnimationClip clip;
 		public string name;
-		public float time, speed = 1f, weight;
+		public float time, speed = 1f;
 		public bool enabled;
-		public WrapMode wrapMode;
 		public float length { get { return clip.length; } }
 	}
 
 	public class Animation : Behaviour, IEnumerable
 	{
 		public AnimationClip clip;
-		public WrapMode wrapMode;
 		public List<AnimationClip> m_clips = new List<AnimationClip>( );
 		[System.NonSerialized] List<AnimationState> m_states;
 
@@ -49,7 +44,7 @@ namespace UnityEngine
 					if ( clip != null && !m_clips.Contains( clip ) )
 						m_clips.Insert( 0, clip );
 					foreach ( AnimationClip c in m_clips )
-						m_states.Add( new AnimationState { clip = c, name = c.name, wrapMode = c.wrapMode != WrapMode.Default ? c.wrapMode : wrapMode } );
+						m_states.Add( new AnimationState { clip = c, name = c.name } );
 				}
 				return m_states;
 			}
@@ -69,7 +64,6 @@ namespace UnityEngine
 				s.enabled = false;
 			st.enabled = true;
 			st.time = 0f;
-			st.weight = 1f;
 			return true;
 		}
 		public void Rewind( ) { foreach ( AnimationState s in States ) s.time = 0f; }
@@ -85,13 +79,11 @@ namespace UnityEngine
 				foreach ( AnimationEvent e in s.clip.events )
 					if ( e.time >= from && e.time < s.time || ( e.time == from && from == 0f && s.time > 0f ) )
 						gameObject.SendMessage( e.functionName, e, SendMessageOptions.DontRequireReceiver );
-				if ( s.time >= s.length && ( s.wrapMode == WrapMode.Default || s.wrapMode == WrapMode.Once ) )
+				if ( s.time >= s.length )
 				{
 					s.enabled = false;
 					s.time = 0f;
 				}
-				else if ( s.wrapMode == WrapMode.Loop && s.length > 0f )
-					s.time = Mathf.Repeat( s.time, s.length );
 			}
 		}
 

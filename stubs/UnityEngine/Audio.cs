@@ -15,7 +15,7 @@ namespace UnityEngine
 	public class AudioSource : Behaviour
 	{
 		public AudioClip clip;
-		public float volume = 1f, pitch = 1f;
+		public float volume = 1f;
 		public bool loop;
 		float m_startedAt = -1f;
 
@@ -25,7 +25,7 @@ namespace UnityEngine
 			{
 				if ( m_startedAt < 0f || clip == null )
 					return false;
-				return loop || ( Time.realtimeSinceStartup - m_startedAt ) * Mathf.Abs( pitch ) < clip.length;
+				return loop || Time.realtimeSinceStartup - m_startedAt < clip.length;
 			}
 		}
 

@@ -7,29 +7,19 @@ namespace UnityEngine
 	public enum TouchPhase { Began, Moved, Ended }
 	public enum DeviceOrientation { LandscapeLeft }
 
-	public enum KeyCode
-	{
-		None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
-		Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-		A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-		UpArrow = 273, DownArrow, RightArrow, LeftArrow, Menu = 319, Mouse0 = 323, Mouse1, Mouse2
-	}
+	public enum KeyCode { Escape = 27 }
 
 	public struct Touch
 	{
 		public int fingerId;
 		public Vector2 position;
-		public Vector2 deltaPosition;
 		public TouchPhase phase;
-		public int tapCount;
 
 		public Touch( int fingerId, Vector2 position, TouchPhase phase )
 		{
 			this.fingerId = fingerId;
 			this.position = position;
 			this.phase = phase;
-			deltaPosition = Vector2.zero;
-			tapCount = 1;
 		}
 	}
 

@@ -5,8 +5,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum ForceMode { Force = 0, Impulse = 1, Acceleration = 5 }
-
 	public class Collider : Component
 	{
 		public bool enabled = true;
@@ -47,30 +45,17 @@ namespace UnityEngine
 	public class Rigidbody : Component
 	{
 		public Vector3 velocity, angularVelocity;
-		public float mass = 1f, drag, angularDrag = 0.05f, maxAngularVelocity = 7f;
-		public bool useGravity = true, isKinematic;
+		public float maxAngularVelocity = 7f;
+		public bool useGravity = true;
 		Vector3 m_force;
 
-		public void AddForce( Vector3 force ) { AddForce( force, ForceMode.Force ); }
-
-		public void AddForce( Vector3 force, ForceMode mode )
-		{
-			if ( mode == ForceMode.Force )
-				m_force += force / mass;
-			else if ( mode == ForceMode.Acceleration )
-				m_force += force;
-			else
-				velocity += mode == ForceMode.Impulse ? force / mass : force;
-		}
+		public void AddForce( Vector3 force ) { m_force += force; }
 
 		internal void Step( float dt )
 		{
-			if ( isKinematic )
-				return;
 			velocity += ( m_force + ( useGravity ? Physics.gravity : Vector3.zero ) ) * dt;
 			m_force = Vector3.zero;
-			velocity *= Mathf.Clamp01( 1f - drag * dt );
-			angularVelocity *= Mathf.Clamp01( 1f - angularDrag * dt );
+			angularVelocity *= Mathf.Clamp01( 1f - 0.05f * dt );	// the engine's default angular drag
 			if ( angularVelocity.magnitude > maxAngularVelocity )
 				angularVelocity = angularVelocity.normalized * maxAngularVelocity;
 			transform.position += velocity * dt;

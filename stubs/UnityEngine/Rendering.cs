@@ -122,21 +122,16 @@ namespace UnityEngine
 		readonly Dictionary<string, Color> m_colors = new Dictionary<string, Color>( );
 		readonly Dictionary<string, float> m_floats = new Dictionary<string, float>( );
 		public Texture mainTexture;
-		public Vector2 mainTextureOffset, mainTextureScale = Vector2.one;
-		public Shader shader;
 
 		public Material( Material source )
 		{
 			name = source.name;
 			mainTexture = source.mainTexture;
-			mainTextureOffset = source.mainTextureOffset;
-			mainTextureScale = source.mainTextureScale;
-			shader = source.shader;
 			m_colors = new Dictionary<string, Color>( source.m_colors );
 			m_floats = new Dictionary<string, float>( source.m_floats );
 		}
 
-		public Material( Shader shader ) { this.shader = shader; }
+		public Material( Shader shader ) { }
 
 		public Color color { get { return GetColor( "_Color" ); } set { SetColor( "_Color", value ); } }
 		public void SetColor( string property, Color c ) { m_colors[property] = c; }

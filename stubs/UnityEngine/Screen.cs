@@ -6,7 +6,7 @@ namespace UnityEngine
 
 	public struct Resolution
 	{
-		public int width, height, refreshRate;
+		public int width, height;
 	}
 
 	public sealed class Screen
@@ -17,7 +17,7 @@ namespace UnityEngine
 		public static ScreenOrientation orientation = ScreenOrientation.LandscapeLeft;
 		public static bool autorotateToPortrait, autorotateToPortraitUpsideDown, autorotateToLandscapeLeft, autorotateToLandscapeRight;
 
-		public static Resolution currentResolution { get { return new Resolution { width = width, height = height, refreshRate = 60 }; } }
+		public static Resolution currentResolution { get { return new Resolution { width = width, height = height }; } }
 		// A few common desktop sizes, the current one among them.
 		public static Resolution[] resolutions
 		{
@@ -25,7 +25,7 @@ namespace UnityEngine
 			{
 				List<Resolution> list = new List<Resolution>( );
 				foreach ( int[] s in new int[][] { new int[] { 960, 640 }, new int[] { 1024, 768 }, new int[] { 1280, 720 }, new int[] { 1366, 768 }, new int[] { 1920, 1080 } } )
-					list.Add( new Resolution { width = s[0], height = s[1], refreshRate = 60 } );
+					list.Add( new Resolution { width = s[0], height = s[1] } );
 				if ( !list.Exists( r => r.width == width && r.height == height ) )
 					list.Add( currentResolution );
 				return list.ToArray( );

@@ -12,7 +12,7 @@ namespace UnityEngine
 		public static float unscaledDeltaTime { get; private set; }
 		public static int frameCount { get; private set; }
 		public static float fixedDeltaTime = 0.02f;
-		public static float maximumDeltaTime = 0.3333333f;
+		const float maximumDeltaTime = 0.3333333f;
 
 		public static float timeScale
 		{

@@ -46,7 +46,6 @@ namespace UnityEngine
 		string m_error;
 
 		public string url { get; private set; }
-		public Dictionary<string, string> responseHeaders { get; private set; }
 
 		public WWW( string url ) : this( url, null, null ) { }
 		public WWW( string url, WWWForm form ) : this( url, form.data, form.headers ) { }
@@ -54,7 +53,6 @@ namespace UnityEngine
 		public WWW( string url, byte[] postData, Hashtable headers )
 		{
 			this.url = url;
-			responseHeaders = new Dictionary<string, string>( );
 			string host;
 			Uri uri = url.StartsWith( "file://" ) ? null : new Uri( url );
 			if ( uri != null && Hosts.TryGetValue( uri.Host, out host ) && host.StartsWith( "file://" ) )
@@ -96,8 +94,6 @@ namespace UnityEngine
 				using ( HttpResponseMessage response = await ms_client.SendAsync( request ) )
 				{
 					m_bytes = await response.Content.ReadAsByteArrayAsync( );
-					foreach ( KeyValuePair<string, IEnumerable<string>> h in response.Headers )
-						responseHeaders[h.Key.ToUpperInvariant( )] = string.Join( ",", h.Value );
 					if ( !response.IsSuccessStatusCode )
 						m_error = (int)response.StatusCode + " " + response.ReasonPhrase;
 				}

@@ -52,7 +52,7 @@ public class AmazonIAPManager : MonoBehaviour
 			purchaseUpdatesRequestSuccessfulEvent( revokedSkus, receipts );
 	}
 
-	public static void RaiseSdkAvailable( bool isTestMode )
+	static void RaiseSdkAvailable( bool isTestMode )
 	{
 		if( onSdkAvailableEvent != null )
 			onSdkAvailableEvent( isTestMode );

@@ -20,7 +20,6 @@ public class AutoSpriteControlBase : AutoSpriteBase
 	public MonoBehaviour scriptWithMethodToInvoke;
 	public string methodToInvoke = "";
 	public object data;
-	[SerializeField] bool m_controlIsEnabled = true;
 
 	// The label lives in the control's SpriteText when it has one.
 	public string Text
@@ -44,7 +43,7 @@ public class AutoSpriteControlBase : AutoSpriteBase
 	/// <summary>A tap presses the control unless it is hidden, disabled or its input is blocked by the UIManager.</summary>
 	public virtual void OnInput( ref POINTER_INFO ptr )
 	{
-		if ( ptr.evt != POINTER_INFO.INPUT_EVENT.TAP || !enabled || !m_controlIsEnabled || IsHidden( ) || UIManager.IsBlocked( this ) )
+		if ( ptr.evt != POINTER_INFO.INPUT_EVENT.TAP || !enabled || IsHidden( ) || UIManager.IsBlocked( this ) )
 			return;
 		Pressed( );
 	}
@@ -135,7 +134,6 @@ public class UIBtnChangePanel : UIButton
 // A button that steps through its states on each press, then calls its method.
 public class UIStateToggleBtn : AutoSpriteControlBase
 {
-	public int stateCount = 2;
 	[SerializeField] int m_state;
 
 	public int StateNum { get { return m_state; } }
@@ -147,7 +145,7 @@ public class UIStateToggleBtn : AutoSpriteControlBase
 
 	protected override void Pressed( )
 	{
-		m_state = ( m_state + 1 ) % stateCount;
+		m_state = ( m_state + 1 ) % 2;
 		base.Pressed( );
 	}
 }

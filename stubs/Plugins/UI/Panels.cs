@@ -19,7 +19,7 @@ public class UIPanelBase : MonoBehaviour
 	/// <summary>The number UIPanelManager.BringIn(int) finds the panel by.</summary>
 	public int index;
 	/// <summary>Length of each transition in unscaled seconds.</summary>
-	public float transitionDuration = 0.3f;
+	const float transitionDuration = 0.3f;
 	/// <summary>Bringing in activates every object below the panel, dismissing deactivates them all; false: only the panel's own object.</summary>
 	public bool deactivateAllOnDismiss = true;
 	readonly List<Action<UIPanelBase, EZTransition>> m_tempDelegates = new List<Action<UIPanelBase, EZTransition>>( );
