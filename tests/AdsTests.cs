@@ -41,14 +41,6 @@ public abstract class PartnerTest : GameTest
 		AndroidJavaObject.Answers["packageName"] = id;
 		typeof( JALVANEXMiscTools ).GetField( "ms_bundleID", BindingFlags.NonPublic | BindingFlags.Static ).SetValue( null, null );
 	}
-
-	protected static UIButton Button( MonoBehaviour target, string method )
-	{
-		UIButton b = Build.Add<UIButton>( method );
-		b.scriptWithMethodToInvoke = target;
-		b.methodToInvoke = method;
-		return b;
-	}
 }
 
 // Interstitials, the banner and the remove-ads promo of AdManager, the offer walls, and Skillz tournaments.
@@ -189,7 +181,7 @@ public class AdsTests : PartnerTest
 		UnityEngine.Object.Instantiate( Resources.Load( "PlayHavenManager" ) );
 		JALVANEXCurrencyIAPManager.Instance.InitIAPList( );
 		CoinsUIManager shop = new GameObject( "CoinsUI" ).AddComponent<CoinsUIManager>( );
-		UIButton free = Button( shop, "GetFreeCurrency" );		// the store's free coins button
+		UIButton free = MenuScenes.Button( "GetFreeCurrency", null, shop, "GetFreeCurrency" );		// the store's free coins button
 		Assert.True( Engine.RunUntil( ( ) => JALVANEXCurrencyIAPManager.Instance.m_idToInfo.ContainsKey( "sushichop_0_1000" ), 2f ) );
 
 		string log = Logs.Of( ( ) => Tap( free ) );
@@ -238,7 +230,7 @@ public class AdsTests : PartnerTest
 			menu.m_skillzIsNew = Build.Obj( "SkillzIsNew", menu.transform );
 		} );
 		Engine.Run( 1.5f );
-		string log = Logs.Of( ( ) => { Tap( Button( menu, "OnSkillz" ) ); Engine.Step( ); } );
+		string log = Logs.Of( ( ) => { Tap( MenuScenes.Button( "OnSkillz", null, menu, "OnSkillz" ) ); Engine.Step( ); } );
 		Assert.Contains( "Skillz: StartSkillzActivity", log );
 		Assert.True( JALVANEXPlayer.Instance.PlayerData["SkillzPressed"].AsBool( ) );
 		Assert.True( menu.m_skillzIsNew == null );

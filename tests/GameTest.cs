@@ -54,6 +54,15 @@ public abstract class GameTest : IDisposable
 	}
 
 	protected static int Coins => JALVANEXCurrency.Instance.GetCurrencyAmount( 0 );
+	protected static KapiNode Extra( string key ) => JALVANEXPlayer.Instance.PlayerExtra[key];
+
+	protected static void Key( KeyCode key )
+	{
+		Input.SetKey( key, true );
+		Engine.Step( );
+		Input.SetKey( key, false );
+		Engine.Step( );
+	}
 
 	// A tap on a control, as a finger gives it.
 	protected static void Tap( AutoSpriteControlBase control )

@@ -53,7 +53,6 @@ public abstract class MenuTest : GameTest
 	protected static bool Loaded( string level ) => Application.loadedLevelName == level;
 	protected static bool Store( ) => JALVANEXStoreKit.Instance.CanMakePayments( ) && JALVANEXCurrencyIAPManager.Instance.m_idToInfo.ContainsKey( "sushichop_0_5000" );
 	protected static string Current( UIPanelManager mgr ) => mgr.CurrentPanel == null ? null : mgr.CurrentPanel.name;
-	protected static KapiNode Extra( string key ) => JALVANEXPlayer.Instance.PlayerExtra[key];
 	protected static int Level( string item ) => JALVANEXStoreRegistry.Instance.GetItem( item ).PurchasedLevel( );
 
 	// The live object whose path ends with path.
@@ -73,14 +72,6 @@ public abstract class MenuTest : GameTest
 	protected static void Press( string path )
 	{
 		Tap( Find<AutoSpriteControlBase>( path ) );
-	}
-
-	protected static void Key( KeyCode key )
-	{
-		Input.SetKey( key, true );
-		Engine.Step( );
-		Input.SetKey( key, false );
-		Engine.Step( );
 	}
 }
 

@@ -229,19 +229,19 @@ public class PlatformBridgeTests : GameTest
 		} );
 		Engine.Run( 0.5f );
 		AndroidBackButtonEnabler.backEnabled = false;
-		PressBack( );
+		Key( KeyCode.Escape );
 		Assert.Equal( 1, target.m_presses );
 
 		// The newest panel's key waits out its transition, then the gate, then steps back.
 		AndroidBackButtonEnabler.backEnabled = true;
 		menus.BringIn( "second" );
-		PressBack( );
+		Key( KeyCode.Escape );
 		Engine.Run( 0.5f );
 		AndroidBackButtonEnabler.backEnabled = false;
-		PressBack( );
+		Key( KeyCode.Escape );
 		Assert.Same( second, menus.CurrentPanel );
 		AndroidBackButtonEnabler.backEnabled = true;
-		PressBack( );
+		Key( KeyCode.Escape );
 		Assert.Same( first, menus.CurrentPanel );
 		Assert.Equal( 1, target.m_presses );
 
@@ -249,7 +249,7 @@ public class PlatformBridgeTests : GameTest
 		menus.BringIn( "second" );
 		Engine.Run( 0.5f );
 		second.GetComponent<AndroidBackButtonEnabler>( ).m_useDismiss = true;
-		PressBack( );
+		Key( KeyCode.Escape );
 		Assert.Null( menus.CurrentPanel );
 		Assert.Empty( Engine.Exceptions );
 	}
@@ -285,14 +285,6 @@ public class PlatformBridgeTests : GameTest
 		UIPanel panel = new GameObject( name ).AddComponent<UIPanel>( );
 		panel.transform.parent = manager.transform;
 		return panel;
-	}
-
-	static void PressBack( )
-	{
-		Input.SetKey( KeyCode.Escape, true );
-		Engine.Step( );
-		Input.SetKey( KeyCode.Escape, false );
-		Engine.Step( );
 	}
 
 	static JALVANEXPlatformHandler.Filter Filter( string key, string value )

@@ -47,7 +47,6 @@ public class PlayTests : GameTest
 
 	static GameManager Game { get { return GameManager.Instance; } }
 	static JALVANEXStoreItem Item( string name ) { return JALVANEXStoreRegistry.Instance.GetItem( name ); }
-	static KapiNode Extra( string key ) { return JALVANEXPlayer.Instance.PlayerExtra[key]; }
 	static int[] Board( int id ) { return JALVANEXLeaderboards.Instance.GetHighScoresHistory( id.ToString( ) ); }
 	static int AnyBoard { get { return Board( Info.Leaderboard_SushiChop )[0] + Board( Info.Leaderboard_SushiMaster )[0] + Board( -1 )[0]; } }
 	static bool IsFish( Fish f ) { return Array.IndexOf( BootScenes.ms_fish, f.name ) >= 0; }
