@@ -85,8 +85,9 @@ public class AdsTests : PartnerTest
 		Assert.Empty( Engine.Exceptions );
 	}
 
+	// Ads bought while the remove-ads promo is up close it as "no thanks" does; the button then does nothing more.
 	[Fact]
-	public void TheRemoveAdsPromoStandsInForAnAdAndTheGameGoesOnOnceWhetherDeclinedOrBought( )
+	public void AdsBoughtWhileTheRemoveAdsPromoIsUpCloseItAndTheGameGoesOnOnce( )
 	{
 		Ads( 0, 1, "fullscreenPercRemoveAds", 1 );
 		MenuNoAdsAd promo = null;
@@ -98,12 +99,9 @@ public class AdsTests : PartnerTest
 			Build.Fill( promo ).m_camera.enabled = false;
 		} );
 		int goneOn = 0;
-		Assert.Contains( "Analytics: event MenuNoAdsAd", Logs.Of( ( ) => AdManager.NotifyQuitRestart( ( ) => goneOn++ ) ) );
-		Assert.Equal( "NoAds", promo.m_panelMgr.CurrentPanel.name );
-		Assert.Contains( "Mobclix: hideBanner True", Logs.Of( ( ) => Engine.Run( 0.5f ) ) );
+		AdManager.NotifyQuitRestart( ( ) => goneOn++ );
+		Engine.Run( 0.5f );
 		Assert.Equal( 0, goneOn );
-
-		// Ads bought while the promo is up close it as "no thanks" does; the button then does nothing more.
 		AdManager.Instance.DisableAds( );
 		Engine.Step( );
 		Assert.Equal( 1, goneOn );

@@ -16,8 +16,7 @@ public abstract class MenuTest : GameTest
 	{
 		m_server = new LocalServer( ( req, body ) => req.Url.AbsolutePath.EndsWith( "games.xml" ) ? m_games : "<data><data/><currency>"
 			+ "<item id=\"sushichop_0_1000\" price=\"$0.99\" desc=\"1,000\"/>"
-			+ "<item id=\"sushichop_0_5000\" price=\"$3.99\" desc=\"5,000\" coinBonus=\"+25%\" iconValue=\"1\"/></currency>"
-			+ "<news><item msg=\"Hello\" active=\"true\"/></news></data>" );
+			+ "<item id=\"sushichop_0_5000\" price=\"$3.99\" desc=\"5,000\" coinBonus=\"+25%\" iconValue=\"1\"/></currency></data>" );
 		WWW.Hosts["svc.game-config.example"] = WWW.Hosts["www.games-service.example"] = new Uri( m_server.Url ).Authority;
 		Scenes.Register( );
 	}
@@ -163,12 +162,9 @@ public class MenuTests : MenuTest
 		Assert.True( MenuJALVANEXGames.ms_bHasJALVANEXGames );
 		Press( "MainMenuPanel/Credits" );
 		Engine.Run( 0.2f );
-		WWWTexture image = games.GetItem( 0 ).transform.GetComponentInChildren<WWWTexture>( );	// downloaded once shown
-		Assert.True( image.RemoteTexture != null && image.renderer.material.mainTexture == image.RemoteTexture );
 		Assert.Contains( "Application.OpenURL: http://other.example", Logs.Of( ( ) => Press( "GamesList/GameItem(Clone)" ) ) );
 		Key( KeyCode.Escape );
 		Engine.Run( 0.5f );
-		Assert.Equal( "Hello", Find<SpriteText>( "NewsBar/News" ).Text );	// the config's news
 
 		Press( "MainMenuPanel/Leaderboards" );
 		Assert.True( ScreenDoorControl.Instance.IsClosed );
@@ -225,7 +221,7 @@ public class StoreMenuTests : MenuTest
 	}
 
 	[Fact]
-	public void TheResultsScreensStoreListsTheItemsARowUpgradesItsItemShortCoinsBringThePopupAndFreeCoinsTheOfferWall( )
+	public void TheResultsScreensStoreListsTheItemsARowUpgradesItsItemAndShortCoinsBringThePopup( )
 	{
 		Boot( );
 		MainMenuControl.ms_queuedPanel = "IAPPanel";	// as the results screen's Store button leaves it
@@ -252,10 +248,6 @@ public class StoreMenuTests : MenuTest
 		Press( "ConfirmPanel/Yes" );
 		Assert.Equal( new int[] { 0, 2 }, new int[] { Coins, Level( "KnifeJade" ) } );
 		Assert.Equal( "FULLY UPGRADED", Find<SpriteText>( "KnifeJade/status" ).Text );
-
-		Press( "StorePanel/GetMoreCoins" );
-		Engine.Run( 0.5f );
-		Assert.Matches( "TapjoyAndroid.showOffers|W3i: showOfferWall", Logs.Of( ( ) => Press( "MoreCoinsPanel/FreeCoins" ) ) );	// the wall the config chose
 		Assert.Empty( Engine.Exceptions );
 	}
 

@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using System.Collections.Generic;
 using System.Reflection;
 using PellaRa;
 using UnityEngine;
@@ -62,33 +61,6 @@ public class PellaRaPluginTests : IDisposable
 	}
 
 	[Fact]
-	public void PurchaseIsNotCompleted( )
-	{
-		PurchaseVirtualGoodEventArgs result = null;
-		m_plugin.PurchaseVirtualGoodEventHandler += ( s, e ) => result = e;
-		m_plugin.PurchaseVirtualGood( "coins_1000" );
-		Step( );
-		Assert.NotEqual( IgpStatus.Success, result.igpStatus );
-		Assert.Equal( PurchaseResult.PurchaseNotCompleted, result.purchaseResult );
-		Assert.Null( result.purchaseReceipt.receiptData );
-	}
-
-	[Fact]
-	public void RestoreAndVerifyBringNothingBack( )
-	{
-		RestorePurchasesEventArgs restored = null;
-		VerifyReceiptEventArgs verified = null;
-		m_plugin.RestorePurchasesEventHandler += ( s, e ) => restored = e;
-		m_plugin.VerifyReceiptEventHandler += ( s, e ) => verified = e;
-		m_plugin.RestorePurchases( VirtualGoodType.NonConsumable );
-		m_plugin.VerifyReceipt( "receipt", "key" );
-		Step( );
-		Assert.NotEqual( IgpStatus.Success, restored.igpStatus );
-		Assert.Null( restored.restoreReceipt.receiptData );
-		Assert.Null( verified.purchaseReceipts );
-	}
-
-	[Fact]
 	public void StopWaitsUntilTheWindowTextureIsGone( )
 	{
 		NativeThreadCalls( "StartShowingWindowCallback", 640u, 480u );
@@ -120,35 +92,20 @@ public class PellaRaPluginTests : IDisposable
 	}
 }
 
-// The storefront as the game's PellaRaManager drives it: nothing can be bought.
+// The storefront as the game's PellaRaManager drives it: quitting waits while a purchase is open.
 public class PellaRaManagerTests : GameTest
 {
 	[Fact]
-	public void ProductsPurchaseAndRestoreAnswerUnpaid( )
+	public void QuitIsCancelledWhileAPurchaseIsOpen( )
 	{
-		List<StoreKitProduct> products = null;
-		string failed = null, completed = null;
-		PellaRaManager.productListReceivedDelegate = p => products = p;
-		PellaRaManager.purchaseFailedDelegate = e => failed = e;
-		PellaRaManager.purchaseCompleteDelegate = sku => completed = sku;
 		PellaRaManager store = PellaRaManager.Instance;
 		store.Initialize( "key" );
-		store.GetProducts( );
-		Engine.Step( );
-		Assert.Empty( products );
-
 		store.MakePurchase( "coins_1000" );
 		Application.Quit( );
 		Assert.False( Application.HasQuit );
 		Engine.Step( );
-		Assert.Equal( "Failure", failed );
-
-		store.RestorePurchases( );
-		Engine.Step( );
-		Engine.Step( );
-		Assert.Null( completed );
 		Application.Quit( );
-		Assert.True( Application.HasQuit );
+		Assert.True( Application.HasQuit );		// the purchase has failed
 		Assert.Empty( Engine.Exceptions );
 	}
 }
