@@ -248,6 +248,8 @@ public class StoreMenuTests : MenuTest
 		Press( "ConfirmPanel/Yes" );
 		Assert.Equal( new int[] { 0, 2 }, new int[] { Coins, Level( "KnifeJade" ) } );
 		Assert.Equal( "FULLY UPGRADED", Find<SpriteText>( "KnifeJade/status" ).Text );
+		Press( "KnifeJade/Buy" );
+		Assert.Equal( new object[] { 0, "ConfirmPanel" }, new object[] { Coins, Current( popups ) } );	// no coins taken, no panel brought in
 		Assert.Empty( Engine.Exceptions );
 	}
 
