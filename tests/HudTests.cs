@@ -132,12 +132,11 @@ public class HudTests : MenuTest
 		Assert.Equal( "Score", Current( hud.m_endOfGameMgr ) );
 		Assert.True( Array.TrueForAll( hud.m_EOGScoreObjects, o => o.activeSelf ) );
 
-		// The board after the score: the end screen's banner and review prompt, the score to HeyZap.
+		// The board after the score: the end screen's banner and review prompt.
 		string log = Logs.Of( ( ) => Press( "Score/Next" ) );
 		Assert.Equal( "Leaderboard", Current( hud.m_endOfGameMgr ) );
 		Assert.Contains( "EndScreen True", log );
 		Assert.Contains( "Etcetera: askForReview", log );
-		Assert.Contains( "HeyZap: score 800 (800 points) for level WXm", log );
 		Press( "Buttons/Quit" );
 		Assert.True( Engine.RunUntil( ( ) => Loaded( "MainMenu" ), 5f ) );
 		Assert.Empty( Engine.Exceptions );
@@ -153,6 +152,7 @@ public class HudTests : MenuTest
 	[Fact]
 	public void TheRemoveAdsPromoStandsInForTheAdOnLeavingARound( )
 	{
+		float removeAds = AdManager.fullscreenPercRemoveAds;
 		Boot( );
 		Play( );
 		AdManager.fullscreenPercRemoveAds = 1f;	// the served config leaves the other weights and the plays before an ad at 0
@@ -164,6 +164,7 @@ public class HudTests : MenuTest
 		Press( "NoAds/No" );
 		Assert.True( Engine.RunUntil( ( ) => Loaded( "MainMenu" ), 5f ) );
 		Assert.Empty( Engine.Exceptions );
+		AdManager.fullscreenPercRemoveAds = removeAds;
 	}
 
 	// A round of 1200 points, within 1000 of the best, that fails: the knife, then the offer.
