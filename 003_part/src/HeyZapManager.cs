@@ -3,9 +3,8 @@ using System.Collections.Generic;
 
 /// <summary>
 /// Heyzap social leaderboards. Each game leaderboard id is added as a mode with its Heyzap level
-/// key; scores and boards are asked for by the game's id. The Heyzap library takes no start, no
-/// score submission and no per-level board, so those calls are logged and the board shown is
-/// Heyzap's own list.
+/// key; scores and boards are asked for by the game's id. Start and a score are only logged; a
+/// board is logged with its level key, then HeyzapLib.showLeaderboards is called.
 /// </summary>
 public class HeyZapManager : Singleton<HeyZapManager>
 {
