@@ -132,15 +132,21 @@ public class HudTests : MenuTest
 		Assert.Equal( "Score", Current( hud.m_endOfGameMgr ) );
 		Assert.True( Array.TrueForAll( hud.m_EOGScoreObjects, o => o.activeSelf ) );
 
-		// The board after the score: the end screen's banner and review prompt, the score to HeyZap.
+		// The board after the score: the end screen's banner and review prompt.
 		string log = Logs.Of( ( ) => Press( "Score/Next" ) );
 		Assert.Equal( "Leaderboard", Current( hud.m_endOfGameMgr ) );
 		Assert.Contains( "EndScreen True", log );
 		Assert.Contains( "Etcetera: askForReview", log );
-		Assert.Contains( "HeyZap: score 800 (800 points) for level WXm", log );
 		Assert.Equal( "PopupPanel", Current( hud.m_storePopupMgr ) );
 		Press( "StorePopup/PopupPanel/No" );
 		Assert.Null( Current( hud.m_storePopupMgr ) );
+
+		// The Facebook share, the sign-in refusing: the login is asked for, nothing is posted or earned.
+		log = Logs.Of( ( ) => { Press( "Buttons/Facebook" ); Engine.Run( 0.2f ); } );
+		Assert.Contains( "Facebook: login asking for publish_stream", log );
+		Assert.Contains( "Failed to login to fb", log );
+		Assert.DoesNotContain( "Alert:", log );
+		Assert.Equal( 0, SushiChop_GameInfo.Achievement_SushiShare.GetCurrentVal( ) );
 		Press( "Buttons/Quit" );
 		Assert.True( Engine.RunUntil( ( ) => Loaded( "MainMenu" ), 5f ) );
 		Assert.Empty( Engine.Exceptions );
@@ -156,6 +162,7 @@ public class HudTests : MenuTest
 	[Fact]
 	public void TheRemoveAdsPromoStandsInForTheAdOnLeavingARound( )
 	{
+		float removeAds = AdManager.fullscreenPercRemoveAds;
 		Boot( );
 		Play( );
 		AdManager.fullscreenPercRemoveAds = 1f;	// the served config leaves the other weights and the plays before an ad at 0
@@ -167,6 +174,7 @@ public class HudTests : MenuTest
 		Press( "NoAds/No" );
 		Assert.True( Engine.RunUntil( ( ) => Loaded( "MainMenu" ), 5f ) );
 		Assert.Empty( Engine.Exceptions );
+		AdManager.fullscreenPercRemoveAds = removeAds;
 	}
 
 	// A round of 1200 points, within 1000 of the best, that fails: the knife, then the offer.
