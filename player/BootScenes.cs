@@ -21,10 +21,7 @@ public static class BootScenes
 		{
 			GameObject go = Build.Obj( "JALVANEXBanner" );
 			go.AddComponent<EZScreenPlacement>( );
-			Build.Fill( go.AddComponent<JALVANEXBanner>( ) );
-			UIButton click = Build.Add<UIButton>( "BannerButton", go.transform );
-			click.scriptWithMethodToInvoke = go.GetComponent<JALVANEXBanner>( );
-			click.methodToInvoke = "OnBannerClicked";
+			MenuScenes.Button( "BannerButton", go.transform, Build.Fill( go.AddComponent<JALVANEXBanner>( ) ), "OnBannerClicked" );
 			return go;
 		} );
 		Build.Prefab( "PlayHavenManager", ( ) => Build.Add<PlayHavenManager>( "PlayHavenManager" ).gameObject );

@@ -48,9 +48,7 @@ public static class MenuScenes
 
 		// The options and the music live beside the panels, so the saved settings apply at once.
 		OptionsHandler options = Options( root, BootScenes.Panel( menus, "Options" ).transform );
-		options.m_fullscreenToggle = Build.Add<UIStateToggleBtn>( "Fullscreen", BootScenes.Panel( menus, "Options" ).transform );
-		options.m_fullscreenToggle.scriptWithMethodToInvoke = options;
-		options.m_fullscreenToggle.methodToInvoke = "OnToggleFS";
+		options.m_fullscreenToggle = Toggle( "Fullscreen", BootScenes.Panel( menus, "Options" ).transform, options, "OnToggleFS" );
 		Button( "ApplyRes", BootScenes.Panel( menus, "Options" ).transform, options, "OnApplyRes" );
 		options.m_resButton = Button( "Resolution", BootScenes.Panel( menus, "Options" ).transform, options, "OnNextRes" );
 		options.m_qualityButton = Button( "Quality", BootScenes.Panel( menus, "Options" ).transform, options, "OnNextQuality" );

@@ -392,12 +392,8 @@ public static class PlayScenes
 			select.m_weaponButtons[i] = button;
 			select.m_scrollList.AddItem( item );
 		}
-		select.m_confirmButton = Build.Add<UIButton>( "Confirm", select.transform );
-		select.m_confirmButton.scriptWithMethodToInvoke = select;
-		select.m_confirmButton.methodToInvoke = "OnConfirm";
-		select.m_buyButton = Build.Add<UIButton>( "Buy", select.transform );
-		select.m_buyButton.scriptWithMethodToInvoke = select;
-		select.m_buyButton.methodToInvoke = "OnBuy";
+		select.m_confirmButton = MenuScenes.Button( "Confirm", select.transform, select, "OnConfirm" );
+		select.m_buyButton = MenuScenes.Button( "Buy", select.transform, select, "OnBuy" );
 		Build.Fill( select );
 	}
 

@@ -109,6 +109,7 @@ public class AdsTests : PartnerTest
 			Build.Add<UIManager>( "UI" );
 			promo = Build.Add<MenuNoAdsAd>( "NoAdsAd" );
 			promo.m_panelMgr = BootScenes.Panels( "NoAdsPanels", promo.transform, "NoAds" );
+			promo.m_noButton = MenuScenes.Button( "No", promo.transform, promo, "OnNoThanks" );
 			Build.Fill( promo ).m_camera.enabled = false;
 		} );
 		int goneOn = 0;
@@ -118,8 +119,6 @@ public class AdsTests : PartnerTest
 		AdManager.Instance.DisableAds( );
 		Engine.Step( );
 		Assert.Equal( 1, goneOn );
-		promo.m_noButton.scriptWithMethodToInvoke = promo;
-		promo.m_noButton.methodToInvoke = "OnNoThanks";
 		Tap( promo.m_noButton );
 		Assert.Equal( 1, goneOn );
 		Assert.Empty( Engine.Exceptions );

@@ -221,9 +221,7 @@ public class PlatformBridgeTests : GameTest
 			second = Panel( menus, "second" );
 			menus.initialPanel = first;
 			target = new GameObject( "target" ).AddComponent<BackKeyTarget>( );
-			UIButton quit = new GameObject( "quit" ).AddComponent<UIButton>( );
-			quit.scriptWithMethodToInvoke = target;
-			quit.methodToInvoke = "OnBack";
+			UIButton quit = MenuScenes.Button( "quit", null, target, "OnBack" );
 			first.gameObject.AddComponent<AndroidBackButtonEnabler>( ).m_buttonToPress = quit;
 			second.gameObject.AddComponent<AndroidBackButtonEnabler>( );
 		} );
