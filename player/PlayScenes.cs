@@ -301,6 +301,7 @@ public static class PlayScenes
 		hud.m_trayTimer = Build.Add<UIProgressBar>( "TrayTimer", hud.m_playingHUD.transform );
 		hud.m_waveNumberLabel = Build.Add<SpriteText>( "WaveLabel", hud.m_playingHUD.transform );
 		hud.m_waveLabelTransitionTime = 1f;
+		hud.m_storePopupEveryNum = 3;	// the end board's store popup: the 1st round's end, then every 4th
 		hud.m_newHighScoreLabel = Build.Add<SpriteText>( "NewHighScore", hud.m_playingHUD.transform ).gameObject;
 		Build.Add<SpriteText>( "moveLabel", hud.m_waveNumberLabel.transform );
 		hud.m_BadFishIcons = new GameObject[] { Build.Obj( "Life0", hud.m_playingHUD.transform ), Build.Obj( "Life1", hud.m_playingHUD.transform ),

@@ -138,6 +138,7 @@ public class HudTests : MenuTest
 		Assert.Contains( "EndScreen True", log );
 		Assert.Contains( "Etcetera: askForReview", log );
 		Assert.Equal( "PopupPanel", Current( hud.m_storePopupMgr ) );
+		Assert.Equal( 3, HUDManager.m_numForStorePopup );	// three more round ends go by before it shows again
 		Press( "StorePopup/PopupPanel/No" );
 		Assert.Null( Current( hud.m_storePopupMgr ) );
 
