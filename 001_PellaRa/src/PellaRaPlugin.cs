@@ -646,16 +646,24 @@ namespace PellaRa
                     
 
                     // Switches to Drawing right after the create event, so event 3 is issued only
-                    // once per start request.
-                    CurrentUnityTextureState = UnityTextureState.Drawing;
+                    // once per start request; a stop request that came meanwhile is kept.
+                    lock (PellaRaPlugin.TextureLockObject)
+                    {
+                        if (currentUnityTextureState == UnityTextureState.RequestCreate)
+                            currentUnityTextureState = UnityTextureState.Drawing;
+                    }
                 }
                 else if (CurrentUnityTextureState == UnityTextureState.RequestDestroy)
                 {
                     LogMessage("PellaRaPluginCoroutine RequestDestroy Texture");
 
                     //We immediately set it to not using to stop rendering since the Event call to the Plugin dll
-                    //will create an entire second of lag.
-                    CurrentUnityTextureState = UnityTextureState.NotUsing;
+                    //will create an entire second of lag. A start request that came meanwhile is kept.
+                    lock (PellaRaPlugin.TextureLockObject)
+                    {
+                        if (currentUnityTextureState == UnityTextureState.RequestDestroy)
+                            currentUnityTextureState = UnityTextureState.NotUsing;
+                    }
                     GL.IssuePluginEvent(0x0005);
                 }
             }
