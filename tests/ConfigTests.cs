@@ -114,9 +114,11 @@ public class ConfigTests : PartnerTest
 		Assert.False( RRGABTestManager.Instance.IsTestDataReady );		// Swrve's data is still to come
 		Assert.Equal( "Cached", label.m_target.Text );
 
-		List<object> resources = new List<object> { Res( "FreeCoins", "250" ), Res( "Label", "New!" ), Res( "MainMenu", "mm2|3" ), Res( "HUD", "hud2|1" ) };
+		List<object> resources = new List<object> { new Dictionary<string, object> { { "uid", 7 }, { "description", 3 } },		// a uid and value as numbers
+			Res( "FreeCoins", "250" ), Res( "Label", "New!" ), Res( "MainMenu", "mm2|3" ), Res( "HUD", "hud2|1" ) };
 		SwrveComponent.RaiseUserResources( resources );
 		Assert.True( RRGABTestManager.Instance.IsTestDataReady );
+		Assert.Equal( "3", RRGABTestManager.Instance.GetTestValue( "7" ) );
 		Assert.Equal( 250, Coins );
 		Assert.Equal( "New!", label.m_target.Text );
 		Assert.Equal( "New!", PlayerPrefs.GetString( "ab_Label" ) );

@@ -129,9 +129,8 @@ public class RRGABTestManager : AutoCreatedSingleton<RRGABTestManager>
 			var testInfo = new Dictionary<string, string>();
 			foreach (var test in m_activeTests)
 			{
-				// Every entry writes the same "Test" key, so only the last test enumerated is
-				// logged.
-				testInfo["Test"] = test.Value.testID + "_" + test.Value.testValue;
+				// One entry a test location, so every active test is logged.
+				testInfo[test.Key] = test.Value.testID + "_" + test.Value.testValue;
 			}
 			JALVANEXAnalytics.LogEventWithParameters("ABTest", testInfo, false, false);
 		}
@@ -142,7 +141,8 @@ public class RRGABTestManager : AutoCreatedSingleton<RRGABTestManager>
 	
 	private void GenerateSeed() {
 		//generate a seed for the client
-		int newSeed = DateTime.Now.Second;
+		// 1 to 60: a stored 0 means no seed yet.
+		int newSeed = DateTime.Now.Second + 1;
 		AutoCreatedSingleton<JALVANEXPlayer>.Instance.PlayerExtra["ABGroup"].SetValue(newSeed);
 		AutoCreatedSingleton<JALVANEXPlayer>.Instance.SetDirty();
 	}
@@ -166,7 +166,7 @@ public class RRGABTestManager : AutoCreatedSingleton<RRGABTestManager>
 		foreach(object dataObject in in_data)
 		{
 			Dictionary<string, object> testItem  = dataObject as Dictionary<string, object>;
-			string testID = testItem["uid"].ToString();
+			string testID = Convert.ToString(testItem["uid"]);
 			if (testID != null && testID.Length > 0)
 			{
 				string testCategory;
@@ -180,10 +180,10 @@ public class RRGABTestManager : AutoCreatedSingleton<RRGABTestManager>
 				else
 				{
 					TestInfo testInfo;
-					testInfo.testID = testItem["uid"] as string;
+					testInfo.testID = testID;
 					if (testItem.ContainsKey("description"))
 					{
-						testInfo.testValue = testItem["description"] as string;
+						testInfo.testValue = Convert.ToString(testItem["description"]);
 					}
 					else
 					{
@@ -202,7 +202,7 @@ public class RRGABTestManager : AutoCreatedSingleton<RRGABTestManager>
 				
 				foreach (KeyValuePair<string, object> nvp in testItem)
 				{
-					var valueString = nvp.Value.ToString();
+					var valueString = Convert.ToString(nvp.Value);
 					// Values starting with "#" are left out of the category data.
 					if (!valueString.StartsWith("#"))
 					{
