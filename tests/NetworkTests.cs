@@ -71,8 +71,13 @@ public class NetworkTests : GameTest
 		Engine.Step( );
 		Assert.Equal( 64, tex.RemoteTexture.width );
 		Assert.Same( tex.RemoteTexture, go.renderer.material.mainTexture );
+		Renderer later = new GameObject( "later" ).AddComponent<MeshRenderer>( );		// given the texture once it arrived
+		later.sharedMaterial = new Material( (Shader)null ) { mainTexture = original };
+		tex.ApplyToRenderer( later );
+		Assert.Same( tex.RemoteTexture, later.material.mainTexture );
 		tex.ResetTexture( );
 		Assert.Same( original, go.renderer.material.mainTexture );
+		Assert.Same( original, later.material.mainTexture );
 	}
 
 	[Fact]

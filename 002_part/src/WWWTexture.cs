@@ -66,12 +66,17 @@ public class WWWTexture : MonoBehaviour
 		{
 			// A response starting with this text is dropped silently, with no error log and no
 			// texture change.
-			if ( www.text.Substring(0,7) == "GIF89a2") 
+			if ( www.text.StartsWith("GIF89a2") ) 
 			{
 				Debug.Log("No good: " + url);
 				yield break;
 			}
 			
+			// The texture of an earlier download is no longer shown, so it is freed.
+			if ( RemoteTexture != null )
+			{
+				Destroy( RemoteTexture );
+			}
 			RemoteTexture = www.texture;
 			ApplyNewTexture();
 		}	
@@ -100,16 +105,13 @@ public class WWWTexture : MonoBehaviour
 	
 	public void ApplyToRenderer ( Renderer rend )
 	{
-		// If the texture has not arrived yet, the renderer is queued and ApplyNewTexture covers it
-		// later.
+		// The renderer is kept, so later downloads and ResetTexture cover it; a texture that
+		// already arrived is applied now.
 		m_originalTex[ rend ] = rend.sharedMaterial.mainTexture;	
+		m_interestedRenderers.Add(rend);
 		if ( RemoteTexture != null )
 		{
 			rend.material.mainTexture = RemoteTexture;
-		}
-		else
-		{
-			m_interestedRenderers.Add(rend);
 		}
 	}
 	
