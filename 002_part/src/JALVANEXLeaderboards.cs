@@ -153,6 +153,9 @@ public class JALVANEXLeaderboards:Singleton<JALVANEXLeaderboards>
 
 				SetOnlineUpdateCount("GameCircle request scores",1);
 
+				// Taken off first, so repeated requests keep one handler of each on the static events.
+				GC.RequestLeaderboardsFailedEvent -= ReceivedGameCircleScoresFailed;
+				GC.RequestLeaderboardsSucceededEvent -= OnGotLeaderboards;
 				GC.RequestLeaderboardsFailedEvent += ReceivedGameCircleScoresFailed;
 				GC.RequestLeaderboardsSucceededEvent += OnGotLeaderboards;
 				GC.RequestLeaderboards();
