@@ -30,7 +30,7 @@ public class AmazonAds
 		// Only on Android
 		if (Application.platform != RuntimePlatform.Android)
 		{
-			// Off Android _plugin stays null; hideBanner repeats this platform check before using
+			// Off Android _plugin stays null; each call repeats this platform check before using
 			// it.
 			return;
 		}
@@ -45,6 +45,10 @@ public class AmazonAds
 	/// <param name="bDebug" >Enable or not logging</param>
 	public static void initialize ( string appId, bool bDebug )
 	{
+		if (Application.platform != RuntimePlatform.Android)
+		{
+			return;
+		}
 		_plugin.Call( "Init", appId, bDebug );
 	}
 
@@ -52,6 +56,10 @@ public class AmazonAds
 	/// <param name="adsize" >size of the banner.</param>
 	public static void showBanner ( eAdSize adsize = eAdSize.Ad_320x50)
 	{
+		if (Application.platform != RuntimePlatform.Android)
+		{
+			return;
+		}
 		// The enum member name is sent as text, so renaming an eAdSize member changes the size
 		// string the Android side receives.
 		_plugin.Call ( "ShowBanner", true, adsize.ToString() );
