@@ -206,6 +206,7 @@ public class KapiTransaction : MonoBehaviour
 
 		// Decode response data
 		JSONObject jsonResponse = new JSONObject(www.text);
+		www.Dispose();
 
 		// determine whether this is a trip transaction, and therefore whether to spawn a new
 		// tripper after this transaction is done.

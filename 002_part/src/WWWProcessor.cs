@@ -113,8 +113,8 @@ public class WWWProcessor : MonoBehaviour
 				if ( elapsed > timeOut )
 				{
 					Debug.LogError("WWWProcessor request timedOut: " + www.url);
-					// On timeout the callback gets false and "timed out", and the request is
-					// abandoned.
+					// On timeout the request is stopped and the callback gets false and "timed out".
+					www.Dispose();
 					callback.Invoke(false,"timed out");					
 					Destroy(gameObject);
 					yield break;
