@@ -205,8 +205,9 @@ public class CoinStoreTests : GameTest
 	[Fact]
 	public void PacksComeFromConfigThenABDataAndTheClosestCoversAShortfall( )
 	{
-		Shop( );
 		JALVANEXCurrencyIAPManager iap = JALVANEXCurrencyIAPManager.Instance;
+		Assert.Null( iap.GetClosest( 0, 1000 ) );		// no pack known yet
+		Shop( );
 		List<JALVANEXCurrencyIAPManager.IAPInfo> packs = iap.m_iaps[0];
 		Assert.Equal( new string[] { kPack, "sushichop_0_5000", "sushichop_0_12000" }, packs.ConvertAll( p => p.id ).ToArray( ) );
 		Assert.Equal( "Unavailable", packs[0].price );
@@ -231,6 +232,15 @@ public class CoinStoreTests : GameTest
 		Assert.Equal( "40,000", packs[1].desc );
 		Assert.Equal( "sushichop_0_40000", iap.GetClosest( 0, 3000 ).id );
 		Assert.Equal( "sushichop_0_40000", iap.GetClosest( 0, 90000 ).id );
+
+		// Spot 0 holds a pack of a currency the game lacks: the coin list is the pack at spot 1 alone.
+		RRGABTestManager.Instance.ReceiveABTestData( new List<object> {
+			new Dictionary<string, object> { { "uid", "IAP_gems" }, { "iap_id", "sushichop_1_50" }, { "spot", "0" }, { "currencyType", "1" },
+				{ "price", "$0.99" }, { "description", "50" }, { "coinBonus", "" }, { "salePrice", "" }, { "iconValue", "0" } },
+			new Dictionary<string, object> { { "uid", "IAP_big" }, { "iap_id", "sushichop_0_40000" }, { "spot", "1" }, { "currencyType", "0" },
+				{ "price", "$19.99" }, { "description", "40,000" }, { "coinBonus", "+50%" }, { "salePrice", "" }, { "iconValue", "3" } } } );
+		Assert.Equal( "sushichop_0_40000", iap.GetClosest( 0, 3000 ).id );
+		Assert.Equal( new string[] { "sushichop_0_40000" }, iap.m_iaps[0].ConvertAll( p => p.id ).ToArray( ) );
 		Assert.Empty( Engine.Exceptions );
 	}
 }

@@ -165,7 +165,7 @@ public class JALVANEXCurrencyIAPManager : AutoCreatedSingleton<JALVANEXCurrencyI
 			{
 				List<IAPInfo> relIAPArray = m_iaps[info.currencyType];
 				// Pads with nulls so index spot exists. For example, spot 3 in an empty list adds
-				// three nulls and then the entry at index 3.
+				// three nulls and then the entry at index 3; the nulls are dropped after the loop.
 				while( relIAPArray.Count <= spot )
 					relIAPArray.Add( null );
 				relIAPArray[spot] = info;
@@ -176,6 +176,8 @@ public class JALVANEXCurrencyIAPManager : AutoCreatedSingleton<JALVANEXCurrencyI
 				Debug.LogError("Invalid currency type specified: " + iapID );
 			}
 		}
+		for( int i = 0; i < m_iaps.Length; ++i )
+			m_iaps[i].RemoveAll( p => p == null );
 
 		JALVANEXStoreKitManager.receivedProductListEvent += ProductListReceived;
 		AutoCreatedSingleton<JALVANEXStoreKit>.Instance.CheckProductList(productIDs);
@@ -365,7 +367,7 @@ public class JALVANEXCurrencyIAPManager : AutoCreatedSingleton<JALVANEXCurrencyI
     {
         // Picks the smallest currencyValue at or above numNeeded, and the first one on ties. With
         // values 100, 500 and 1200, a need of 450 gives 500. A need of 2000 gives the last entry
-        // in the list, 1200.
+        // in the list, 1200. An empty list gives null.
         int retval = 0;
         int closest = 0;
         int bestDelta = -1;
@@ -386,7 +388,7 @@ public class JALVANEXCurrencyIAPManager : AutoCreatedSingleton<JALVANEXCurrencyI
                 }
             }
 
-            if (bestDelta < 0) //then we never found one that was big enough
+            if (bestDelta < 0 && m_iaps[currencyType].Count > 0) //then we never found one that was big enough
                 return (m_iaps[currencyType][m_iaps[currencyType].Count - 1]);
 
             if (closest < m_iaps[currencyType].Count)
