@@ -95,6 +95,9 @@ public class EngineServicesTests : GameTest
 		Engine.Step( );
 		Menu first = Menu.Instance;
 		new GameObject( "second" ).AddComponent<Menu>( );
+		Engine.Step( );
+		Assert.Same( first, Menu.Instance );		// the duplicate is gone, the first kept
+		Assert.True( Menu.Exists( ) );
 		Application.LoadLevel( "Level" );
 		Engine.Step( );
 

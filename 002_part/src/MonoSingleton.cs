@@ -46,10 +46,11 @@ public class MonoSingleton<T> : MonoBehaviour where T : MonoBehaviour
     }
     
     /// <summary>
-    /// A destroyed duplicate clears the reference too, even when it was not the kept instance.
+    /// Only the kept instance clears the reference; a destroyed duplicate leaves it.
     /// </summary>
     private void OnDestroy()
     {
-        ms_instance = null;
+        if (ms_instance == this)
+            ms_instance = null;
     }
 }
