@@ -74,6 +74,10 @@ public class EngineServicesTests : GameTest
 	{
 		JALVANEXMiscTools.SetVersionString( "3.1_QA" );
 		Assert.True( JALVANEXMiscTools.IsQABuild( ) );
+		// The package's answers (3.0) fill the bundle id, not over the version set.
+		typeof( JALVANEXMiscTools ).GetField( "ms_bundleID", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static ).SetValue( null, null );
+		Assert.Equal( "com.quameren.game", JALVANEXMiscTools.GetBundleIdentifier( ) );
+		Assert.True( JALVANEXMiscTools.IsQABuild( ) );
 		JALVANEXMiscTools.SetVersionString( "3.1" );
 		Assert.False( JALVANEXMiscTools.IsQABuild( ) );
 	}

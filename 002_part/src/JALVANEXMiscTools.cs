@@ -11,15 +11,20 @@ public class JALVANEXMiscTools
     private static AndroidJavaObject m_jalvanexFacade;
 
     /// <summary>
-    /// Example: "a/b/file.png" gives "/file" because the slash is kept; with no slash, "file.png"
-    /// gives "file". A path with no dot makes the length negative and Substring throws.
+    /// Example: "a/b/file.png" and "file.png" give "file"; a name with no dot, as in "a.b/file",
+    /// is given whole.
     /// </summary>
     public static string FNExtractBaseName(string path)
     {
         int start = path.LastIndexOf('/');
         if(start < 0)
             start = 0;
-        return path.Substring(start, path.LastIndexOf('.') - start);
+        else
+            start++;
+        int end = path.LastIndexOf('.');
+        if(end < start)
+            end = path.Length;
+        return path.Substring(start, end - start);
     }
 
     public static string StringFormat(string baseStr, params System.Object [] args)
@@ -119,7 +124,8 @@ public class JALVANEXMiscTools
     }
     
     /// <summary>
-    /// Fills both the version and bundle caches in one Android call.
+    /// Fills the bundle cache, and the version cache unless a version is already set, in one
+    /// Android call.
     /// </summary>
     static void GetPackageInfo()
     {
@@ -129,8 +135,13 @@ public class JALVANEXMiscTools
         AndroidJavaObject packageManager = actObj.Call<AndroidJavaObject>("getPackageManager");
         AndroidJavaObject packageInfo = packageManager.Call<AndroidJavaObject>("getPackageInfo", package, 0);
 
-        ms_verString = packageInfo.Get<string>("versionName");
+        if(ms_verString==null || ms_verString.Length == 0)
+            ms_verString = packageInfo.Get<string>("versionName");
         ms_bundleID = packageInfo.Get<string>("packageName");
+        packageInfo.Dispose();
+        packageManager.Dispose();
+        actObj.Dispose();
+        unityPlayerClass.Dispose();
     }
 
     static string GetAndroidID()
@@ -156,7 +167,10 @@ public class JALVANEXMiscTools
         AndroidJavaClass playerClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
         var actObj = playerClass.GetStatic<AndroidJavaObject>("currentActivity");
         AndroidJavaClass jcs = new AndroidJavaClass("android.webkit.CookieSyncManager");
-        jcs.CallStatic<AndroidJavaObject>("createInstance", actObj);
+        jcs.CallStatic<AndroidJavaObject>("createInstance", actObj).Dispose();
+        jcs.Dispose();
+        actObj.Dispose();
+        playerClass.Dispose();
     }
     
     public static string GetManufacturer()
