@@ -95,6 +95,14 @@ public class OfferWallAndSocialTests : GameTest
 		boards.CombineLeaderboards( "7", false );
 		Assert.Equal( 2, updates );
 		Assert.Equal( new[] { 30, 20, 10, 0, 0 }, boards.GetHighScoresHistory( "7" ) );
+
+		// Logged out, the event is raised and a submit is done at once again.
+		JALVANEXOpenFeint.OnUserLoggedOut += onLogin;
+		try { OpenFeint.RaiseUserLoggedOut( "u1" ); }
+		finally { JALVANEXOpenFeint.OnUserLoggedOut -= onLogin; }
+		Assert.Equal( "u1:False", user );
+		boards.SubmitHighScore( "7", 40, "", true );
+		Assert.Equal( 3, submits );
 	}
 }
 

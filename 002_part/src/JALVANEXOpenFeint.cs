@@ -38,12 +38,13 @@ public class JALVANEXOpenFeint : AutoCreatedSingleton<JALVANEXOpenFeint>
     {
         Debug.Log("JALVANEXOpenFeint:StartUpOpenFeint " + id, "OF");
 
-        // Repeat calls return here, so HandleUserLoggedIn is subscribed only once. Of the
-        // parameters, only id is used, and only for the log.
+        // Repeat calls return here, so the login and logout handlers are subscribed only once. Of
+        // the parameters, only id is used, and only for the log.
         if (m_started)
             return;
 
             OpenFeint.OnUserLoggedIn += HandleUserLoggedIn;
+            OpenFeint.OnUserLoggedOut += HandleUserLoggedOut;
 
             m_started = true;
     }

@@ -5,6 +5,7 @@ using UnityEngine;
 public static class OpenFeint
 {
 	public static event Action<string> OnUserLoggedIn;	// userId
+	public static event Action<string> OnUserLoggedOut;	// userId
 
 	public static void SetDashboardOrientation( ScreenOrientation orientation )
 	{
@@ -16,5 +17,11 @@ public static class OpenFeint
 	{
 		if( OnUserLoggedIn != null )
 			OnUserLoggedIn( userId );
+	}
+
+	public static void RaiseUserLoggedOut( string userId )
+	{
+		if( OnUserLoggedOut != null )
+			OnUserLoggedOut( userId );
 	}
 }
