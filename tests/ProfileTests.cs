@@ -59,6 +59,8 @@ public class ProfileTests : GameTest
 		player.SaveData( );
 		player.PlayerData["Coins"].SetValue( 250 );
 		player.SaveData( );
+		player.LoadPlayer( "0", null );
+		Assert.Equal( 250, player.PlayerData["Coins"].AsInt( ) );		// the save, not its backup
 		File.WriteAllBytes( SaveFile, new byte[] { 1, 0 } );
 
 		Assert.Equal( 100, Reload( ).PlayerData["Coins"].AsInt( ) );

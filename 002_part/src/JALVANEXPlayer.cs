@@ -134,7 +134,7 @@ public class JALVANEXPlayer : AutoCreatedSingleton<JALVANEXPlayer> {
 	/// Load the specified player profile.
 	/// </summary>
 	public void LoadPlayer(string id, System.Action OnLoadComplete){
-		LoadData(id, true, OnLoadComplete);	
+		LoadData(id, false, OnLoadComplete);	
 	}
 	
 	public void LoadLastPlayer(){
@@ -597,9 +597,10 @@ public class JALVANEXPlayer : AutoCreatedSingleton<JALVANEXPlayer> {
 						Debug.LogWarning("WARN: key " + kv.Key + " is null");
 						file.Write(kv.Key);
 						file.Write(string.Empty);
-						// A null main entry writes its flag but adds nothing to the check string,
-						// so the saved hash will not match on load and the profile is discarded.
+						// A null main entry is written and checked as an empty value, as LoadData
+						// reads it back.
 						file.Write(0);
+						sgkeycheck += kv.Key + "0";
 					}
 					else{
 						string key = kv.Key;
@@ -621,9 +622,8 @@ public class JALVANEXPlayer : AutoCreatedSingleton<JALVANEXPlayer> {
 						Debug.LogWarning("WARN: extras key " + kv.Key + " is null");
 						file.Write(kv.Key);
 						file.Write(string.Empty);
-						// A null extra writes a single byte where LoadData reads four bytes, and
-						// it is not added to the check string, so such a file fails to load.
-						file.Write((byte)0);
+						file.Write(0);
+						sgkeycheck += kv.Key + "0";
 					}
 					else{
 						string key = kv.Key;
