@@ -27,10 +27,12 @@ public static class JALVANEXTime
     public static void UnPause()
     {
         m_pauseCount--;
-        // Extra UnPause calls clamp the count at zero instead of going negative.
+        // Only the last hold's release restores the scale; extra UnPause calls clamp the count at
+        // zero instead of going negative.
         if(m_pauseCount <= 0)
         {
-            Time.timeScale = m_cachedTimeScale;
+            if(m_pauseCount == 0)
+                Time.timeScale = m_cachedTimeScale;
             m_pauseCount = 0;
         }
     }
