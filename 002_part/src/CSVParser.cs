@@ -20,7 +20,7 @@ public class CSVParser
 		string[ ] p = lines[ 0 ].Split( new char[ ] { separator } );
 		lines[ 0 ] = null;
 
-		for ( int i = 1; i < p.Length; i++ )
+		for ( int i = 0; i < p.Length; i++ )
 			p[ i ] = p[ i ].Trim( );
 
 		List<KapiNode> data = new List<KapiNode>( );
