@@ -99,6 +99,7 @@ public class AdsTests : PartnerTest
 	}
 
 	// Ads bought while the remove-ads promo is up close it as "no thanks" does; the button then does nothing more.
+	// A "no thanks" closes it, and it comes up and closes again on the next ad.
 	[Fact]
 	public void AdsBoughtWhileTheRemoveAdsPromoIsUpCloseItAndTheGameGoesOnOnce( )
 	{
@@ -114,13 +115,17 @@ public class AdsTests : PartnerTest
 		} );
 		int goneOn = 0;
 		AdManager.NotifyQuitRestart( ( ) => goneOn++ );
-		Engine.Run( 0.5f );
-		Assert.Equal( 0, goneOn );
-		AdManager.Instance.DisableAds( );
-		Engine.Step( );
-		Assert.Equal( 1, goneOn );
 		Tap( promo.m_noButton );
 		Assert.Equal( 1, goneOn );
+		Assert.DoesNotContain( "hideBanner", Logs.Of( ( ) => Engine.Run( 0.2f ) ) );	// its camera off, the banner left alone
+		AdManager.NotifyQuitRestart( ( ) => goneOn++ );
+		Engine.Run( 0.5f );
+		Assert.Equal( 1, goneOn );
+		AdManager.Instance.DisableAds( );
+		Engine.Step( );
+		Assert.Equal( 2, goneOn );
+		Tap( promo.m_noButton );
+		Assert.Equal( 2, goneOn );
 		Assert.Empty( Engine.Exceptions );
 	}
 

@@ -86,6 +86,7 @@ public class MenuNoAdsAd : MonoSingleton<MenuNoAdsAd>
     {
         m_panelMgr.BringIn( 0 );
         m_doneDelegate = del;
+        m_bExiting = false;
 
         m_camera.enabled = true;
         UIManager.instance.blockInput = false;	// the HUD blocked its own buttons on leaving; the promo's must take taps
@@ -123,6 +124,7 @@ public class MenuNoAdsAd : MonoSingleton<MenuNoAdsAd>
         m_bExiting = true;
 
         m_panelMgr.Dismiss();
+        m_camera.enabled = false;
 
         if ( m_doneDelegate != null )
         {
