@@ -25,9 +25,8 @@ public class SFXCountCap : MonoBehaviour {
         if (s != null)
         {
             int i = (int)s.m_capGroup;
-            // The check uses greater-than, so a group allows cap+1 at once; with a cap of 8, nine
-            // are allowed.
-            if (ms_cappedSFX[i] > ms_caps[i])
+            // A group at its cap spawns no more; with a cap of 8, eight are allowed at once.
+            if (ms_cappedSFX[i] >= ms_caps[i])
             {
                 return null;
             }
@@ -44,8 +43,9 @@ public class SFXCountCap : MonoBehaviour {
 
             if (go != null)
             {
-                // Reused objects keep their previous position; pos and rot are only applied to new
-                // instances.
+                // Reused objects are placed at pos and rot, as new instances are.
+                go.transform.position = pos;
+                go.transform.rotation = rot;
                 go.SetActiveRecursively(true);
                 return go;
             }
@@ -91,7 +91,7 @@ public class SFXCountCap : MonoBehaviour {
         if(!OptionsHandler.m_bSfxOn)
             return false;
 
-        if (ms_cappedSFX[(int)capgroup] > ms_caps[(int)capgroup])
+        if (ms_cappedSFX[(int)capgroup] >= ms_caps[(int)capgroup])
         {
             return false;
         }
