@@ -206,7 +206,7 @@ public class SpecialMode_MasterBaiter : SpecialModeBase
             // A parse failure leaves 0, which the next check also replaces with the fallback
             // count.
             int.TryParse( fishdesc, out m_numFishNeeded);
-            if (m_numFishNeeded <= 1)
+            if (m_numFishNeeded < 1)
                 m_numFishNeeded = 57;
         }
 
@@ -233,12 +233,13 @@ public class SpecialMode_MasterBaiter : SpecialModeBase
         }
 
 
+        bool bActivated = base.ActivateMode(args);
+
         // Active the HUD (Note: We show the HUD based on 'm_activeMode', so this must come after it's been assigned
         // in SpecialModeBase.ActivateMode
         MonoSingleton<HUDMasterBaiter>.Instance.Activated(this);
 
-        // Must run after Activated so the HUD sees this state, and it is what sets m_activeMode.
-        return base.ActivateMode(args);
+        return bActivated;
     }
 
     public override bool ReadyToPopProgression()
