@@ -113,7 +113,7 @@ public class Mode_SushiMaster : RulesBase
 			m_timeOfLastDifficulty = curTime;
 		}
 		
-        int numFishToOrder = Random.Range(m_progression[m_currProgress].minOrders, m_progression[m_currProgress].maxOrders);
+        int numFishToOrder = Random.Range(m_progression[m_currProgress].minOrders, m_progression[m_currProgress].maxOrders + 1);
         numFishToOrder = Mathf.Max(m_progression[m_currProgress].minOrders, (numFishToOrder/2)*2);
 		
 		ResetCards();
