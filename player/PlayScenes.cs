@@ -441,7 +441,7 @@ public static class PlayScenes
 		return b;
 	}
 
-	// The end of game's board, with the rank title, and the buttons to play again, leave, shop, share or see the partners' boards.
+	// The end of game's board, with the rank title, its friends/world and mode switches, and the buttons to play again, leave, shop, share or see the partners' boards.
 	static LeaderboardControl Board( HUDManager hud )
 	{
 		Transform panel = BootScenes.Panel( hud.m_endOfGameMgr, "Leaderboard" ).transform;
@@ -450,6 +450,8 @@ public static class PlayScenes
 		lb.m_playerTitles = hud.m_playerTitles = MenuScenes.Titles( "PlayerTitles", hud.transform );
 		lb.m_leaderboardPlayerItem = Engine.Asset( MenuScenes.BoardRow );
 		lb.m_EOGMoveButtonsAd = Build.Obj( "Buttons", panel );
+		lb.m_SwitchLeaderboardButton = MenuScenes.Button( "SwitchFilter", lb.transform, lb, "SwitchLeaderboardFilter" );
+		lb.m_switchLeaderboardTypeButton = MenuScenes.Button( "SwitchMode", lb.transform, lb, "SwitchLeaderboardType" );
 		hud.m_restartButton = MenuScenes.Button( "Restart", lb.m_EOGMoveButtonsAd.transform, hud, "RestartGame" );
 		MenuScenes.Button( "Quit", lb.m_EOGMoveButtonsAd.transform, hud, "QuitGame" );
 		MenuScenes.Button( "Store", lb.m_EOGMoveButtonsAd.transform, hud, "GoToStore" );

@@ -148,8 +148,24 @@ public class HudTests : MenuTest
 		Assert.Contains( "Failed to login to fb", log );
 		Assert.DoesNotContain( "Alert:", log );
 		Assert.Equal( 0, SushiChop_GameInfo.Achievement_SushiShare.GetCurrentVal( ) );
+
+		// Signed in, the board shows its switches; the mode switch brings in the other mode's board.
+		JALVANEXOpenFeint.Instance.StartUpOpenFeint( "Sushi", "key", "secret", "id", 0 );
+		OpenFeint.RaiseUserLoggedIn( "u1" );
+		Press( "SwitchMode" );
+		Assert.Contains( "HeyZap: leaderboard for level WXD", Logs.Of( ( ) => Press( "Buttons/HeyZapBoard" ) ) );
 		Press( "Buttons/Quit" );
 		Assert.True( Engine.RunUntil( ( ) => Loaded( "MainMenu" ), 5f ) );
+
+		// A Zen round has no board: its board sends Heyzap no score.
+		WaitMenu( );
+		Press( "MainMenuPanel/PlaySushiZen" );
+		Assert.True( Engine.RunUntil( ( ) => Loaded( "PlayZen" ) && HUDManager.Exists( ) && DoorsOpen( ), 5f ) );
+		hud = Choose( );
+		Fail( 3 );
+		Assert.True( Engine.RunUntil( ( ) => Current( hud.m_endOfGameMgr ) == "Score", 15f ) );
+		Assert.DoesNotContain( "HeyZap: score", Logs.Of( ( ) => Press( "Score/Next" ) ) );
+		Assert.Equal( "Leaderboard", Current( hud.m_endOfGameMgr ) );
 		Assert.Empty( Engine.Exceptions );
 
 		// The rank shown is saved: the next start reads it back, so the same title is no rank-up again.
@@ -295,8 +311,17 @@ public class HudTests : MenuTest
 		Assert.Equal( new string[] { "Line Cook", "Sushi Chef at: 5000 " }, new string[] { titles.m_title.Text, titles.m_nextTitleScore.Text } );
 		Assert.Contains( "HeyZap: leaderboard for level WXm", log );	// no board online: Heyzap's for the mode
 		Assert.Null( Find<UIButton>( "SwitchMode" ) );
+		// Signed in, the board fills again with its switches: the mode switch keeps the friends view; once
+		// the board is left, a fetch elsewhere leaves its list alone.
+		JALVANEXOpenFeint.Instance.StartUpOpenFeint( "Sushi", "key", "secret", "id", 0 );
+		OpenFeint.RaiseUserLoggedIn( "u1" );
+		Press( "SwitchMode" );
+		Assert.Equal( "Show World", Find<UIButton>( "SwitchFilter" ).Text );
 		Press( "LeaderboardPanel/Back" );
 		Assert.True( Engine.RunUntil( MenuUsable, 3f ) );
+		boards.m_leaderboards["1109567"] = new JALVANEXLeaderboards.PlayerRec { displayName = "Rival", score = 900 };
+		boards.CombineLeaderboards( "1109577", true );
+		Assert.Equal( 0, menu.m_leaderboardControl.m_leaderBoardList.Count );
 
 		HUDManager hud = Play( );
 		JALVANEXLeaderboards.PlayerRec rival = new JALVANEXLeaderboards.PlayerRec { displayName = "Rival", score = 300, rank = 1 };

@@ -143,9 +143,9 @@ public class LeaderboardControl : MonoBehaviour
 		
 		
 
-		// Each start resets the view to the SushiChop board. After a game, FillLeaderboard later
-		// replaces it with the ruleset's board.
-		m_currentLeaderboardID = m_sushiChopLeaderboardID.ToString();		
+		// Each start resets the view to the SushiChop board from the main menu, or to the ruleset's
+		// board after a game; the mode switch changes it from there.
+		m_currentLeaderboardID = m_isMainMenu ? m_sushiChopLeaderboardID.ToString() : GameManager.Instance.m_ruleMgr.GetLeaderboardID().ToString();		
 		
 		// Register for the public delegate
 		Singleton<JALVANEXLeaderboards>.Instance.m_UpdatesDone += LeaderboardRecieved;
@@ -199,6 +199,7 @@ public class LeaderboardControl : MonoBehaviour
 		FillLeaderboard();
 		
 		// Set up the event handler for pressing friends/world
+		Singleton<JALVANEXLeaderboards>.Instance.m_UpdatesDone -= FillLeaderboard;
 		Singleton<JALVANEXLeaderboards>.Instance.m_UpdatesDone += FillLeaderboard;
 		
 		// Turn off/on new unlockable indicator
@@ -271,8 +272,8 @@ public class LeaderboardControl : MonoBehaviour
 		
 		if( m_isMainMenu == false ) // if it is the main menu, we always want to get the 'default' leaderboard
 		{
-			// After a game the ruleset picks the board. An id of zero or below means the mode has
-			// none, so the switch buttons and messages stay hidden and no rows are built.
+			// After a game, an id of zero or below means the mode has no board, so the switch
+			// buttons and messages stay hidden and no rows are built.
 			int leaderboardId = GameManager.Instance.m_ruleMgr.GetLeaderboardID();
 			
 			if(leaderboardId <= 0)
@@ -298,8 +299,6 @@ public class LeaderboardControl : MonoBehaviour
 				
 				return;
 			}
-			
-			m_currentLeaderboardID = leaderboardId.ToString();
 		}
 		
 		
@@ -493,7 +492,7 @@ public class LeaderboardControl : MonoBehaviour
 		}
 		
 		m_switchLeaderboardTypeButton.gameObject.SetActiveRecursively(false);
-		Singleton<JALVANEXLeaderboards>.Instance.CombineLeaderboards(m_currentLeaderboardID, !Singleton<JALVANEXLeaderboards>.Instance.IsFriendsOnly);
+		Singleton<JALVANEXLeaderboards>.Instance.CombineLeaderboards(m_currentLeaderboardID, Singleton<JALVANEXLeaderboards>.Instance.IsFriendsOnly);
 		
 		
 	}
