@@ -279,6 +279,7 @@ public class HUDManager : MonoSingleton<HUDManager>
 	void OnDestroy()
 	{
 		JALVANEXOpenFeint.OnUserLoggedIn -= OFUserLogInEventHandler;
+		JALVANEXMetroBridge.m_OnWindowDeactivated -= OnApplicationLostFocus;
 
         JALVANEXBanner.ms_OnHandleAction -= OnJALVANEXBannerClicked;
 	}

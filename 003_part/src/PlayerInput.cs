@@ -154,20 +154,20 @@ public class PlayerInput : MonoBehaviour
 				{
 					// Began only records the start point. Moved and Ended slash from the last
 					// point to the current one, so a tap that never moves slashes a zero-length
-					// segment on Ended.
+					// segment on Ended. A touch the system cancels ends as Ended does.
 					if(eventTouches[i].phase == TouchPhase.Began)
 					{
 						m_lastTouchPositions[i] = eventTouches[i].position;								
 						m_weapon.HandleFingerDown(m_gameCamera.ScreenPointToRay(m_lastTouchPositions[i]), i);
 	                }
-					else if(eventTouches[i].phase == TouchPhase.Moved || eventTouches[i].phase == TouchPhase.Ended)
+					else if(eventTouches[i].phase == TouchPhase.Moved || eventTouches[i].phase == TouchPhase.Ended || eventTouches[i].phase == TouchPhase.Canceled)
 					{
 						Ray lastRay = m_gameCamera.ScreenPointToRay(m_lastTouchPositions[i]);
 	                   	Ray currentRay = m_gameCamera.ScreenPointToRay(eventTouches[i].position);
 						
 						m_weapon.HandleSlash(lastRay, currentRay, i);
 						
-						if(eventTouches[i].phase == TouchPhase.Ended)
+						if(eventTouches[i].phase == TouchPhase.Ended || eventTouches[i].phase == TouchPhase.Canceled)
 						{
 							m_weapon.HandleFingerUp(i);
 							// Freeing the slot lets the next new finger take it.

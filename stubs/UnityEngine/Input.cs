@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum TouchPhase { Began, Moved, Ended }
+	public enum TouchPhase { Began, Moved, Ended, Canceled }
 	public enum DeviceOrientation { LandscapeLeft }
 
 	public enum KeyCode { Escape = 27 }
