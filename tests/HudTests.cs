@@ -180,9 +180,11 @@ public class HudTests : MenuTest
 	public void TheRemoveAdsPromoStandsInForTheAdOnLeavingARound( )
 	{
 		float removeAds = AdManager.fullscreenPercRemoveAds;
+		int plays = AdManager.playsBeforeFullscreen;
 		Boot( );
 		Play( );
-		AdManager.fullscreenPercRemoveAds = 1f;	// the served config leaves the other weights and the plays before an ad at 0
+		AdManager.fullscreenPercRemoveAds = 1f;	// the served config leaves the other weights at 0
+		AdManager.playsBeforeFullscreen = 0;	// nor does it set the plays before an ad: none here
 		Key( KeyCode.Escape );
 		Press( "PausePanel/Quit" );
 		Assert.Equal( "NoAds", Current( MenuNoAdsAd.Instance.m_panelMgr ) );
@@ -192,6 +194,7 @@ public class HudTests : MenuTest
 		Assert.True( Engine.RunUntil( ( ) => Loaded( "MainMenu" ), 5f ) );
 		Assert.Empty( Engine.Exceptions );
 		AdManager.fullscreenPercRemoveAds = removeAds;
+		AdManager.playsBeforeFullscreen = plays;
 	}
 
 	// A round of 1200 points, within 1000 of the best, that fails: the knife, then the offer.

@@ -226,7 +226,9 @@ public class AdManager : AutoCreatedSingleton<AdManager>
 			float.TryParse(tempStr, out fullscreenPercAppFlood);
 			
 			tempStr = node.GetValue("@bannerRefresh"); 
-			float.TryParse(tempStr, out bannerRefresh);
+			float refresh;
+			if( float.TryParse(tempStr, out refresh) )
+				bannerRefresh = refresh;
 
 			tempStr = node.GetValue("@fullscreenPercAppLovin"); 
 			float.TryParse(tempStr, out fullscreenPercAppLovin);
@@ -241,7 +243,9 @@ public class AdManager : AutoCreatedSingleton<AdManager>
 			float.TryParse(tempStr, out bannerJALVANEXPerc);
 			
 			tempStr = node.GetValue("@playsBeforeFullscreen"); 
-			int.TryParse(tempStr, out playsBeforeFullscreen);
+			int plays;
+			if( int.TryParse(tempStr, out plays) )
+				playsBeforeFullscreen = plays;
 			
 			tempStr = node.GetValue("@bHideMoreGames");
 			if( tempStr != null )

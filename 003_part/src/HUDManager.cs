@@ -987,6 +987,7 @@ public class HUDManager : MonoSingleton<HUDManager>
 		if( GameConfig.IsThe9 )
 		{
 			// Set up the event handlers
+			JALVANEXOpenFeint.OnUserLoggedIn -= OFUserLogInEventHandler;
 			JALVANEXOpenFeint.OnUserLoggedIn += OFUserLogInEventHandler;
 			
             if( !JALVANEXOpenFeint.Instance.IsStarted() )

@@ -130,7 +130,7 @@ public class MainMenuControl : MonoSingleton<MainMenuControl>
 
 		if ( m_newItemsBadge != null )
 		{
-			// Draws the badge now, then redraws it whenever currency 0 changes; OnDisable removes
+			// Draws the badge now, then redraws it whenever currency 0 changes; OnDestroy removes
 			// the delegate.
 			UpdateNewItemBadge( 0 );
 			Singleton<JALVANEXCurrency>.Instance.AddChangeDelegate( 0, UpdateNewItemBadge );
@@ -146,6 +146,7 @@ public class MainMenuControl : MonoSingleton<MainMenuControl>
 	{
 		JALVANEXOpenFeint.OnUserLoggedIn -= OFUserLogInEventHandler;
 		JALVANEXBanner.ms_OnHandleAction -= OnJALVANEXBannerClicked;
+		Singleton<JALVANEXCurrency>.Instance.RemoveChangeDelegate( 0, UpdateNewItemBadge );
 	}
 
 	/// <summary>
@@ -371,7 +372,6 @@ public class MainMenuControl : MonoSingleton<MainMenuControl>
 	{
 		JALVANEXEtceteraManager.alertButtonClickedEvent -= MMEceteraStringDelegate;
 		OptionsHandler.sMusicSettingChanged -= MusicSettingChanged;
-		Singleton<JALVANEXCurrency>.Instance.RemoveChangeDelegate( 0, UpdateNewItemBadge );
 	}
 
 	void OnPlaySushiChop()
