@@ -279,6 +279,7 @@ public class HUDManager : MonoSingleton<HUDManager>
 	void OnDestroy()
 	{
 		JALVANEXOpenFeint.OnUserLoggedIn -= OFUserLogInEventHandler;
+		JALVANEXMetroBridge.m_OnWindowDeactivated -= OnApplicationLostFocus;
 
         JALVANEXBanner.ms_OnHandleAction -= OnJALVANEXBannerClicked;
 	}
@@ -986,6 +987,7 @@ public class HUDManager : MonoSingleton<HUDManager>
 		if( GameConfig.IsThe9 )
 		{
 			// Set up the event handlers
+			JALVANEXOpenFeint.OnUserLoggedIn -= OFUserLogInEventHandler;
 			JALVANEXOpenFeint.OnUserLoggedIn += OFUserLogInEventHandler;
 			
             if( !JALVANEXOpenFeint.Instance.IsStarted() )
