@@ -307,7 +307,7 @@ public static class PlayScenes
 		hud.m_BadFishIcons = new GameObject[] { Build.Obj( "Life0", hud.m_playingHUD.transform ), Build.Obj( "Life1", hud.m_playingHUD.transform ),
 			Build.Obj( "Life2", hud.m_playingHUD.transform ), Build.Obj( "Life3", hud.m_playingHUD.transform ) };
 		hud.m_pauseButton = MenuScenes.Button( "Pause", hud.m_playingHUD.transform, hud, "OnApplicationLostFocus" ).gameObject;	// the HUD's pause, as a lost focus
-		hud.m_timerScrollBarAnimator = Scroll( "TimerScroll", hud.m_playingHUD.transform, true );
+		hud.m_timerScrollBarAnimator = Scroll( "TimerScroll", hud.m_trayTimer.transform, true );	// on and off with the tray timer
 		hud.m_powerupScrollAnimator = Scroll( "PowerupScroll", hud.m_playingHUD.transform, true );
 		CoinsUIManager coins = Build.Fill( Build.Add<CoinsUIManager>( "CoinsUIManager", root.transform ) );	// the round's one, for the weapon menu and the last chance
 		WeaponSelect( BootScenes.Panel( hud.m_panelMgr, "KnifeSelectPanel" ).transform, coins );

@@ -51,7 +51,8 @@ public class HudTests : MenuTest
 		Assert.True( hud.m_trayTimer.gameObject.activeSelf );
 		Assert.InRange( hud.m_trayTimer.Value, 0.5f, 0.99f );
 		Assert.Equal( gm.m_activeTray.TimeLeftRatio, hud.m_trayTimer.Value );
-		Assert.Equal( gm.m_activeTray.TimeLeft, hud.m_timerScrollBarAnimator.m_currentTrayTimer );
+		Assert.True( hud.m_timerScrollBarAnimator.m_isActive );	// the tray timer's scroll opened with the tray's full time, and keeps it
+		Assert.Equal( gm.m_activeTray.TimeLeft / gm.m_activeTray.TimeLeftRatio, hud.m_timerScrollBarAnimator.m_currentTrayTimer, 3 );
 
 		Fish_Powerup trail = Array.Find( gm.m_specials, d => d.m_fishPrefab.name == "CoinTrail_Powerup" ).m_fishPrefab.GetComponent<Fish_Powerup>( );
 		Transform cap = hud.m_powerupScrollAnimator.transform.parent.parent.Find( "scroll_right" );

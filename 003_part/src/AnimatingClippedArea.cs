@@ -39,7 +39,8 @@ public class AnimatingClippedArea : MonoBehaviour
 		m_clippingSprite.renderer.enabled = false;		
 		m_cachedPos = m_clippingSprite.transform.position;
 		m_cachedScale = m_clippingSprite.transform.localScale;
-		if(m_isTimerScroll)
+		// OnEnable, which runs before Start, has already opened and scaled an active timer scroll.
+		if(m_isTimerScroll && !m_isActive)
 		{
 			// A zero timer is treated as the 12 second base round, so the scale ratio below is 1.
 			if(m_currentTrayTimer == 0.0f)
@@ -147,6 +148,7 @@ public class AnimatingClippedArea : MonoBehaviour
 		}	
 		m_offsetScrollBarValue = Vector3.zero;
 		m_scrollBarDiff = m_originalScrollBarDiff;
+		m_timerScrollAnimating = false;
 	}
 	
 	public void ScrollAnimationDown()
@@ -244,8 +246,8 @@ public class AnimatingClippedArea : MonoBehaviour
 				{"oncomplete","FinishedTimerScroll"},
 				{"oncompletetarget", this.gameObject}
 		});
-		// Cleared only by the right cap's completion callback, which stops OnEnable from
-		// restarting an opening that is still running.
+		// Cleared by the right cap's completion callback, or on disable, which loses that callback;
+		// it stops OnEnable from restarting an opening that is still running.
 		m_timerScrollAnimating = true;
 		
 		iTween.MoveTo(leftScroll, new SafeDictionary<string, object> {
