@@ -226,6 +226,8 @@ public class PlayTests : GameTest
 		Assert.Equal( gm.Coins, Coins );
 		Assert.Equal( gm.Score, Board( Info.Leaderboard_SushiChop )[0] );
 		Assert.Equal( 0, Board( Info.Leaderboard_SushiMaster )[0] );
+		Assert.Empty( Obj.FindObjectsOfType<Fish>( ) );	// no fish left in play, and none counted as live
+		Assert.False( Fish.ExistsFish( ) );
 	}
 
 	// Sushi Master: each tray's order is shown on cards and only its sushi take its slots; the mode

@@ -44,7 +44,8 @@ public class Fish : MonoBehaviour
 	
 	public static bool ExistsFishOfType(Fish aFish)
 	{
-		// Destroyed fish compare equal to null in Unity, so this drops one dead entry per call.
+		// A fish leaves the list in OnDestroy; destroyed fish also compare equal to null in Unity, so
+		// this drops one dead entry left per call.
 		ms_liveFish.Remove(null);
 		foreach (Fish live in ms_liveFish)
 			if (live != null && live.SushiHash == aFish.SushiHash)
@@ -152,6 +153,7 @@ public class Fish : MonoBehaviour
 	
 	private void OnDestroy()
 	{
+		ms_liveFish.Remove(this);
 		if (m_spawnedCoins != null)
 		{
 			HUDCoins coinsMgr = HUDManager.Instance.m_coinsMgr;
@@ -225,6 +227,8 @@ public class Fish : MonoBehaviour
 		foreach (Transform other in halves)
 		{
 			Fish live = other.GetComponent<Fish>();
+			if (live == null) // ignore non-fish halves (e.g. ball)
+				continue;
 			// Pushing the timer past the sliceable timeout lets the halves be cut at once, before
 			// any frame has run on them.
 			live.m_timer = 1.05f;
@@ -300,7 +304,8 @@ public class Fish : MonoBehaviour
 				Vector3 spawnVel = (half.position - transform.position);
 				spawnVel.y += m_splitUpVel;
 				Vector3 vel = spawnVel * m_splitVelMult + m_sliceVecEffect * sliceVec;
-				fish.SetStartingVel(rigidbody.velocity + vel, rigidbody.angularVelocity.magnitude * m_splitAngMult * Random.onUnitSphere);
+				if (fish != null) // ignore non-fish halves (e.g. ball)
+					fish.SetStartingVel(rigidbody.velocity + vel, rigidbody.angularVelocity.magnitude * m_splitAngMult * Random.onUnitSphere);
 			}
 		}
 		
