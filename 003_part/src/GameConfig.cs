@@ -269,7 +269,8 @@ public class GameConfig : SingletonResource<GameConfig>
 		// its TextAsset name.
 		if( baiter.Length > 0 )
 		{
-			if( m_baiterData.ContainsKey( baiter ) )
+			// A baiter file without progression entries is stored as null and is read as unknown.
+			if( m_baiterData.ContainsKey( baiter ) && m_baiterData[baiter] != null )
 			{
 				if( m_baiterData[baiter].ContainsKey("@params") )
 				{
@@ -292,7 +293,7 @@ public class GameConfig : SingletonResource<GameConfig>
 		XMLNodeList list = null;
 		if( baiter.Length > 0 )
 		{
-			if( m_baiterData.ContainsKey( baiter ) )
+			if( m_baiterData.ContainsKey( baiter ) && m_baiterData[baiter] != null )
 			{
 				// An unknown baiter name leaves list null and the method returns null.
 				list = m_baiterData[baiter].GetNodeList("progression");
