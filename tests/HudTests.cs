@@ -304,13 +304,32 @@ public class HudTests : MenuTest
 		rival.next = new JALVANEXLeaderboards.PlayerRec { displayName = "Me", score = 100, rank = 2, prev = rival };
 		boards.m_leaderboards["1109577"] = rival;	// as a board online answers
 		GameManager.Instance.AddScore( 150 );
+		// The fish challenge sends away the tray the notice waits for: the notice hides until the challenge is over.
+		Assert.True( Engine.RunUntil( ( ) => GameManager.Instance.m_activeTray != null && hud.m_HUDLeaderboard.m_nameLabel.gameObject.activeInHierarchy, 10f ) );
+		Engine.Step( );
+		Assert.True( SpecialModeBase.ActivateMode( "MasterBaiter" ) );
+		Engine.Step( );
+		Assert.False( hud.m_HUDLeaderboard.m_nameLabel.gameObject.activeInHierarchy );
+		Assert.True( Engine.RunUntil( ( ) => SpecialModeBase.m_activeMode == null, 30f ) );
 		Assert.True( Engine.RunUntil( ( ) => hud.m_HUDLeaderboard.m_nameLabel.gameObject.activeInHierarchy && GameManager.Instance.m_activeTray != null && GameManager.Instance.m_activeTray.IsReady, 10f ) );
 		Engine.Step( );
 		Assert.Equal( "Rival", hud.m_HUDLeaderboard.m_nameLabel.Text );
 		Assert.Equal( "You are about to beat", hud.m_HUDLeaderboard.m_noticeLabel.Text );
+		// Beaten as its tray times out and leaves: the notice goes with the tray, its effect too, and comes for the next record.
+		Tray tray = GameManager.Instance.m_activeTray;
+		Assert.True( Engine.RunUntil( ( ) => GameManager.Instance.m_activeTray != tray, 20f ) );
+		int children = hud.m_HUDLeaderboard.transform.GetChildCount( );
 		GameManager.Instance.AddScore( 200 );
 		Engine.Step( );
 		Assert.Equal( "You beat", hud.m_HUDLeaderboard.m_noticeLabel.Text );
+		rival.prev = new JALVANEXLeaderboards.PlayerRec { displayName = "Next", score = 500, rank = 1, next = rival };
+		boards.m_leaderboards["1109577"] = rival.prev;
+		Assert.True( Engine.RunUntil( ( ) => !hud.m_HUDLeaderboard.gameObject.activeSelf, 2f ) );
+		Engine.Run( 0.5f );
+		GameManager.Instance.AddScore( 100 );
+		Assert.True( Engine.RunUntil( ( ) => hud.m_HUDLeaderboard.m_nameLabel.gameObject.activeInHierarchy, 5f ) );
+		Assert.Equal( "Next", hud.m_HUDLeaderboard.m_nameLabel.Text );
+		Assert.Equal( children, hud.m_HUDLeaderboard.transform.GetChildCount( ) );
 		Assert.Empty( Engine.Exceptions );
 	}
 }

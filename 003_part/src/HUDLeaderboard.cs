@@ -116,6 +116,7 @@ public class HUDLeaderboard : MonoBehaviour
 			m_bWaitingEndSpecialMode = false;
 			m_linkedToTray = null;
 			m_state = eState.WaitingTray;
+			m_bScoreOn = false;	// so TurnOnScore shows the hidden children again
 		}
 
 		switch (m_state)
@@ -125,6 +126,7 @@ public class HUDLeaderboard : MonoBehaviour
 			{
 				gameObject.SetActiveRecursively(false);
 				m_state = eState.Inactive;
+				m_bScoreOn = false;
 			}
 			else
 			{ 
@@ -158,7 +160,7 @@ public class HUDLeaderboard : MonoBehaviour
 			}
 			else
 			{
-				transform.position = RRGUITools.CameraToCameraPosition(gameMgr.m_activeTray.transform.position,
+				transform.position = RRGUITools.CameraToCameraPosition(m_linkedToTray.transform.position,
 				                                                          Camera.main,
 				                                                          MonoSingleton<HUDManager>.Instance.m_hudCamera);
 				// Success is awaited only once the linked tray reports ready.
@@ -181,12 +183,13 @@ public class HUDLeaderboard : MonoBehaviour
 		m_noticeLabel.Text = m_beatString;
 		
 		// The effect is parented to the notice so it follows the tray while exiting, and lives
-		// about 0.8 seconds.
+		// about 0.8 seconds, also when hiding the notice stops this coroutine first.
 		GameObject go = Instantiate(m_particleEffect) as GameObject;
 		//Fix so only one camera looks at it
 		go.layer = gameObject.layer;
 		go.transform.parent = gameObject.transform;
 		go.transform.position = gameObject.transform.position + new Vector3(10,0,0);
+		Destroy(go, 0.8f);
 
 		yield return new WaitForSeconds(0.3f);
 
@@ -223,7 +226,7 @@ public class HUDLeaderboard : MonoBehaviour
 	
 	public float ConvertRange(float oldMin, float oldMax, float newMin, float newMax, float oldValue)
 	{
-		Mathf.Clamp(oldMin, 0.0f, oldMax);
+		oldMin = Mathf.Clamp(oldMin, 0.0f, oldMax);
 		
 		// Divides by oldRange, so equal oldMin and oldMax give an infinite or NaN result.
 		float oldRange = (oldMax - oldMin);
