@@ -29,10 +29,10 @@ public class UIResizeBG : MonoBehaviour
 			StartCoroutine(ResizeBGToScreen());			
 		}       
 		
-		if (m_overrridePanelResForPC)
+		if (m_overrridePanelResForPC && m_isMainBG)
 		{
-			// The PC override always runs the door layout, even when this is not the main
-			// background.
+			// The PC override runs the door layout of the main background, the one with door
+			// halves.
 			StartCoroutine(ResizeMainBGDoors());
 		}
 	}
