@@ -65,8 +65,9 @@ public class ScaleInOut : MonoBehaviour {
 			}
 			else
 			{
-				// Sine of 0..pi gives a single overshoot bump, peaking at 1 + m_bounceAmount.
-				s = Mathf.Sin(Mathf.Abs(m_timer/m_bounceTime)*Mathf.PI)*m_bounceAmount + 1;
+				// Sine of 0..pi gives a single overshoot bump, peaking at 1 + m_bounceAmount; a
+				// hide's bounce runs above m_scaleTime, so it is shifted down by it.
+				s = Mathf.Sin(Mathf.Abs((m_timer > m_scaleTime ? m_timer - m_scaleTime : m_timer)/m_bounceTime)*Mathf.PI)*m_bounceAmount + 1;
 			}
 			
 			transform.localScale = new Vector3(s, s, s);

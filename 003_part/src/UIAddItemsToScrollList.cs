@@ -102,8 +102,8 @@ public class UIAddItemsToScrollList : MonoBehaviour
 		if ( data == null )
 			return;
 		
-		// Uses the first node named by m_cfgItem; items are matched to scene objects by name and
-		// unmatched names leave null slots.
+		// Uses the first node named by m_cfgItem; items are matched to scene objects by name, empty
+		// scene slots skipped, and unmatched names leave null slots.
 		XMLNode stuff = data.GetNode(m_cfgItem+">0");
 
 		if ( stuff != null )
@@ -121,7 +121,7 @@ public class UIAddItemsToScrollList : MonoBehaviour
 						string name = items.GetElement(ii).GetValue("@itemName");
 						foreach( GameObject go in sceneItems )
 						{
-							if ( name == go.name )
+							if ( go != null && name == go.name )
 							{
 								m_items[ii] = go;
 								break;
