@@ -644,11 +644,11 @@ public class GameManager : MonoBehaviour
 		  Coins = 0;
 		}
 
-		// Between waves, hold off on the next-wave notice while fish and slices from the last wave
+		// Between waves, hold off on the next-wave notice while fish or slices from the last wave
 		// are still in play.
 		if ( ! GameOver && m_timer < 0f )
 		{ 
-			if ( Fish.ExistsFish() && Slice.ExistsSlices() )
+			if ( Fish.ExistsFish() || Slice.ExistsSlices() )
 			{ return; }
 
 			m_Hud.NotifyNextWave();
