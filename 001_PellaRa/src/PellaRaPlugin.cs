@@ -360,8 +360,7 @@ namespace PellaRa
         public void Dispose()
         {
             LogMessage ("Dispose()");
-            // Passes false even though the call comes from user code. The finalizer never calls
-            // Dispose, so IGP_Shutdown runs only on an explicit Dispose.
+            // The finalizer never calls Dispose, so IGP_Shutdown runs only on an explicit Dispose.
             this.Dispose(false);
         }
 
