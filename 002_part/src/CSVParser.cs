@@ -17,27 +17,27 @@ public class CSVParser
 			'\r'
 		}, System.StringSplitOptions.RemoveEmptyEntries );
 
-		string[ ] p = lines[ 0 ].Split( new char[ ] { separator } );
+		string[ ] headers = lines[ 0 ].Split( new char[ ] { separator } );
 		lines[ 0 ] = null;
 
-		for ( int i = 0; i < p.Length; i++ )
-			p[ i ] = p[ i ].Trim( );
+		for ( int i = 0; i < headers.Length; i++ )
+			headers[ i ] = headers[ i ].Trim( );
 
 		List<KapiNode> data = new List<KapiNode>( );
 		foreach ( string line in lines )
 			if ( line != null && !line.StartsWith( "#" ) && !line.StartsWith( "\"#" ) )
 			{
-				string[ ] rows = line.Split( new char[ ] { separator } );
+				string[ ] fields = line.Split( new char[ ] { separator } );
 				// Rows with an empty first field are skipped.
-				if ( rows.Length > 0 && rows[ 0 ].Length > 0 )
+				if ( fields.Length > 0 && fields[ 0 ].Length > 0 )
 				{
 					KapiNode n = new KapiNode( );
 					n.SetValue( new Dictionary<string, KapiNode>( ) );
-					for ( int i = 0; i < rows.Length; ++i )
+					for ( int i = 0; i < fields.Length; ++i )
 					{
 						// Fields map to header names by position, so a row must not have more
 						// fields than the header.
-						n[ p[ i ] ].SetValue( rows[ i ] );
+						n[ headers[ i ] ].SetValue( fields[ i ] );
 					}
 					data.Add( n );
 				}
