@@ -123,7 +123,7 @@ public class JALVANEXLeaderboards:Singleton<JALVANEXLeaderboards>
 		// even while others are pending.
 		if (m_onlineUpdateCount > 0)
 		{
-			if (Time.time - m_onlineUpdateTimestamp > 5)
+			if (Time.time - m_onlineUpdateTimestamp > MAX_WAIT)
 				m_onlineUpdateCount = 0;
 			else
 			{
