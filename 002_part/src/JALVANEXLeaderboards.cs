@@ -81,7 +81,7 @@ public class JALVANEXLeaderboards:Singleton<JALVANEXLeaderboards>
 
 	}
 
-	void SetOnlineUpdateCount(string tag, int diff)
+	void ChangeOnlineUpdateCount(string tag, int diff)
 	{
 		m_onlineUpdateCount += diff;
 		// Only increments refresh the timestamp, so it marks the last request started.
@@ -136,7 +136,7 @@ public class JALVANEXLeaderboards:Singleton<JALVANEXLeaderboards>
 		// A direct SubmitDone with nothing pending leaves the count at -1, so it is zeroed here
 		// and the next request counts from 0.
 		if (m_onlineUpdateCount < 0)
-			SetOnlineUpdateCount("Reset negative", -m_onlineUpdateCount);
+			ChangeOnlineUpdateCount("Reset negative", -m_onlineUpdateCount);
 
 		Debug.Log("Filling leaderboard: "+boardid, "LB");
 	
@@ -151,7 +151,7 @@ public class JALVANEXLeaderboards:Singleton<JALVANEXLeaderboards>
 			{
 				Debug.Log("** Getting gamecircle scores", "LB");
 
-				SetOnlineUpdateCount("GameCircle request scores",1);
+				ChangeOnlineUpdateCount("GameCircle request scores",1);
 
 				// Taken off first, so repeated requests keep one handler of each on the static events.
 				GC.RequestLeaderboardsFailedEvent -= ReceivedGameCircleScoresFailed;
@@ -232,7 +232,7 @@ public class JALVANEXLeaderboards:Singleton<JALVANEXLeaderboards>
 	string m_lastLB;
 	void DebugScores(string lb)
 	{
-		SetOnlineUpdateCount("DebugScores",1);
+		ChangeOnlineUpdateCount("DebugScores",1);
 
 		// fill with junk
 		GameObject go = new GameObject("debug_"+lb);
@@ -250,7 +250,7 @@ public class JALVANEXLeaderboards:Singleton<JALVANEXLeaderboards>
 			yield return 1;
 		}
 
-		SetOnlineUpdateCount("Debug Scores result",-1);
+		ChangeOnlineUpdateCount("Debug Scores result",-1);
 
 		PlayerRec lastRec = null;
 		int targetPos = 5;
@@ -411,18 +411,18 @@ public class JALVANEXLeaderboards:Singleton<JALVANEXLeaderboards>
 
         if (AutoCreatedSingleton<JALVANEXOpenFeint>.Instance.IsStarted() && AutoCreatedSingleton<JALVANEXOpenFeint>.Instance.IsLoggedIn())
         {
-			SetOnlineUpdateCount("OF Submit score",1);
+			ChangeOnlineUpdateCount("OF Submit score",1);
             AutoCreatedSingleton<JALVANEXOpenFeint>.Instance.SubmitHighScore(score, leaderboard, desc, bSilent);
         }
 
 		if (m_bAZGameCircle)
 		{
-			SetOnlineUpdateCount("GameCirlce Submit score",1);
+			ChangeOnlineUpdateCount("GameCirlce Submit score",1);
 		}
 
 		if (Application.isEditor)
 		{
-			SetOnlineUpdateCount("Debug Submit score",1);
+			ChangeOnlineUpdateCount("Debug Submit score",1);
 			AutoCreatedSingleton<JALVANEXPlayer>.Instance.StartCoroutine( DebugSubmitScore(score, leaderboard) );
 		}
 
@@ -468,7 +468,7 @@ public class JALVANEXLeaderboards:Singleton<JALVANEXLeaderboards>
 	
 	void ReceivedGameCircleScoresFailed(string err)
 	{
-		SetOnlineUpdateCount("ReceivedGameCircleScoresFailed",-1);
+		ChangeOnlineUpdateCount("ReceivedGameCircleScoresFailed",-1);
 
 		Debug.LogError("Failed to retreive GameCircle scores: "+ err);
 		
@@ -486,7 +486,7 @@ public class JALVANEXLeaderboards:Singleton<JALVANEXLeaderboards>
 	void SubmitDone(string lb)
 	{
 
-		SetOnlineUpdateCount("SubmitDone",-1);
+		ChangeOnlineUpdateCount("SubmitDone",-1);
 
 		Debug.Log("Submit done: " + lb + " count: " + m_onlineUpdateCount, "LB");
 		if (m_onlineUpdateCount <= 0)
@@ -502,7 +502,7 @@ public class JALVANEXLeaderboards:Singleton<JALVANEXLeaderboards>
 	/// </summary>
 	void SubmitFailed(string err)
 	{
-		SetOnlineUpdateCount("SubmitFailed",-1);
+		ChangeOnlineUpdateCount("SubmitFailed",-1);
 
 		Debug.LogError("Submit FAILED: " + err + " count: " + m_onlineUpdateCount);
 
