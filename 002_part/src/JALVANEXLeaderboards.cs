@@ -370,9 +370,8 @@ public class JALVANEXLeaderboards:Singleton<JALVANEXLeaderboards>
 			int tmp = AutoCreatedSingleton<JALVANEXPlayer>.Instance.PlayerExtra[GetLBKey(leaderboard,i)].AsInt();
 			if (shift >=0)
 			{
-				int newTmp = tmp;
 				AutoCreatedSingleton<JALVANEXPlayer>.Instance.PlayerExtra[GetLBKey(leaderboard,i)].SetValue(shift);
-				shift = newTmp;
+				shift = tmp;
 			}
 			else if (score>= tmp)
 			{
