@@ -181,9 +181,9 @@ public class JALVANEXMiscTools
         }
 
         AndroidJavaClass androidBuild = new AndroidJavaClass("android.os.Build");
-        string motherboard = androidBuild.GetStatic<string>("MANUFACTURER");
+        string manufacturer = androidBuild.GetStatic<string>("MANUFACTURER");
         
-        return motherboard;
+        return manufacturer;
     }
     
     public string GetMacAddress()
