@@ -283,7 +283,7 @@ public class JALVANEXAchievements
 		//! Between 0 and 1
 		public float GetPercentComplete()
 		{
-			return Mathf.Clamp01((float)((float)m_currentVal / (float)m_triggeredVal) );
+			return Mathf.Clamp01((float)m_currentVal / (float)m_triggeredVal);
 		}
 
 		//! Is the achievement fully unlocked?
