@@ -368,22 +368,22 @@ public class JALVANEXCurrencyIAPManager : AutoCreatedSingleton<JALVANEXCurrencyI
         // Picks the smallest currencyValue at or above numNeeded, and the first one on ties. With
         // values 100, 500 and 1200, a need of 450 gives 500. A need of 2000 gives the last entry
         // in the list, 1200. An empty list gives null.
-        int retval = 0;
+        int index = 0;
         int closest = 0;
         int bestDelta = -1;
 
         if (currencyType < m_iaps.Length)
         {
-            for (retval = 0; retval < m_iaps[currencyType].Count; ++retval)
+            for (index = 0; index < m_iaps[currencyType].Count; ++index)
             {
-                IAPInfo inf = m_iaps[currencyType][retval];
+                IAPInfo inf = m_iaps[currencyType][index];
                 if (inf.currencyValue >= numNeeded)
                 {
                     int delta = Mathf.Abs(inf.currencyValue - numNeeded);
                     if ((bestDelta < 0) || (delta < bestDelta))
                     {
                         bestDelta = delta;
-                        closest = retval;
+                        closest = index;
                     }
                 }
             }
