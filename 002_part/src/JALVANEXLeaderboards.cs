@@ -81,7 +81,7 @@ public class JALVANEXLeaderboards:Singleton<JALVANEXLeaderboards>
 
 	}
 
-	void SetOnlineUpdateCount(string tag, int diff)
+	void ChangeOnlineUpdateCount(string tag, int diff)
 	{
 		m_onlineUpdateCount += diff;
 		// Only increments refresh the timestamp, so it marks the last request started.
@@ -123,7 +123,7 @@ public class JALVANEXLeaderboards:Singleton<JALVANEXLeaderboards>
 		// even while others are pending.
 		if (m_onlineUpdateCount > 0)
 		{
-			if (Time.time - m_onlineUpdateTimestamp > 5)
+			if (Time.time - m_onlineUpdateTimestamp > MAX_WAIT)
 				m_onlineUpdateCount = 0;
 			else
 			{
@@ -136,7 +136,7 @@ public class JALVANEXLeaderboards:Singleton<JALVANEXLeaderboards>
 		// A direct SubmitDone with nothing pending leaves the count at -1, so it is zeroed here
 		// and the next request counts from 0.
 		if (m_onlineUpdateCount < 0)
-			SetOnlineUpdateCount("Reset negative", -m_onlineUpdateCount);
+			ChangeOnlineUpdateCount("Reset negative", -m_onlineUpdateCount);
 
 		Debug.Log("Filling leaderboard: "+boardid, "LB");
 	
@@ -151,7 +151,7 @@ public class JALVANEXLeaderboards:Singleton<JALVANEXLeaderboards>
 			{
 				Debug.Log("** Getting gamecircle scores", "LB");
 
-				SetOnlineUpdateCount("GameCircle request scores",1);
+				ChangeOnlineUpdateCount("GameCircle request scores",1);
 
 				// Taken off first, so repeated requests keep one handler of each on the static events.
 				GC.RequestLeaderboardsFailedEvent -= ReceivedGameCircleScoresFailed;
@@ -232,7 +232,7 @@ public class JALVANEXLeaderboards:Singleton<JALVANEXLeaderboards>
 	string m_lastLB;
 	void DebugScores(string lb)
 	{
-		SetOnlineUpdateCount("DebugScores",1);
+		ChangeOnlineUpdateCount("DebugScores",1);
 
 		// fill with junk
 		GameObject go = new GameObject("debug_"+lb);
@@ -250,7 +250,7 @@ public class JALVANEXLeaderboards:Singleton<JALVANEXLeaderboards>
 			yield return 1;
 		}
 
-		SetOnlineUpdateCount("Debug Scores result",-1);
+		ChangeOnlineUpdateCount("Debug Scores result",-1);
 
 		PlayerRec lastRec = null;
 		int targetPos = 5;
@@ -370,9 +370,8 @@ public class JALVANEXLeaderboards:Singleton<JALVANEXLeaderboards>
 			int tmp = AutoCreatedSingleton<JALVANEXPlayer>.Instance.PlayerExtra[GetLBKey(leaderboard,i)].AsInt();
 			if (shift >=0)
 			{
-				int newTmp = tmp;
 				AutoCreatedSingleton<JALVANEXPlayer>.Instance.PlayerExtra[GetLBKey(leaderboard,i)].SetValue(shift);
-				shift = newTmp;
+				shift = tmp;
 			}
 			else if (score>= tmp)
 			{
@@ -411,18 +410,18 @@ public class JALVANEXLeaderboards:Singleton<JALVANEXLeaderboards>
 
         if (AutoCreatedSingleton<JALVANEXOpenFeint>.Instance.IsStarted() && AutoCreatedSingleton<JALVANEXOpenFeint>.Instance.IsLoggedIn())
         {
-			SetOnlineUpdateCount("OF Submit score",1);
+			ChangeOnlineUpdateCount("OF Submit score",1);
             AutoCreatedSingleton<JALVANEXOpenFeint>.Instance.SubmitHighScore(score, leaderboard, desc, bSilent);
         }
 
 		if (m_bAZGameCircle)
 		{
-			SetOnlineUpdateCount("GameCirlce Submit score",1);
+			ChangeOnlineUpdateCount("GameCirlce Submit score",1);
 		}
 
 		if (Application.isEditor)
 		{
-			SetOnlineUpdateCount("Debug Submit score",1);
+			ChangeOnlineUpdateCount("Debug Submit score",1);
 			AutoCreatedSingleton<JALVANEXPlayer>.Instance.StartCoroutine( DebugSubmitScore(score, leaderboard) );
 		}
 
@@ -468,7 +467,7 @@ public class JALVANEXLeaderboards:Singleton<JALVANEXLeaderboards>
 	
 	void ReceivedGameCircleScoresFailed(string err)
 	{
-		SetOnlineUpdateCount("ReceivedGameCircleScoresFailed",-1);
+		ChangeOnlineUpdateCount("ReceivedGameCircleScoresFailed",-1);
 
 		Debug.LogError("Failed to retreive GameCircle scores: "+ err);
 		
@@ -486,7 +485,7 @@ public class JALVANEXLeaderboards:Singleton<JALVANEXLeaderboards>
 	void SubmitDone(string lb)
 	{
 
-		SetOnlineUpdateCount("SubmitDone",-1);
+		ChangeOnlineUpdateCount("SubmitDone",-1);
 
 		Debug.Log("Submit done: " + lb + " count: " + m_onlineUpdateCount, "LB");
 		if (m_onlineUpdateCount <= 0)
@@ -502,7 +501,7 @@ public class JALVANEXLeaderboards:Singleton<JALVANEXLeaderboards>
 	/// </summary>
 	void SubmitFailed(string err)
 	{
-		SetOnlineUpdateCount("SubmitFailed",-1);
+		ChangeOnlineUpdateCount("SubmitFailed",-1);
 
 		Debug.LogError("Submit FAILED: " + err + " count: " + m_onlineUpdateCount);
 
