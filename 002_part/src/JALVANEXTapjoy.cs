@@ -15,10 +15,10 @@ public class JALVANEXTapjoy : AutoCreatedSingleton<JALVANEXTapjoy>
 		tjm.ToString();
 	}
 
-	void OnApplicationFocus(bool paused)
+	void OnApplicationFocus(bool hasFocus)
 	{
-		Debug.Log("JALVANEXTapjoy Focus: "+paused, "JALVANEXTapJoy");
-		if(paused)
+		Debug.Log("JALVANEXTapjoy Focus: "+hasFocus, "JALVANEXTapJoy");
+		if(hasFocus)
 		{
 		}	
 		else
