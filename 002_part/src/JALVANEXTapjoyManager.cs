@@ -24,13 +24,13 @@ public class JALVANEXTapjoyManager : MonoBehaviour
             // TapjoyAndroidManager, both kept across scene loads.
             if (ms_instance == null)
             {
-                GameObject __obj = new GameObject();
-                DontDestroyOnLoad(__obj);
-                ms_instance = __obj.AddComponent<JALVANEXTapjoyManager>();
+                GameObject obj = new GameObject();
+                DontDestroyOnLoad(obj);
+                ms_instance = obj.AddComponent<JALVANEXTapjoyManager>();
 
-                __obj = new GameObject();
-                DontDestroyOnLoad(__obj);
-                __obj.AddComponent<TapjoyAndroidManager>();
+                obj = new GameObject();
+                DontDestroyOnLoad(obj);
+                obj.AddComponent<TapjoyAndroidManager>();
             }
             return ms_instance;
         }
