@@ -40,7 +40,7 @@ public class RRGABTestManager : AutoCreatedSingleton<RRGABTestManager>
     /// </summary>
     public int GetGroupID(int numGroups)
     {
-        return (int)AutoCreatedSingleton<JALVANEXPlayer>.Instance.PlayerExtra["ABGroup"].AsInt() % numGroups;
+        return AutoCreatedSingleton<JALVANEXPlayer>.Instance.PlayerExtra["ABGroup"].AsInt() % numGroups;
     }
     public string GetTestValue(string location)
     {
