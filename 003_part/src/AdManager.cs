@@ -516,17 +516,17 @@ public class AdManager : AutoCreatedSingleton<AdManager>
 				}
 
 				float totProb = bannerMobclixPerc + bannerAppLovinPerc + bannerJALVANEXPerc;
-				float appCnt = UnityEngine.Random.Range(0,totProb);
+				float roll = UnityEngine.Random.Range(0,totProb);
 				
-				if( appCnt < bannerJALVANEXPerc )
+				if( roll < bannerJALVANEXPerc )
 				{
 					JALVANEXBanner.ShowBanner(true); 
 				}
-				else if( (bannerMobclixPerc > 0 && appCnt < ((bannerMobclixPerc+bannerJALVANEXPerc)) ) || !m_bBannerHack )
+				else if( (bannerMobclixPerc > 0 && roll < ((bannerMobclixPerc+bannerJALVANEXPerc)) ) || !m_bBannerHack )
 				{
 					MobclixAndroid.hideBanner(false);
 				}
-				else if( bannerAppLovinPerc > 0 && appCnt < (bannerMobclixPerc + bannerAppLovinPerc + bannerJALVANEXPerc) )
+				else if( bannerAppLovinPerc > 0 && roll < (bannerMobclixPerc + bannerAppLovinPerc + bannerJALVANEXPerc) )
 				{
 					AppLovin.SetAdPosition(-10000, -50000);
 					AppLovin.SetAdWidth(320);
