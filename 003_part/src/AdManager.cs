@@ -929,9 +929,9 @@ public class AdManager : AutoCreatedSingleton<AdManager>
 
     static void PlayHavenErrorHandler(int requestId, PlayHaven.Error error)
 	{
-        Dictionary<string, string> testFlurry = new Dictionary<string, string>();
-		testFlurry.Add("error", error.ToString());
-		JALVANEXAnalytics.LogEventWithParameters("PlayHavenErrorHandler", testFlurry, false, true);
+        Dictionary<string, string> paramDict = new Dictionary<string, string>();
+		paramDict.Add("error", error.ToString());
+		JALVANEXAnalytics.LogEventWithParameters("PlayHavenErrorHandler", paramDict, false, true);
         PlayhavenDone();
 	}
 
