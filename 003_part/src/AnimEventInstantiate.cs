@@ -11,22 +11,22 @@ public class AnimEventInstantiate : MonoBehaviour
     /// Fires with probability floatParameter; 1.0 or more always spawns, and 0.4 skips when the
     /// roll exceeds 0.4.
     /// </summary>
-    void InstantiateThing_Chance_NA_BoneName(AnimationEvent thing)
+    void InstantiateThing_Chance_NA_BoneName(AnimationEvent animEvent)
     {
-        if(thing.floatParameter<1.0f)
+        if(animEvent.floatParameter<1.0f)
         {
-            if(Random.Range(0.0f, 1.0f)>thing.floatParameter)
+            if(Random.Range(0.0f, 1.0f)>animEvent.floatParameter)
                 return;
         }
         Transform t = transform;
 
         // An empty bone name, or one that matches no bone, spawns at this object's own transform.
-        if(thing.stringParameter!=string.Empty)
+        if(animEvent.stringParameter!=string.Empty)
         {
             SkinnedMeshRenderer r = this.GetComponentInChildren<SkinnedMeshRenderer>();
             for (int i = 0; i < r.bones.Length; i++)
             {
-                if (r.bones[i].name == thing.stringParameter)
+                if (r.bones[i].name == animEvent.stringParameter)
                 {
                     t = r.bones[i].transform;
                     break;
@@ -34,7 +34,7 @@ public class AnimEventInstantiate : MonoBehaviour
             }
         }
 
-        Instantiate(thing.objectReferenceParameter, t.position, t.rotation);
+        Instantiate(animEvent.objectReferenceParameter, t.position, t.rotation);
     }
 
 }
