@@ -105,11 +105,11 @@ public class AnimatingClippedArea : MonoBehaviour
 		float amount = (1-m_scaleModifier)/3;
 		m_scaleModifier = m_scaleModifier + amount;
 		m_scrollScaleAmount = m_scaleModifier*m_scrollScaleAmount;
-		foreach(GameObject  m_item in m_itemsToClip)
+		foreach(GameObject  item in m_itemsToClip)
 		{
-			if(m_item.name == "scroll_back")
+			if(item.name == "scroll_back")
 			{
-				m_item.transform.localScale= new Vector3(m_scrollScaleAmount,1.0f,1.0f);	
+				item.transform.localScale= new Vector3(m_scrollScaleAmount,1.0f,1.0f);	
 			}
 		}
 		//offset the offset scroller which is the bar on the scroll background
@@ -184,20 +184,20 @@ public class AnimatingClippedArea : MonoBehaviour
 			// then moved into world space.
 			m_clipRect = new Rect3D(verticies[0], verticies[3], verticies[1]);
 			m_clipRect.MultFast(transform.localToWorldMatrix);
-			foreach(GameObject m_item in m_itemsToClip)
+			foreach(GameObject item in m_itemsToClip)
 			{
 				
-				PackedSprite packSprite = m_item.GetComponent<PackedSprite>();
+				PackedSprite packSprite = item.GetComponent<PackedSprite>();
 				if(packSprite != null)
 				{
 					packSprite.ClippingRect = m_clipRect;
 				}
-				SpriteText txtSprite = m_item.GetComponent<SpriteText>();
+				SpriteText txtSprite = item.GetComponent<SpriteText>();
 				if(txtSprite != null)
 				{
 					txtSprite.ClippingRect = m_clipRect;
 				}
-				UIProgressBar progressBar = m_item.GetComponent<UIProgressBar>();
+				UIProgressBar progressBar = item.GetComponent<UIProgressBar>();
 				if(progressBar != null)
 				{
 					// Inactive progress bars are skipped and keep their previous clip rectangle.
