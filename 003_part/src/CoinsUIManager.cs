@@ -638,18 +638,18 @@ public class CoinsUIManager : MonoBehaviour, IUIButtonResponder
 
     private void W3iRedeemedAndroid( System.Collections.Generic.List<W3iBalance> balances )
     {
-        int ah = 0;
+        int total = 0;
         foreach (W3iBalance balance in balances)
         {
             int result;
             int.TryParse(balance.amount, out result);
-            ah += result;
+            total += result;
         }
 
-        if (ah > 0)
+        if (total > 0)
         {
-            Singleton<JALVANEXCurrency>.Instance.AddCurrency(m_tapjoyCurrencyType, ah);
-            JALVANEXAnalytics.LogGivenCurrency(m_tapjoyCurrencyType, ah, "W3i");
+            Singleton<JALVANEXCurrency>.Instance.AddCurrency(m_tapjoyCurrencyType, total);
+            JALVANEXAnalytics.LogGivenCurrency(m_tapjoyCurrencyType, total, "W3i");
         }
     }
 
