@@ -61,7 +61,7 @@ public class DebugLines : MonoBehaviour
         for(int p=0;p<360;)
         {
             p += 24;
-            float r = p * 0.017453292f; //degrees to radians
+            float r = p * Mathf.Deg2Rad; //degrees to radians
 
             Vector3 e = center + new Vector3(Mathf.Cos(r), 0.0f, Mathf.Sin(r))*radius;
             Line(s, e, color, temp);
