@@ -35,7 +35,7 @@ public class FXTimedEmitEnable : MonoBehaviour {
 				{
 					// The spawned emitter keeps its own settings; the local emitter is left
 					// untouched.
-					GameObject go = Instantiate(m_emitter, transform.position, transform.rotation) as GameObject;
+					Instantiate(m_emitter, transform.position, transform.rotation);
 				}
 				else
 				{
