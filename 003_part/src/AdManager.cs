@@ -516,17 +516,17 @@ public class AdManager : AutoCreatedSingleton<AdManager>
 				}
 
 				float totProb = bannerMobclixPerc + bannerAppLovinPerc + bannerJALVANEXPerc;
-				float appCnt = UnityEngine.Random.Range(0,totProb);
+				float roll = UnityEngine.Random.Range(0,totProb);
 				
-				if( appCnt < bannerJALVANEXPerc )
+				if( roll < bannerJALVANEXPerc )
 				{
 					JALVANEXBanner.ShowBanner(true); 
 				}
-				else if( (bannerMobclixPerc > 0 && appCnt < ((bannerMobclixPerc+bannerJALVANEXPerc)) ) || !m_bBannerHack )
+				else if( (bannerMobclixPerc > 0 && roll < ((bannerMobclixPerc+bannerJALVANEXPerc)) ) || !m_bBannerHack )
 				{
 					MobclixAndroid.hideBanner(false);
 				}
-				else if( bannerAppLovinPerc > 0 && appCnt < (bannerMobclixPerc + bannerAppLovinPerc + bannerJALVANEXPerc) )
+				else if( bannerAppLovinPerc > 0 && roll < (bannerMobclixPerc + bannerAppLovinPerc + bannerJALVANEXPerc) )
 				{
 					AppLovin.SetAdPosition(-10000, -50000);
 					AppLovin.SetAdWidth(320);
@@ -929,9 +929,9 @@ public class AdManager : AutoCreatedSingleton<AdManager>
 
     static void PlayHavenErrorHandler(int requestId, PlayHaven.Error error)
 	{
-        Dictionary<string, string> testFlurry = new Dictionary<string, string>();
-		testFlurry.Add("error", error.ToString());
-		JALVANEXAnalytics.LogEventWithParameters("PlayHavenErrorHandler", testFlurry, false, true);
+        Dictionary<string, string> paramDict = new Dictionary<string, string>();
+		paramDict.Add("error", error.ToString());
+		JALVANEXAnalytics.LogEventWithParameters("PlayHavenErrorHandler", paramDict, false, true);
         PlayhavenDone();
 	}
 
