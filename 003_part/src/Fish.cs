@@ -220,19 +220,19 @@ public class Fish : MonoBehaviour
 		}
 	}
 	
-	public void SliceAllSiblings(Vector3 point, Vector3 sliceVec)
+	public void SliceAllHalves(Vector3 point, Vector3 sliceVec)
 	{
 		Transform[] halves = m_halves;
 		SlicedAt(point, sliceVec);
 		foreach (Transform other in halves)
 		{
-			Fish live = other.GetComponent<Fish>();
-			if (live == null) // ignore non-fish halves (e.g. ball)
+			Fish halfFish = other.GetComponent<Fish>();
+			if (halfFish == null) // ignore non-fish halves (e.g. ball)
 				continue;
 			// Pushing the timer past the sliceable timeout lets the halves be cut at once, before
 			// any frame has run on them.
-			live.m_timer = 1.05f;
-			live.SliceAllSiblings(point, sliceVec);
+			halfFish.m_timer = 1.05f;
+			halfFish.SliceAllHalves(point, sliceVec);
 		}
 	}
 
