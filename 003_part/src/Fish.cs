@@ -332,18 +332,18 @@ public class Fish : MonoBehaviour
 			sliceObj.m_level = m_level;
 			if (bCanSpawnSlices)
 			{
-			var manager = GameManager.Instance.m_activeTray;
-                int numLeft = manager != null ? manager.GetNumSlotsLeft() : 1;
-                int targetsPositions = 1;
-                if (manager != null)
+			var tray = GameManager.Instance.m_activeTray;
+                int numLeft = tray != null ? tray.GetNumSlotsLeft() : 1;
+                int numExtraSlices = 1;
+                if (tray != null)
                 {
-                    int numTargets = manager.m_targets.Length;
+                    int numTargets = tray.m_targets.Length;
                     // Trays with 5 to 7 targets get one slice for each empty slot; other sizes get
                     // one.
                     if (numTargets > 4 && numTargets < 8)
-                        targetsPositions = numLeft;
+                        numExtraSlices = numLeft;
                 }
-                for (int i = 0; i < targetsPositions; i++)
+                for (int i = 0; i < numExtraSlices; i++)
                 {
 			    slice = Instantiate(m_slicePrefab, transform.position, Random.rotation) as GameObject;
 			    sliceObj = slice.GetComponent<Slice>();      
