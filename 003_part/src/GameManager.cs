@@ -973,7 +973,7 @@ public class GameManager : MonoBehaviour
 				  m_bJustGotHellaBadFish = false;
 				}
 
-				bool bothLaunchedSilly = false;
+				bool bLaunchedRegularFish = false;
 				while ( slotNumbers.Count > 0 )
 				{ 
 				    // The int Range excludes the top, so the last remaining slot is never picked
@@ -1031,12 +1031,12 @@ public class GameManager : MonoBehaviour
 					Debug.Log( "LaunchedFish: " + lastFish.name, "game" );
 					bUsedSpecial = bWasSpecial || bUsedSpecial;
 					if ( ! bWasSpecial && ! ( lastFish is FishRotten ) )
-					{ bothLaunchedSilly = true; }
+					{ bLaunchedRegularFish = true; }
 				}
 
 				// If every fish was a special or a bad fish, flag it so the next volley keeps a
 				// good fish.
-				if ( !bothLaunchedSilly )
+				if ( !bLaunchedRegularFish )
 				{ m_bJustGotHellaBadFish = true; }
 			}
 		}
