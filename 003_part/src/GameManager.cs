@@ -1165,15 +1165,15 @@ public class GameManager : MonoBehaviour
 
 		m_activeTray = newTray.GetComponent<Tray>();
 
-		float moveTime = m_progression[ m_currProgression ].m_trayTime;
+		float trayTime = m_progression[ m_currProgression ].m_trayTime;
 		// A negative tray time means use the previous step's time.
-		if ( moveTime < 0f && m_currProgression > 0 )
-		{ moveTime = m_progression[ m_currProgression - 1 ].m_trayTime; }
+		if ( trayTime < 0f && m_currProgression > 0 )
+		{ trayTime = m_progression[ m_currProgression - 1 ].m_trayTime; }
 
 		// Each upgrade adds m_extraTimePercentPerTrayUpgrade of the base time and each repeat loop
 		// removes m_harderPerRepeat. For example, a base of 10, upgrade 2 and 4 repeats gives 10 *
 		// (1 + 0.4 - 0.1) = 13 seconds.
-		m_activeTray.TimeLimit = moveTime * ( 1f + upgradeLevel * m_extraTimePercentPerTrayUpgrade - m_harderPerRepeat * m_numRepeats );
+		m_activeTray.TimeLimit = trayTime * ( 1f + upgradeLevel * m_extraTimePercentPerTrayUpgrade - m_harderPerRepeat * m_numRepeats );
 		m_lastSpecial = null;
 
 		if ( m_ruleMgr != null )
