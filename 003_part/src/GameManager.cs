@@ -1107,7 +1107,7 @@ public class GameManager : MonoBehaviour
 
 			 // Each wave skipped over grants 15 queued bonus coins and advances the rule's wave
 			 // count.
-			 HUDManager.Instance.m_queuedBonusCoins += 15;
+			 HUDManager.Instance.m_queuedBonusCoins += SushiChop_GameInfo.Coins_Round;
 			 m_ruleMgr.NextWave();
 			 lastWaveCount = 0;	//hit a wave, all's good
 	 		}
