@@ -973,7 +973,7 @@ public class GameManager : MonoBehaviour
 				  m_bJustGotHellaBadFish = false;
 				}
 
-				bool bothLaunchedSilly = false;
+				bool bLaunchedRegularFish = false;
 				while ( slotNumbers.Count > 0 )
 				{ 
 				    // The int Range excludes the top, so the last remaining slot is never picked
@@ -1031,12 +1031,12 @@ public class GameManager : MonoBehaviour
 					Debug.Log( "LaunchedFish: " + lastFish.name, "game" );
 					bUsedSpecial = bWasSpecial || bUsedSpecial;
 					if ( ! bWasSpecial && ! ( lastFish is FishRotten ) )
-					{ bothLaunchedSilly = true; }
+					{ bLaunchedRegularFish = true; }
 				}
 
 				// If every fish was a special or a bad fish, flag it so the next volley keeps a
 				// good fish.
-				if ( !bothLaunchedSilly )
+				if ( !bLaunchedRegularFish )
 				{ m_bJustGotHellaBadFish = true; }
 			}
 		}
@@ -1107,7 +1107,7 @@ public class GameManager : MonoBehaviour
 
 			 // Each wave skipped over grants 15 queued bonus coins and advances the rule's wave
 			 // count.
-			 HUDManager.Instance.m_queuedBonusCoins += 15;
+			 HUDManager.Instance.m_queuedBonusCoins += SushiChop_GameInfo.Coins_Round;
 			 m_ruleMgr.NextWave();
 			 lastWaveCount = 0;	//hit a wave, all's good
 	 		}
@@ -1165,15 +1165,15 @@ public class GameManager : MonoBehaviour
 
 		m_activeTray = newTray.GetComponent<Tray>();
 
-		float moveTime = m_progression[ m_currProgression ].m_trayTime;
+		float trayTime = m_progression[ m_currProgression ].m_trayTime;
 		// A negative tray time means use the previous step's time.
-		if ( moveTime < 0f && m_currProgression > 0 )
-		{ moveTime = m_progression[ m_currProgression - 1 ].m_trayTime; }
+		if ( trayTime < 0f && m_currProgression > 0 )
+		{ trayTime = m_progression[ m_currProgression - 1 ].m_trayTime; }
 
 		// Each upgrade adds m_extraTimePercentPerTrayUpgrade of the base time and each repeat loop
 		// removes m_harderPerRepeat. For example, a base of 10, upgrade 2 and 4 repeats gives 10 *
 		// (1 + 0.4 - 0.1) = 13 seconds.
-		m_activeTray.TimeLimit = moveTime * ( 1f + upgradeLevel * m_extraTimePercentPerTrayUpgrade - m_harderPerRepeat * m_numRepeats );
+		m_activeTray.TimeLimit = trayTime * ( 1f + upgradeLevel * m_extraTimePercentPerTrayUpgrade - m_harderPerRepeat * m_numRepeats );
 		m_lastSpecial = null;
 
 		if ( m_ruleMgr != null )
