@@ -1158,9 +1158,9 @@ public class HUDManager : MonoSingleton<HUDManager>
 			m_rankUpLeaderboardTitles.UpdateScore();
 			m_RankUpPopupMgr.BringIn(0);
 			
-			GameObject rankText = ((Transform)m_RankUpPopupMgr.transform.Find("PopupPanel/rankText")).gameObject;
-			GameObject nextTitleText = ((Transform)m_RankUpPopupMgr.transform.Find("PopupPanel/nextTitleAtScore")).gameObject;
-			GameObject rankDescText = ((Transform)m_RankUpPopupMgr.transform.Find("PopupPanel/rankDescText")).gameObject;
+			GameObject rankText = m_RankUpPopupMgr.transform.Find("PopupPanel/rankText").gameObject;
+			GameObject nextTitleText = m_RankUpPopupMgr.transform.Find("PopupPanel/nextTitleAtScore").gameObject;
+			GameObject rankDescText = m_RankUpPopupMgr.transform.Find("PopupPanel/rankDescText").gameObject;
 			
 			rankDescText.SetActiveRecursively(false);
 			rankText.SetActiveRecursively(false);
