@@ -498,12 +498,12 @@ public class HUDManager : MonoSingleton<HUDManager>
 			
 			m_waveNumberLabel.Text = m_currWaveNumber.ToString();
 			
-			SpriteText m_movingLabel = m_waveNumberLabel.gameObject.transform.FindChild("moveLabel").GetComponent<SpriteText>();
-			m_movingLabel.Text = String.Empty;
-			m_movingLabel.transform.localPosition = Vector3.zero;
-			m_movingLabel.transform.localScale = new Vector3(1f,1f,1f);
+			SpriteText movingLabel = m_waveNumberLabel.gameObject.transform.FindChild("moveLabel").GetComponent<SpriteText>();
+			movingLabel.Text = String.Empty;
+			movingLabel.transform.localPosition = Vector3.zero;
+			movingLabel.transform.localScale = new Vector3(1f,1f,1f);
 			// The moving "x" label sits just right of the wave number, offset 6.2 units per digit.
-			m_movingLabel.transform.localPosition = new Vector3(0.4f+(m_currWaveNumber.ToString().Length)*6.2f,0f,0f);
+			movingLabel.transform.localPosition = new Vector3(0.4f+(m_currWaveNumber.ToString().Length)*6.2f,0f,0f);
 			
 			m_scoreMultiplierLabel.Text = String.Empty;
 			
@@ -534,16 +534,16 @@ public class HUDManager : MonoSingleton<HUDManager>
 				m_bSuppressWaveCoins = false;
 				yield return new WaitForSeconds(0.6f);
 
-				m_movingLabel.Text = "x"+m_waveNumberLabel.Text;
+				movingLabel.Text = "x"+m_waveNumberLabel.Text;
 				
-				iTween.MoveTo( m_movingLabel.gameObject, iTween.Hash("position", m_scoreMultiplierLabel.gameObject.transform.position, "time", 0.5f, "easetype", iTween.EaseType.easeInOutCubic, "ignoretimescale", true));
+				iTween.MoveTo( movingLabel.gameObject, iTween.Hash("position", m_scoreMultiplierLabel.gameObject.transform.position, "time", 0.5f, "easetype", iTween.EaseType.easeInOutCubic, "ignoretimescale", true));
                 
 				
-				iTween.ScaleTo(m_movingLabel.gameObject,iTween.Hash("scale",new Vector3(0.8f,0.8f,0.8f),"time",0.5f,"ignoretimescale",true));
+				iTween.ScaleTo(movingLabel.gameObject,iTween.Hash("scale",new Vector3(0.8f,0.8f,0.8f),"time",0.5f,"ignoretimescale",true));
 				
 				yield return new WaitForSeconds(0.5f);
 				
-				m_movingLabel.Text = String.Empty;
+				movingLabel.Text = String.Empty;
 				
 				m_scoreMultiplierLabel.Text = "x"+m_currWaveNumber;
 				
