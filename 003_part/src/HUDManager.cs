@@ -528,7 +528,7 @@ public class HUDManager : MonoSingleton<HUDManager>
 				{
 					// The coin spew is 15 plus any queued bonus. The queue and the suppression
 					// flag are cleared once per final wave, whether or not coins were spewed.
-					m_coinsMgr.SpewCoins( 15+m_queuedBonusCoins, transform.position, 10f, true, 1f );
+					m_coinsMgr.SpewCoins( SushiChop_GameInfo.Coins_Round+m_queuedBonusCoins, transform.position, 10f, true, 1f );
 				}
 				m_queuedBonusCoins = 0;
 				m_bSuppressWaveCoins = false;
