@@ -132,7 +132,7 @@ public class HUDMasterBaiter : MonoSingleton<HUDMasterBaiter> {
 		// All waits here use real time, since game time is paused until UnPause at the end.
 		yield return StartCoroutine(JALVANEXTime.WaitForRealtimeSeconds(BGManager.Instance.m_moveByTime));
 		float startTime = JALVANEXTime.realtimeSinceStartup;
-		m_panelMgr.BringIn(0);
+		m_panelMgr.BringIn((int)ePanels.Start);
 		// SetupStars returns without lighting anything if no panel is current, so BringIn(0) must
 		// come first.
 		SetupStars(m_introStars,false);
