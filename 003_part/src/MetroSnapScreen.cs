@@ -61,8 +61,8 @@ public class MetroSnapScreen : SingletonResource<MetroSnapScreen>
                 break;
             case JALVANEXMetroBridge.eSnapMode.Filled:   // filled (16:9 to fit screen) letterboxed
                 Application.runInBackground = false;
-                int screenWidth = (int)w; 
-                int screenHeight = (int)h;
+                int screenWidth = w; 
+                int screenHeight = h;
                 float aspectratio = (float)screenWidth / (float)screenHeight;
                 // Wider than 16:9 keeps full height and centres a 16:9 band, e.g. 2560x1080 gives
                 // w=1920, left=320.
