@@ -138,7 +138,7 @@ public class MenuLastChance : MonoSingleton<MenuLastChance>
                 int cost = m_coinCost;
 
                 // Example: a cost of 1040 with 300 coins owned asks for the pack closest to 740.
-                int needed = (int)(cost - coins);
+                int needed = cost - coins;
                 m_itemToBuy = JALVANEXCurrencyIAPManager.Instance.GetClosest(0, needed);
                 
                 Dictionary<string, string> extraParams = new Dictionary<string, string>();

@@ -359,7 +359,7 @@ public class MenuWeaponSelect : MonoBehaviour, IUIButtonResponder
 
                 // Example: a weapon costing 500 with 120 coins owned asks for the pack closest to
                 // 380.
-                int needed = (int)(cost - coins);
+                int needed = cost - coins;
                 m_itemToBuy = JALVANEXCurrencyIAPManager.Instance.GetClosest(0, needed);
 
                 Dictionary<string, string> extraParams = new Dictionary<string, string>();
