@@ -68,7 +68,7 @@ public class UIAchievementList : MonoBehaviour
 			SpriteText valueText = go.transform.FindChild("valueText").GetComponent<SpriteText>();
 			SpriteText pointText = go.transform.FindChild("pointText").GetComponent<SpriteText>();
 			PackedSprite iconImage = go.transform.FindChild("iconImage").GetComponent<PackedSprite>();
-			UIProgressBar progBar = go.transform.FindChild("progBar").GetComponent<UIProgressBar>() as UIProgressBar;
+			UIProgressBar progBar = go.transform.FindChild("progBar").GetComponent<UIProgressBar>();
 			
 			// Clamped so an over-achieved value shows e.g. 7/5 as 5/5.
 			valueText.Text = JALVANEXMiscTools.StringFormat( m_valueString, 
