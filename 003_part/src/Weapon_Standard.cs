@@ -84,7 +84,7 @@ public class Weapon_Standard : WeaponBase
 				pt1Ray.origin, pt2Ray.origin, 
 				m_capCastRadius, pt2Ray.direction, 
 				out hitinfo, 
-				100.0f, 1<<8)
+				100.0f, Fish.LAYER_MASK)
 				&& hitinfo.collider != null )
 			{
 				Fish fish = hitinfo.collider.GetComponent<Fish>();
