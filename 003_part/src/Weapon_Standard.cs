@@ -24,9 +24,9 @@ public class Weapon_Standard : WeaponBase
 		if (m_sliceFXInst == null)
 		{
 			// One trail per touch index, so touchIdx passed to HandleSlash must be 0 or 1.
-			m_sliceFXInst = new GameObject[2];
-			m_sliceRenderer = new TrailRenderer[2];
-			for (int i = 0; i < 2; ++i )
+			m_sliceFXInst = new GameObject[PlayerInput.kMaxTouches];
+			m_sliceRenderer = new TrailRenderer[PlayerInput.kMaxTouches];
+			for (int i = 0; i < PlayerInput.kMaxTouches; ++i )
 			{
 				m_sliceFXInst[i] = Instantiate(m_sliceFXPrefab, Vector3.zero, Quaternion.identity) as GameObject;
 				m_sliceRenderer[i] = m_sliceFXInst[i].GetComponent<TrailRenderer>();
