@@ -26,7 +26,7 @@ public class Tutorials : MonoBehaviour
     private int m_tutIdx = 0;
 
     // 0 nothing, 1 only next transition is up, 2 prev transition is up
-    private int m_bWaitingTransition = 0;
+    private int m_waitingTransition = 0;
     private bool m_bClosing = false;
 
     public bool TutorialShowing
@@ -62,11 +62,11 @@ public class Tutorials : MonoBehaviour
     public void Update()
     {
         // The panel is brought in again only after the dismiss has fully cleared it.
-        if (m_bWaitingTransition == 2 && m_panel.CurrentPanel == null)
+        if (m_waitingTransition == 2 && m_panel.CurrentPanel == null)
         {
             m_panel.BringIn(0);
             m_panel.CurrentPanel.AddTempTransitionDelegate(FullTransitionCompleteDelegate);
-            m_bWaitingTransition++;
+            m_waitingTransition++;
         }
         else if (m_panel.CurrentPanel != null && Input.GetKeyUp(KeyCode.Escape))
         {
@@ -76,19 +76,19 @@ public class Tutorials : MonoBehaviour
 
     void FullTransitionCompleteDelegate(UIPanelBase panel, EZTransition transition)
     {
-        m_bWaitingTransition = 0;
+        m_waitingTransition = 0;
     }
 
     void TransitionCompleteDelegate(UIPanelBase panel, EZTransition transition)
     {
         SetupTutorial(m_tutIdx);
-        m_bWaitingTransition = 2;
+        m_waitingTransition = 2;
     }
 
     void OnTutorialNext()
     {
         // don't put up next before done with last transition
-        if (m_panel.CurrentPanel == null || m_bWaitingTransition > 0)
+        if (m_panel.CurrentPanel == null || m_waitingTransition > 0)
         {
             return;
         }
@@ -101,7 +101,7 @@ public class Tutorials : MonoBehaviour
             m_nextButton.Hide(true);
         }
         m_prevButton.Hide(false);
-        m_bWaitingTransition = 1;
+        m_waitingTransition = 1;
         m_panel.CurrentPanel.AddTempTransitionDelegate(TransitionCompleteDelegate);
         m_panel.Dismiss(UIPanelManager.MENU_DIRECTION.Forwards);
     }
@@ -109,7 +109,7 @@ public class Tutorials : MonoBehaviour
     void OnTutorialPrev()
     {
         // don't put up next before done with last transition
-        if (m_panel.CurrentPanel == null || m_bWaitingTransition > 0)
+        if (m_panel.CurrentPanel == null || m_waitingTransition > 0)
         {
             return;
         }
@@ -121,7 +121,7 @@ public class Tutorials : MonoBehaviour
             m_prevButton.Hide(true);
         }
         m_nextButton.Hide(false);
-        m_bWaitingTransition = 1;
+        m_waitingTransition = 1;
         m_panel.CurrentPanel.AddTempTransitionDelegate(TransitionCompleteDelegate);
         m_panel.Dismiss(UIPanelManager.MENU_DIRECTION.Forwards);
     }
