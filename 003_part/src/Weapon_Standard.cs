@@ -24,9 +24,9 @@ public class Weapon_Standard : WeaponBase
 		if (m_sliceFXInst == null)
 		{
 			// One trail per touch index, so touchIdx passed to HandleSlash must be 0 or 1.
-			m_sliceFXInst = new GameObject[2];
-			m_sliceRenderer = new TrailRenderer[2];
-			for (int i = 0; i < 2; ++i )
+			m_sliceFXInst = new GameObject[PlayerInput.kMaxTouches];
+			m_sliceRenderer = new TrailRenderer[PlayerInput.kMaxTouches];
+			for (int i = 0; i < PlayerInput.kMaxTouches; ++i )
 			{
 				m_sliceFXInst[i] = Instantiate(m_sliceFXPrefab, Vector3.zero, Quaternion.identity) as GameObject;
 				m_sliceRenderer[i] = m_sliceFXInst[i].GetComponent<TrailRenderer>();
@@ -84,7 +84,7 @@ public class Weapon_Standard : WeaponBase
 				pt1Ray.origin, pt2Ray.origin, 
 				m_capCastRadius, pt2Ray.direction, 
 				out hitinfo, 
-				100.0f, 1<<8)
+				100.0f, Fish.LAYER_MASK)
 				&& hitinfo.collider != null )
 			{
 				Fish fish = hitinfo.collider.GetComponent<Fish>();
